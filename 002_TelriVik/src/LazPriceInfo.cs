@@ -1,0 +1,10 @@
+using Sirenix.OdinInspector;
+using UnityEngine;
+
+/// <summary>
+/// price is kept as a string, so callers parse it themselves.
+/// </summary>
+public class LazPriceInfo
+{
+    public string price;
+}

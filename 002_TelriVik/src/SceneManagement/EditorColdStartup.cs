@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace SceneManagement
+{
+    /// <summary>
+    /// Only meant to be used in editor
+    /// </summary>
+    public class EditorColdStartup : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using TelriVik.PacketManagement;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace Server
+{
+    /// <summary>
+    /// Fields are readonly, so after construction code can only read them.
+    /// </summary>
+    public class AutoRunGetStateResponse
+    {
+        public readonly List<RaiderLootResult> lootResults;
+        public readonly bool completed;
+        public readonly int runsRemaining;
+    }
+}
