@@ -2,7 +2,6 @@ using System;
 using TelriVik.Data;
 using Enums;
 using Newtonsoft.Json;
-using UI.SeigeUI;
 using UnityEngine;
 using UnityEngine.UI;
 

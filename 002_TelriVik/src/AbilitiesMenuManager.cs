@@ -4,7 +4,7 @@ using TelriVik.GameServices;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using TelriVik.Extensions;
+using Extensions;
 
 
 /// <summary>

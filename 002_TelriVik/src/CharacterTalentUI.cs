@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using TelriVik.GameServices;
-using TelriVik.GameServices.APIManagementScripts.Models.EnhancedRaiders;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using TelriVik.GameServices.APIManagementScripts.Models.EnhancedRaiders;
 using Extensions;
 using TMPro;
 using UnityEngine;

@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using TelriVik.GameServices;
 using UnityEngine;
 using Extensions;
-using static Enums;
+using Enums;
 
 
 /// <summary>

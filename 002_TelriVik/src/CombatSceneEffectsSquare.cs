@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 using TelriVik.GameServices;
-using TelriVik.Scripts.Loot;
 
 public class CombatSceneEffectsSquare : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using TelriVik.Core;
-using TelriVik.Core.Socket.Responses;
 using TelriVik.GameServices;
 using Extensions;
 using Gameplay.Combat;

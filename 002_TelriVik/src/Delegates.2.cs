@@ -23,6 +23,7 @@ public delegate void RaiderClickedDelegate(int tokenId);
 public delegate RaiderData RaiderForComparisonDelegate();
 public delegate void RefreshDelegate();
 public delegate void RefreshTradesDelegate();
+public delegate void SalesCountHandler(int newValue);
 public delegate bool SelectedCheckDelegate(int someDataIndex);
 public delegate bool SelectedCheckDelegateForGem(Item someitem);
 public delegate Sprite StarDelegate(bool filled);

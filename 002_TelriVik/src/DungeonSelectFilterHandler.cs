@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using TelriVik.Data;
 using TelriVik.UI;
-using TelriVik.Utilities;
 using UnityEngine;
 
 /// <summary>

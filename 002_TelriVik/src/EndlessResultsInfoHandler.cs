@@ -1,4 +1,3 @@
-using TelriVik.UI;
 using TMPro;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using TelriVik.Data.Item_Stats;
 using EnhancedUI.EnhancedScroller;
 using Extensions;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using Extensions;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
-using TelriVik.Data.Item_Stats;
 
 /// <summary>
 /// Feeds the fuse list to the scroller, keeping an unfiltered copy so the filter toggle can be

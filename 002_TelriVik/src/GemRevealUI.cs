@@ -1,15 +1,13 @@
 using TelriVik;
 using TelriVik.Core;
 using TelriVik.Data;
-using TelriVik.Data.Item_Stats;
 using Enums;
 using TelriVik.GameServices;
-using Features.MiscEvents;
 using Newtonsoft.Json;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Numerics;
+using BigInteger = System.Numerics.BigInteger;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Networking;

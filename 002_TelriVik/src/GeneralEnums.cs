@@ -10,9 +10,14 @@ public enum Direction
     Left = 3,
 }
 
+/// <summary>
+/// none and None are one value: DungeonSelectFilterHandler spells it one way, MissionsManager the
+/// other.
+/// </summary>
 public enum EDungeonSelectFilter
 {
     none = 0,
+    None = 0,
     keyCost = 1,
     suggestedLevel = 2,
 }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using static Enums;
+using Enums;
 
 public class KeyBindsSettings:MonoBehaviour
 {

@@ -9,7 +9,7 @@ public class LoadSpriteFromURL : MonoBehaviour
     public bool isLoaded;
     public Action downloadCallback;
 
-    [SerializeField]
+    [field: SerializeField]
     public string url {
         get {
             return _url;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TelriVik.Character;
 using TelriVik.Data;
 using Extensions;
 using Newtonsoft.Json;

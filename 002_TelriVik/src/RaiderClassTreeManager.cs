@@ -1,4 +1,5 @@
 using TelriVik;
+using GameConstants = TelriVik.GameConstants;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

@@ -10,8 +10,7 @@ using UnityEngine;
 using TelriVik.Data;
 using TelriVik.Core;
 using TelriVik.GameServices;
-using TelriVik.Modules;
-using TelriVik.Slate.Scripts.Data;
+using TelriVik.GameServices.Models;
 using Sirenix.Utilities;
 using TMPro;
 using UnityEngine.UI;
@@ -654,7 +653,7 @@ public class SocketingUI : MonoBehaviour
         }
 
         // Instantiate equipment type menu
-        Enums.ESlot[] allEquipmentTypes = typeof(ESlot).GetEnumValues() as ESlot[];
+        ESlot[] allEquipmentTypes = typeof(ESlot).GetEnumValues() as ESlot[];
 
         for (int i = 0; i < allEquipmentTypes.Length; i++)
         {

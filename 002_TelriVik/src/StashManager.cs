@@ -9,7 +9,7 @@ using System.Numerics;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Balance = TelriVik.Data.Balance;
+using TelriVik.GameServices.Models;
 
 /// <summary>
 /// Shows stash items and currency balances, and buys items with AURUM through the backend.

@@ -1,4 +1,3 @@
-using TelriVik.Character;
 using TelriVik.Data;
 using Newtonsoft.Json;
 using UnityEngine;

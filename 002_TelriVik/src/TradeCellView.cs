@@ -1,6 +1,5 @@
 using TelriVik.Data;
 using EnhancedUI.EnhancedScroller;
-using Models;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

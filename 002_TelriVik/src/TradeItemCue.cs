@@ -2,7 +2,6 @@ using TelriVik.Data;
 using Newtonsoft.Json;
 using TMPro;
 using UI.Guild;
-using UI.Trade;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -5,8 +5,6 @@ using System.Runtime.CompilerServices;
 using TelriVik.Data;
 using TelriVik.GameServices;
 using EnhancedUI.EnhancedScroller;
-using Lootbox;
-using Models;
 using Newtonsoft.Json;
 using TMPro;
 using UnityEngine;

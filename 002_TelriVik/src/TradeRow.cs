@@ -1,5 +1,4 @@
 using System;
-using Models;
 using TMPro;
 using TelriVik.Core;
 using TelriVik.Data;

@@ -27,6 +27,14 @@ namespace Extensions
         {
             return b == false ? 0 : 1;
         }
+
+        /// <summary>
+        /// Megabytes to bytes: 50.ToMB() is 52428800.
+        /// </summary>
+        public static ulong ToMB(this int megabytes)
+        {
+            return (ulong)megabytes * 1024 * 1024;
+        }
         
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TelriVik.PacketManagement;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using UnityEngine;

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using TelriVik.GameServices.GameManager;
+using static TelriVik.GameServices.GameManager;
 using UnityEngine;
 
 namespace UI

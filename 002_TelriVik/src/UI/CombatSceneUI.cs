@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using TelriVik;
 using TelriVik.Core;
 using TelriVik.Data;
-using TelriVik.GameServices.GameManager;
+using static TelriVik.GameServices.GameManager;
 using Gameplay.Combat;
 using Managers;
 using TMPro;

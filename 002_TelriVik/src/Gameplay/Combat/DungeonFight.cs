@@ -5,7 +5,7 @@ using System.Linq;
 using TelriVik.Core;
 using TelriVik.GameServices;
 using Extensions;
-using Gameplay.Combat.UI;
+using UI;
 using UnityEngine;
 
 namespace Gameplay.Combat

@@ -1,4 +1,3 @@
-using Crypto.UI;
 using TelriVik.Data;
 using TelriVik.GameServices;
 using DG.Tweening;

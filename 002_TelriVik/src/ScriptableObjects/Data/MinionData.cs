@@ -1,4 +1,3 @@
-using Data.WorldData;
 using Newtonsoft.Json;
 using ScriptableObjects;
 using UnityEngine;

@@ -4,6 +4,7 @@ using TelriVik.Core;
 using TelriVik.GameConstants;
 using TelriVik.GameServices;
 using Enums;
+using Extensions;
 using JetBrains.Annotations;
 using Newtonsoft.Json;
 using UnityEngine;

@@ -4,7 +4,6 @@ using TelriVik;
 using TelriVik.Data;
 using TelriVik.GameServices;
 using UI;
-using UI.Wallet.Upgrade;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Serialization;

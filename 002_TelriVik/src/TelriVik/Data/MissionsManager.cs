@@ -9,7 +9,7 @@ using TMPro;
 using UI;
 using UnityEngine;
 using UnityEngine.UI;
-using static Enums;
+using Enums;
 
 namespace TelriVik.Data
 {

@@ -1,7 +1,7 @@
 using TelriVik.Core;
 using System;
 using System.Collections;
-using TelriVik.Extensions;
+using Extensions;
 using UnityEngine;
 using UnityEngine.Networking;
 

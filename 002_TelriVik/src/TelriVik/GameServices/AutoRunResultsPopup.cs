@@ -2,15 +2,14 @@ using System.Collections;
 using System.Collections.Generic;
 using TelriVik.Core;
 using TelriVik.Data;
-using TelriVik.GameManagers;
+using TelriVik.GameServices.Models;
 using Enums;
-using GameManager;
+using static TelriVik.GameServices.GameManager;
 using JetBrains.Annotations;
 using Newtonsoft.Json;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using BackendService = BackendService;
 
 namespace TelriVik.GameServices
 {

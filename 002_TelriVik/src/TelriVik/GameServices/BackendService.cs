@@ -8,11 +8,11 @@ using UnityEngine;
 using UnityEngine.Networking;
 using Sentry;
 using TelriVik;
-using TelriVik.Enums;
+using Enums;
 using Newtonsoft.Json;
 using System.Linq;
 using TelriVik.GameConstants;
-using TelriVik.Managers;
+using Managers;
 using PlatformSupport.Collections.ObjectModel;
 using TelriVik.Data;
 using Random = UnityEngine.Random;
@@ -685,7 +685,7 @@ namespace TelriVik.GameServices
                     _logger.LogDetailedAsyncSuccess("Login success!", request.downloadHandler.text, this);
                     SentrySdk.ConfigureScope(scope =>
                     {
-                        scope.User = new User { Email = email };
+                        scope.User = new SentryUser { Email = email };
                     });
                     callback(request.downloadHandler.text);
                 }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using TelriVik.Data;
-using TelriVik.Extensions;
+using Extensions;
 using TelriVik.GameConstants;
 using Gameplay.Combat;
 using UnityEngine;

@@ -2,9 +2,8 @@ using System;
 using Newtonsoft.Json;
 using Sentry;
 using UnityEngine;
-using TelriVik.UI;
 using TelriVik.Data;
-using TelriVik.Extensions;
+using Extensions;
 using TelriVik.Core;
 
 namespace TelriVik.GameServices

@@ -7,15 +7,15 @@ using System.Linq;
 using BestHTTP;
 using BestHTTP.Caching;
 using TelriVik.Core;
-using TelriVik.Enums;
+using Enums;
 using TelriVik.GameConstants;
-using TelriVik.GameManager;
-using TelriVik.GameUI;
+using static TelriVik.GameServices.GameManager;
 using UnityEngine;
 using Sirenix.Utilities;
 using TelriVik.Data;
+using TelriVik.GameServices.Models;
 using Debug = UnityEngine.Debug;
-using TelriVik.Extensions;
+using Extensions;
 
 namespace TelriVik.GameServices
 {

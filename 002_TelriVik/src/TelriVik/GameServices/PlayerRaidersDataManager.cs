@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
-using static TelriVik.Enums;
+using Enums;
 
 namespace TelriVik.GameServices
 {

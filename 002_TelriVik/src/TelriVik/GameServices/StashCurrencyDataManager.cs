@@ -1,3 +1,4 @@
+using TelriVik.GameServices.Models;
 using UnityEngine;
 
 namespace TelriVik.GameServices

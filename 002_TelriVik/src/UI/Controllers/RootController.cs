@@ -1,9 +1,6 @@
-using ExtensionMethods;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UI.Controls;
-using UI.ControllerExtensions;
 
 namespace UI.Controllers
 {

@@ -1,6 +1,4 @@
 using UnityEngine;
-using UI.Controls;
-using UI.ControllerExtensions;
 using UI.Views;
 
 namespace UI.Controllers

@@ -1,0 +1,70 @@
+// Stand-in for Unity: UnityEngine.Input (only what the game calls). There is no keyboard or mouse:
+// the Player presses keys and buttons through PressKey / PressMouseButton, and each press counts
+// as down (and held) for exactly one frame, the tick after the call.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Input
+    {
+        private static readonly object Gate = new object();
+        private static readonly List<KeyCode> PendingKeys = new List<KeyCode>();
+        private static readonly HashSet<int> PendingButtons = new HashSet<int>();
+        private static readonly List<KeyCode> KeysDown = new List<KeyCode>();
+        private static readonly HashSet<int> ButtonsDown = new HashSet<int>();
+
+        public static bool anyKeyDown => KeysDown.Count > 0 || ButtonsDown.Count > 0;
+
+        public static bool GetKeyDown(KeyCode key) => key != KeyCode.None && KeysDown.Contains(key);
+
+        // A press lasts one frame, so a key is held exactly in the frame it went down.
+        public static bool GetKey(KeyCode key) => key != KeyCode.None && KeysDown.Contains(key);
+
+        public static bool GetMouseButtonDown(int button) => ButtonsDown.Contains(button);
+
+        // Stand-in API (not Unity's): the key counts as pressed during the next frame.
+        public static void PressKey(KeyCode key)
+        {
+            lock (Gate)
+                PendingKeys.Add(key);
+        }
+
+        // Stand-in API (not Unity's): the mouse button (0 = left) counts as pressed during the next frame.
+        public static void PressMouseButton(int button)
+        {
+            lock (Gate)
+                PendingButtons.Add(button);
+        }
+
+        // The keys pressed this frame, in press order (the loop turns them into OnGUI key events).
+        internal static IReadOnlyList<KeyCode> KeysDownThisFrame => KeysDown;
+
+        // Called by Time.Advance at the start of each tick: presses made since the previous tick
+        // become this frame's input.
+        internal static void BeginFrame()
+        {
+            lock (Gate)
+            {
+                KeysDown.Clear();
+                ButtonsDown.Clear();
+                foreach (KeyCode key in PendingKeys)
+                    if (!KeysDown.Contains(key))
+                        KeysDown.Add(key);
+                foreach (int button in PendingButtons)
+                    ButtonsDown.Add(button);
+                PendingKeys.Clear();
+                PendingButtons.Clear();
+            }
+        }
+
+        // Called by the player loop at the end of each tick: this frame's presses are released.
+        internal static void EndFrame()
+        {
+            lock (Gate)
+            {
+                KeysDown.Clear();
+                ButtonsDown.Clear();
+            }
+        }
+    }
+}
