@@ -389,7 +389,7 @@ public class AbilitiesMenuManager : MonoBehaviour
             talentsBlocker.SetActive(true);
             // The confirm button and description only appear once the raider is level 8 and the
             // talent tree manager has no class yet; otherwise the level requirement is shown.
-            if (IsRaiderClassLevel() && talentTreeManager.raiderCurrentClass == RaiderClassData.ClassType.NONE)
+            if (IsRaiderClassLevel() && talentTreeManager.raiderCurrentClass == RaiderClassData.ClassType.None)
             {
                 talentsBlockerButton.SetActive(true);
                 talentsBlockerDescription.SetActive(true);

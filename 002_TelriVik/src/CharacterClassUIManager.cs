@@ -249,6 +249,6 @@ public class CharacterClassUIManager : MonoBehaviour
         _jsonToSend = JsonConvert.SerializeObject(raiderC);
         Debug.Log(_jsonToSend);
 
-        ServiceLocator.Get<BackendService>().UpdateRaiderClass(GameManager.PlayerRaiders.ActiveRaider.raiderData.tokenId.ToString(), _jsonToSend);
+        ServiceLocator.Get<BackendService>().UpdateRaiderClass(GameManager.PlayerRaiders.ActiveRaider.raiderData.tokenId.ToString(), _jsonToSend, () => { });
     }
 }

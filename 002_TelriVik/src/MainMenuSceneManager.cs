@@ -11,6 +11,7 @@ using Managers;
 using Newtonsoft.Json;
 using Sentry;
 using TMPro;
+using UI.StartPanel;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

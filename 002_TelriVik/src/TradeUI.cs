@@ -251,6 +251,7 @@ public class TradeUI : MonoBehaviour
             desired_items = _desiredItems,
             proposer_token_id = _myTokenId, 
             recipient_token_id = int.Parse(tokenInputField.text),
+            status = SQTradingStatus.Prepped,
         };
 
         // Only self-trades are checked against the fee here. Trades with another account go

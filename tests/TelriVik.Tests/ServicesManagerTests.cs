@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using TelriVik.GameServices;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using TelriVik.Player;
 using Xunit;
 
 namespace TelriVik.Tests
@@ -31,11 +32,11 @@ namespace TelriVik.Tests
                 foreach (var (name, flagged) in new[] { ("first", true), ("skipped", false), ("second", true) })
                 {
                     var service = new GameObject(name).AddComponent<ProbeService>();
-                    Scene.Set(service, "_serviceName", name);
-                    Scene.Set(service, "initializeOnAwake", flagged);
+                    service.Set("_serviceName", name);
+                    service.Set("initializeOnAwake", flagged);
                     services.Add(service);
                 }
-                Scene.Set(manager, "_gameServicesList", new List<GameService>(services));
+                manager.Set("_gameServicesList", new List<GameService>(services));
             });
             SceneManager.LoadScene("ServicesTest");
             PlayerLoop.Tick();

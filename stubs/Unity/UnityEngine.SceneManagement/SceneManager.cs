@@ -181,6 +181,7 @@ namespace UnityEngine.SceneManagement
 
         internal static void Reset()
         {
+            Registry.Clear();
             Loaded.Clear();
             PendingLoads.Clear();
             DeferredActivations.Clear();

@@ -51,6 +51,8 @@ namespace UnityEngine
                     return !endOfFrame && other.done;
                 case AsyncOperation op:
                     return !endOfFrame && op.isDone;
+                case CustomYieldInstruction custom:
+                    return !endOfFrame && PlayerLoop.Frame > _yieldFrame && !custom.keepWaiting;
                 default:
                     return !endOfFrame && PlayerLoop.Frame > _yieldFrame;
             }
@@ -80,7 +82,8 @@ namespace UnityEngine
                     continue;
                 }
                 object yielded = top.Current;
-                if (yielded is IEnumerator nested)
+                // A custom instruction (WaitUntil, WaitWhile, ...) is first asked the next frame, after Update.
+                if (yielded is IEnumerator nested && !(yielded is CustomYieldInstruction))
                 {
                     _stack.Push(nested);
                     continue;

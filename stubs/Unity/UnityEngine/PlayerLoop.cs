@@ -85,6 +85,9 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
+        /// <summary>Ends the game as Unity does on quitting: OnApplicationQuit on every active behaviour.</summary>
+        public static void Quit() => ForEachBehaviour(m => m.OnApplicationQuit);
+
         /// <summary>Queues work to run on the loop's thread during the next frame.</summary>
         public static void Post(Action action) => Posted.Enqueue(action);
 
@@ -94,7 +97,7 @@ namespace UnityEngine
             if (SynchronizationContext.Current != Context) SynchronizationContext.SetSynchronizationContext(Context);
         }
 
-        /// <summary>Destroys every object, DontDestroyOnLoad ones too, and clears the loop's queues (a fresh start).</summary>
+        /// <summary>Destroys every object, DontDestroyOnLoad ones too, and clears the queues and the scene list (a fresh start).</summary>
         public static void Reset()
         {
             foreach (GameObject go in GameObject.All.ToArray())

@@ -1,0 +1,7 @@
+namespace Factory
+{
+    public interface IFactory<T>
+    {
+        T Create();
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using UnityEngine.SceneManagement;
+
+namespace TelriVik.Player
+{
+    /// <summary>The build's scene list: the initialization scene first, then the persistent managers, then one scene per ESceneID.</summary>
+    public static class Scenes
+    {
+        public static void RegisterAll()
+        {
+            SceneManager.RegisterScene("Initialization", BootScenes.Initialization);
+            SceneManager.RegisterScene("PersistentManagers", BootScenes.PersistentManagers);
+            foreach (Enums.ESceneID id in Enum.GetValues(typeof(Enums.ESceneID)))
+            {
+                if (id != Enums.ESceneID.None) SceneManager.RegisterScene(id.ToString(), Builder(id));
+            }
+        }
+
+        private static Action Builder(Enums.ESceneID id)
+        {
+            switch (id)
+            {
+                case Enums.ESceneID.Login: return LoginScene.Build;
+                case Enums.ESceneID.MainMenu: return MainMenuScene.Build;
+                default: return () => { };
+            }
+        }
+    }
+}
