@@ -34,33 +34,21 @@ namespace TelriVik.Player
             var menus = Child<BasicMenuScalerManager>(canvas, "Menus");
             menus.TabPrefab = Child(prefabs, "Tab", typeof(InventoryItemHandler));
             Child<TextMeshProUGUI>(menus.TabPrefab.transform, "Label");
-            menus.presets.Add(Preset("Adventures", Menu<MissionsManager>(canvas, "AdventuresMenu"), "Dungeons"));
-            menus.presets.Add(Preset("Raider", Menu<InventoryManager>(canvas, "RaiderMenu"), "Character", "Stats", "Abilities", "Inventory"));
             selector.BasicMenuManager = menus;
-            selector.InventoryMenu = menus.presets[1].MenuParent.GetComponent<InventoryManager>();
+            RaiderMenu.Add(menus, selector, canvas, prefabs);
+            AdventuresMenu.Add(menus, selector, canvas, prefabs);
+            StashMenu.Add(menus, selector, canvas, prefabs);
 
             var trades = Child<Button>(canvas, "TradesButton");
             Child<TextMeshProUGUI>(trades.transform, "Label").text = "Trades";
+            trades.onClick.AddListener(menus.GoTrading);
+            var gems = Child<Button>(canvas, "GemRevealButton");
+            Child<TextMeshProUGUI>(gems.transform, "Label").text = "Reveal gems";
+            gems.onClick.AddListener(menus.GoGemRevealing);
             Child<MainMenuSceneManager>(canvas, "MainMenu")
                 .Set("_scrollerController", roster)
                 .Set("selectorManager", selector)
                 .Set("tradesButton", trades);
         }
-
-        private static GameObject Menu<T>(Transform canvas, string name) where T : PopupManager
-        {
-            GameObject menu = Child(canvas, name, typeof(T));
-            menu.SetActive(false);
-            return menu;
-        }
-
-        private static BasicMenuScalerManager.MenuPreset Preset(string name, GameObject parent, params string[] tabs) =>
-            new BasicMenuScalerManager.MenuPreset
-            {
-                PresetName = name,
-                MenuParent = parent,
-                Tabs = tabs.ToList(),
-                AllCanvasInMenu = tabs.Select(t => Child<Canvas>(parent.transform, t + "Canvas")).ToList(),
-            };
     }
 }

@@ -22,7 +22,16 @@ namespace TelriVik.Player
             {
                 case Enums.ESceneID.Login: return LoginScene.Build;
                 case Enums.ESceneID.MainMenu: return MainMenuScene.Build;
-                default: return () => { };
+                case Enums.ESceneID.Dungeon: return DungeonScene.Build;
+                case Enums.ESceneID.Combat: return CombatScene.Build;
+                case Enums.ESceneID.DungeonCompleted: return DungeonCompletedScene.Build;
+                case Enums.ESceneID.TradeHome: return TradeHomeScene.Build;
+                case Enums.ESceneID.TradeCreation: return TradeCreationScene.Build;
+                case Enums.ESceneID.GemReveal: return GemRevealScene.Build;
+                case Enums.ESceneID.Socketing: return SocketingScene.Build;
+                case Enums.ESceneID.Forge: return ForgeScene.Build;
+                case Enums.ESceneID.Laz: return LazScene.Build;
+                default: throw new ArgumentException($"no scene for {id}");
             }
         }
     }

@@ -3,6 +3,7 @@
 // Listens at TELRIVIK_SERVER (default http://127.0.0.1:5080/). Start: dotnet run --project stubs/GameServer
 using System.Text.Json.Nodes;
 using GameServer;
+using static GameServer.Http;
 
 var server = new Uri(ReadServerAddress());
 var builder = WebApplication.CreateBuilder(args);
@@ -19,8 +20,9 @@ var state = State.Load(Path.Combine(AppContext.BaseDirectory, "seed.json"));
 var blankPng = Placeholders.BlankPng(256, 256);
 var silentWav = Placeholders.SilentWav();
 
-// api/ paths the client calls without a Bearer token. Everything else under api/ needs one, or gets 401.
-var openPaths = new HashSet<string> { "/api/auth/login" };
+// api/ paths the client calls without a Bearer token (areas add theirs). Everything else under api/ needs one, or gets 401.
+var openPaths = Endpoints.OpenPaths;
+openPaths.Add("/api/auth/login");
 
 app.Use(async (context, next) =>
 {
@@ -168,6 +170,9 @@ app.MapGet("/assets/{**path}", (string path) =>
         : Results.Bytes(blankPng, "image/png");
 });
 
+// The endpoints of each area of the game, one file each (Endpoints.*.cs).
+Endpoints.MapAreas(app, state);
+
 app.Run();
 
 IResult Locked(Func<JsonNode> read)
@@ -178,29 +183,9 @@ IResult Locked(Func<JsonNode> read)
     }
 }
 
-static IResult Json(JsonNode node) => Results.Text(node.ToJsonString(), "application/json");
-
-static IResult Error(int status, string message) =>
-    Results.Text(new JsonObject { ["error"] = new JsonObject { ["code"] = status, ["message"] = message } }.ToJsonString(),
-        "application/json", statusCode: status);
-
-// The request body as a JSON object, or null when it is not one.
-static async Task<JsonObject> ReadJson(HttpRequest request)
-{
-    using var reader = new StreamReader(request.Body);
-    var text = await reader.ReadToEndAsync();
-    try
-    {
-        return JsonNode.Parse(text) as JsonObject;
-    }
-    catch (System.Text.Json.JsonException)
-    {
-        return null;
-    }
-}
-
 static string ReadServerAddress()
 {
     var server = Environment.GetEnvironmentVariable("TELRIVIK_SERVER");
     return string.IsNullOrWhiteSpace(server) ? "http://127.0.0.1:5080/" : server.Trim();
 }
+

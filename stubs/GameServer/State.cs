@@ -23,6 +23,7 @@ namespace GameServer
         public JsonObject Stash;         // { items, products, boundProducts }
         public JsonObject Balance;       // { deposited, balance }
         public JsonArray Trades;         // Trade
+        public JsonObject Seed;          // the whole seed document: each area reads its own top-level section
 
         private readonly HashSet<string> _tokens = new HashSet<string>();
 
@@ -48,6 +49,7 @@ namespace GameServer
                 Stash = seed["stash"].AsObject(),
                 Balance = seed["balance"].AsObject(),
                 Trades = seed["trades"].AsArray(),
+                Seed = seed,
             };
         }
 
