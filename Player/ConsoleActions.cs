@@ -26,18 +26,16 @@ namespace TelriVik.Player
         {
             line = line.Trim();
             if (line.Length == 0 || line.StartsWith("#")) return 0f;
-            string[] parts = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
-            string verb = parts[0].ToLowerInvariant();
-            string path = parts.Length > 1 ? parts[1] : "";
-            string rest = parts.Length > 2 ? parts[2] : "";
+            string verb = line.Split(' ')[0].ToLowerInvariant();
+            string path = line.Substring(verb.Length).Trim();
             try
             {
                 switch (verb)
                 {
                     case "list": List(); break;
                     case "click": Click(Find(path)); break;
-                    case "type": Type(Find(path), rest); break;
-                    case "set": Set(Find(path), rest); break;
+                    case "type": Type(FindWithValue(path, out string text), text); break;
+                    case "set": Set(FindWithValue(path, out string value), value); break;
                     case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), path, true)); break;
                     case "hover": Hover(Find(path)); break;
                     case "wait": return float.Parse(path, CultureInfo.InvariantCulture);
@@ -95,6 +93,25 @@ namespace TelriVik.Player
                 if (p == path) return go;
             }
             throw new ArgumentException($"nothing active at '{path}'");
+        }
+
+        /// <summary>
+        /// Splits "PATH VALUE" where both may hold spaces ("Cell 0", "Raids Remaining"): the path is the longest leading
+        /// part that names an active object.
+        /// </summary>
+        private static GameObject FindWithValue(string pathAndValue, out string value)
+        {
+            var objects = Walk().ToDictionary(e => e.path, e => e.go);
+            for (int cut = pathAndValue.Length; cut > 0; cut = pathAndValue.LastIndexOf(' ', cut - 1))
+            {
+                if (objects.TryGetValue(pathAndValue.Substring(0, cut), out GameObject go))
+                {
+                    value = pathAndValue.Substring(cut).Trim();
+                    return go;
+                }
+                if (cut == 0) break;
+            }
+            throw new ArgumentException($"nothing active at '{pathAndValue}'");
         }
 
         private void List()

@@ -62,7 +62,7 @@ public class DungeonSelectFilterHandler : MonoBehaviour, IFiltering<DungeonUI, i
 
     public List<DungeonUI> OrderByValue(List<DungeonUI> items, int sort, bool executeAllFilters = false)
     {
-        EDungeonSelectFilter eType = (EDungeonSelectFilter)sort;
+        EDungeonSelectFilter eType = _orderByFilter = (EDungeonSelectFilter)sort;
         if (executeAllFilters)
         {
             return ExecuteAllFiltersAndSort(items);

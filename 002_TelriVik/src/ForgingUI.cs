@@ -852,6 +852,7 @@ public class ForgingUI : MonoBehaviour, ITooltipFacilitator
     {
         SetButtonText("Sorry, error");
         forgeInProgress = false;
+        inventoryButton.interactable = true;
         // This replaces the error text straight away, so "Sorry, error" is never actually seen.
         SetButtonText("Forge");
     }

@@ -32,6 +32,7 @@ public class InventoryManager : PopupManager
         foreach (var spriteManager in _spriteManagers)
         {
             spriteManager.SetCharacter(currentRaider);
+            spriteManager.SwapSprites(CharacterInfo.Idle[(int)Direction.Down]);
         }
         _equipedItemsPreview.UpdateEquipedItems(currentRaider);
     }

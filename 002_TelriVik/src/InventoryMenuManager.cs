@@ -543,7 +543,7 @@ public class InventoryMenuManager : MonoBehaviour ,ITooltipFacilitator
         PlayerData player = ServiceLocator.Get<PlayerData>();
         // The guild data of the current active raider is reused. Only the downloaded raider data
         // is replaced.
-        LoadedRaider beast = new LoadedRaider(JsonUtility.FromJson<RaiderData>(raiderData),GameManager.PlayerRaiders.ActiveRaider.guildRaider, LoadedRaider.GetNameForInit());
+        LoadedRaider beast = new LoadedRaider(Newtonsoft.Json.JsonConvert.DeserializeObject<RaiderData>(raiderData),GameManager.PlayerRaiders.ActiveRaider.guildRaider, LoadedRaider.GetNameForInit());
         GameManager.PlayerRaiders.UpdateRaiderMetaData(beast);
         GameManager.PlayerRaiders.UpdateRaiderInventory(beast);
     }

@@ -76,7 +76,7 @@ public class ItemInfoShower : MonoBehaviour {
     /// Fodder, since plain white would not stand out.
     /// </summary>
     private static void PrepGemName(TMP_Text el, Item item) {
-        if (item.gem_sockets?.SOCKET_ONE == null) return;
+        if (string.IsNullOrEmpty(item.gem_sockets?.SOCKET_ONE?.internalName)) return;
         // A rarity string that does not parse leaves the name without a gem suffix and only logs.
         var foundRarity = item.gem_sockets?.SOCKET_ONE?.rarity.ToEnum<ERarity>();
         if (!foundRarity.HasValue) {

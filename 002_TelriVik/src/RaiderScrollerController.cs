@@ -80,12 +80,10 @@ public class RaiderScrollerController : MonoBehaviour, IEnhancedScrollerDelegate
         }
         
         
-        // The favourites filter starts from _backupData, which throws away any name-search result
-        // above it.
         if (favoritesEnabled.isOn)
         {
             List<string> favs = ServiceLocator.Get<PlayerData>().Favorites;
-            _data = _backupData.FindAll(r => favs.Contains(r.Raider.tokenId.ToString()));
+            _data = _data.FindAll(r => favs.Contains(r.Raider.tokenId.ToString()));
         }
         
         HandleSortChange();
@@ -182,10 +180,8 @@ public class RaiderScrollerController : MonoBehaviour, IEnhancedScrollerDelegate
         myScroller.Delegate = this;
         myScroller.ReloadData();
 
-        if (GameManager.PlayerRaiders.ActiveRaider != null)
+        if (items.Exists(i => i.tokenId == GameManager.PlayerRaiders.ActiveRaider?.raiderData.tokenId))
         {
-            // If the active raider is not in items, the index is -1 and is still passed on for
-            // scrolling.
             int oracIndex =
                 items.FindIndex(i =>
                     i.tokenId == GameManager.PlayerRaiders.ActiveRaider.raiderData.tokenId);

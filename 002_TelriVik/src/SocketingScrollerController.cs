@@ -58,7 +58,7 @@ public class SocketingScrollerController : MonoBehaviour, IEnhancedScrollerDeleg
             {
                 // Socket mode: items whose first socket is empty in an allowed slot. Otherwise:
                 // items with a filled first socket.
-                if (thisItem.item.gem_sockets is not { SOCKET_ONE: not null } &&
+                if (thisItem.item.gem_sockets is not { SOCKET_ONE: { internalName: { Length: > 0 } } } &&
                     _availSlots.Contains(thisItem.item.eSlot))
                 {
                     _data.Add(new ScrollerData
@@ -70,7 +70,7 @@ public class SocketingScrollerController : MonoBehaviour, IEnhancedScrollerDeleg
             }
             else
             {
-                if (thisItem.item.gem_sockets is { SOCKET_ONE: not null })
+                if (thisItem.item.gem_sockets is { SOCKET_ONE: { internalName: { Length: > 0 } } })
                 {
                     _data.Add(new ScrollerData
                     {

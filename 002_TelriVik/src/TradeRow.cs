@@ -119,7 +119,7 @@ public class TradeRow : EnhancedScrollerCellView
     /// </summary>
     static void SetStateOnButton(GameObject obj, bool interactiveState)
     { 
-        obj.GetComponentInChildren<Button>().interactable = interactiveState;
+        obj.GetComponentInChildren<Button>(true).interactable = interactiveState;
     }
 
     /// <summary>

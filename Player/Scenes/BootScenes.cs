@@ -1,15 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BRAMENEX.Raiders;
 using EventChannels.ScriptableObjects;
 using Managers;
 using SceneManagement;
 using SceneManagement.ScriptableObjects;
+using TMPro;
 using TelriVik.GameServices;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.Audio;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using static TelriVik.Player.SceneData;
 
 namespace TelriVik.Player
@@ -70,20 +73,58 @@ namespace TelriVik.Player
                     Asset<HealthPotion>("BASIC_HEALTH_POTION", p => p.name = "BASIC_HEALTH_POTION"),
                 };
             }));
-            Child<MusicManager>(root, "MusicManager").Set("_audioGeneralMixer", new AudioMixer("MasterVolume", "MusicVolume", "SFXVolume"));
+            var music = Child<MusicManager>(root, "MusicManager").Set("_audioGeneralMixer", new AudioMixer("MasterVolume", "MusicVolume", "SFXVolume"));
             Child<TradeManager>(root, "TradeManager");
             Child<SpriteManager>(root, "SpriteManager");
 
             // The persistent UI lives under the GameManager, which keeps itself across scene loads.
-            Transform canvas = Child(root, "Canvas", typeof(RectTransform), typeof(Canvas), typeof(EventSystem)).transform;
-            Child<LogErrorPopupManager>(canvas, "LogErrorPopup");
-            Child(canvas, "NotAllowedGuildRun");
+            // Tab and Shift+Tab move between the inputs of whichever scene is loaded.
+            Transform canvas = Child(root, "Canvas", typeof(RectTransform), typeof(Canvas), typeof(EventSystem), typeof(InputTabbing)).transform;
+            var errorPopup = Child<LogErrorPopupManager>(canvas, "LogErrorPopup");
+            LabelledButton(errorPopup.transform, "CloseButton", "Close").onClick.AddListener(errorPopup.CloseError);
+            GameObject notAllowed = Child(canvas, "NotAllowedGuildRun");
+            Child<TextMeshProUGUI>(notAllowed.transform, "Message").text = "Guild members' raiders can't be sent on this run.";
+            LabelledButton(notAllowed.transform, "CloseButton", "Close").onClick.AddListener(() => notAllowed.SetActive(false));
+            AudioSettings(canvas, music);
             Transform loading = Child(canvas, "LoadingScreens").transform;
             var basic = Child<LoadingScreenUI>(loading, "Basic");
             var intro = Child<LoadingScreenUI>(loading, "Intro");
             intro.gameObject.SetActive(false);
             ServiceOf<LoadingScreen>(list).Set("_loadingsScreensUI", new List<LoadingScreenUI> { basic, intro });
-            ServiceOf<PopUpService>(list).Set("_notAllowedGuildRun", canvas.Find("NotAllowedGuildRun").gameObject);
+            ServiceOf<PopUpService>(list).Set("_notAllowedGuildRun", notAllowed);
+        }
+
+        /// <summary>
+        /// The audio settings button and popup MusicManager holds: master, music and SFX sliders (each plays the sample
+        /// sound when released), restore defaults and close.
+        /// </summary>
+        private static void AudioSettings(Transform canvas, MusicManager music)
+        {
+            var open = LabelledButton(canvas, "AudioSettingsButton", "Audio");
+            ((RectTransform)open.transform).anchoredPosition = new Vector2(900f, -500f); // the bottom right corner
+            var popup = Child<PopupCanvasManager>(canvas, "AudioSettings");
+            var blur = Child<Image>(popup.transform, "Blur");
+            var audio = Child<AudioSettingsManager>(popup.transform, "AudioPanel");
+            Child<TextMeshProUGUI>(audio.transform, "Title").text = "Audio";
+            foreach ((string field, string label) in new[] { ("_generalSlider", "Master"), ("_musicSlider", "Music"), ("_sfxSlider", "Effects") })
+            {
+                var slider = Child<Slider>(audio.transform, field);
+                Child<TextMeshProUGUI>(slider.transform, "Label").text = label;
+                slider.gameObject.AddComponent<SliderEventTriger>().Set("_audioSettingsManager", audio);
+                audio.Set(field, slider);
+            }
+            LabelledButton(audio.transform, "RestoreDefaults", "Restore defaults").onClick.AddListener(audio.RestoreDefaultValues);
+            var close = LabelledButton(audio.transform, "CloseButton", "Close");
+            audio.gameObject.SetActive(false);
+            popup.Set("popupCanvas", audio.gameObject).Set("toggleButton", open).Set("closeButton", close).Set("backgroundBlur", blur);
+            music.Set("_audioSettigsButton", open).Set("_audioSettingsCanvas", audio.gameObject);
+        }
+
+        private static Button LabelledButton(Transform parent, string name, string label)
+        {
+            var button = Child<Button>(parent, name);
+            Child<TextMeshProUGUI>(button.transform, "Label").text = label;
+            return button;
         }
 
         private static GameService Service<T>(Transform parent) where T : GameService =>

@@ -1,10 +1,120 @@
+using Mopsicus.InfiniteScroll;
+using TelriVik.Data;
+using TMPro;
+using UnityEditor.Events;
+using UnityEngine;
+using UnityEngine.UI;
+using static TelriVik.Player.SceneData;
+
 namespace TelriVik.Player
 {
-    /// <summary>The Laz scene (built by the [inventory] work; empty until then).</summary>
+    /// <summary>
+    /// Laz, the vendor: the item-level range he buys, the AURUM balance, the sellable items (rows of seven; a card press
+    /// selects or deselects it), the filters, the items chosen for sale (rows of three), the sell button with the price,
+    /// the exit, and the item tooltip. LazUI drives it all.
+    /// </summary>
     public static class LazScene
     {
         public static void Build()
         {
+            Transform canvas = Canvas();
+            Transform prefabs = Prefabs(canvas);
+
+            GameObject host = Child(canvas, "Laz", typeof(InventoryFilterHandler), typeof(LazUI));
+            var laz = host.GetComponent<LazUI>();
+
+            laz._ilvlRange = Child<TextMeshProUGUI>(canvas, "LevelRange");
+            laz._aurumText = Child<TextMeshProUGUI>(canvas, "Aurum");
+
+            // The inventory panel: filters (their groups start shown: LazUI makes the toggles at Start and finds each label
+            // among active children), the card grid and the "no items" message.
+            Transform inventory = Child(canvas, "InventoryPanel").transform;
+            GameObject filters = Child(inventory, "Filters");
+            var search = Child<TMP_InputField>(filters.transform, "Search");
+            search.onValueChanged.AddListener(laz.OnSearchBarInput);
+            TextButton(filters.transform, "SortButton", "Sort", laz.OnPressSortByFilterDisplay);
+            TextButton(filters.transform, "TypeButton", "Type", laz.OnPressEquipmentFilterDisplay);
+            TextButton(filters.transform, "StatsButton", "Stats", laz.OnPressStatFilterDisplay);
+            TextButton(filters.transform, "ResetButton", "Reset", laz.ResetAllFilters);
+            GameObject sortBy = Group(filters.transform, "SortBy");
+            GameObject equipment = Group(filters.transform, "Type");
+            TextButton(equipment.transform, "CloseButton", "Close", laz.CloseEquipmentToggleGroupDisplay);
+            GameObject statMenu = Child(filters.transform, "StatMenu");
+            GameObject statFilter = Child(statMenu.transform, "Filter");
+            GameObject statSort = Group(statMenu.transform, "Sort");
+            TextButton(statMenu.transform, "CloseButton", "Close", laz.CloseStatToggleGroupDisplay);
+            var toggle = Child(prefabs, "FilterToggle", typeof(Toggle));
+            Child<TextMeshProUGUI>(toggle.transform, "Label");
+
+            laz.infiniteScroll = Scroll(inventory, "Scroll", CardRow(prefabs, "Row", 7, true), "Items");
+            laz._noItemsForSaleMessage = Child<TextMeshProUGUI>(inventory, "NoItems");
+            laz._noItemsForSaleMessage.text = "Laz wants none of your items.";
+            laz._noItemsForSaleMessage.gameObject.SetActive(false);
+
+            // The sales panel: the chosen items and the sell button ("Choose Item", then the price).
+            Transform sales = Child(canvas, "SalesPanel").transform;
+            laz.salesScroll = Scroll(sales, "Scroll", CardRow(prefabs, "SalesRow", 3, false), "Items");
+            var sell = TextButton(sales, "SellButton", "Choose Item", laz.StartSale);
+            sell.interactable = false;
+
+            TextButton(canvas, "ExitButton", "Exit", laz.ExitLaz);
+
+            // The item tooltip: its canvas is off until an item is hovered.
+            var info = Child(canvas, "ItemInfo", typeof(Canvas), typeof(ItemInfoShower)).GetComponent<ItemInfoShower>();
+            info.GetComponent<Canvas>().enabled = false;
+            info.Set("itemInfocanvas", info.GetComponent<Canvas>());
+
+            laz.ItemPrefab = laz.infiniteScroll.Prefab;
+            laz.Set("inventoryParent", laz.infiniteScroll.GetComponent<ScrollRect>().content)
+                .Set("salesInventoryParent", laz.salesScroll.GetComponent<ScrollRect>().content)
+                .Set("itemInfoShower", info)
+                .Set("sellButton", sell)
+                .Set("SortByTogglesGroupParent", sortBy)
+                .Set("statMenuToggleGroupParent", statMenu)
+                .Set("statFilterToggleGroupParent", statFilter)
+                .Set("statSortToggleGroupParent", statSort)
+                .Set("searchField", search)
+                .Set("EquipmentToggleGroupParent", equipment)
+                .Set("toggleGO", toggle);
+        }
+
+        /// <summary>
+        /// A row prefab of item cards (MenuItem with its Image and Button). The grid's cards call the MenuItem's click
+        /// handler from their button (the sales cards get theirs from LazUI).
+        /// </summary>
+        private static GameObject CardRow(Transform prefabs, string name, int cards, bool persistentClick)
+        {
+            GameObject row = Child(prefabs, name);
+            for (int i = 0; i < cards; i++)
+            {
+                var card = Child(row.transform, "Card", typeof(Image), typeof(Button), typeof(MenuItem)).GetComponent<MenuItem>();
+                if (persistentClick) UnityEventTools.AddPersistentListener(card.GetComponent<Button>().onClick, card.DynamicButtonClickHandler);
+            }
+            return row;
+        }
+
+        private static InfiniteScroll Scroll(Transform parent, string name, GameObject rowPrefab, string content)
+        {
+            GameObject go = Child(parent, name, typeof(ScrollRect), typeof(InfiniteScroll));
+            var scroll = go.GetComponent<InfiniteScroll>();
+            scroll.Prefab = rowPrefab;
+            go.GetComponent<ScrollRect>().content = (RectTransform)Child(go.transform, content).transform;
+            return scroll;
+        }
+
+        private static GameObject Group(Transform parent, string name)
+        {
+            GameObject group = Child(parent, name, typeof(ToggleGroup));
+            group.GetComponent<ToggleGroup>().allowSwitchOff = true;
+            return group;
+        }
+
+        private static Button TextButton(Transform parent, string name, string label, UnityEngine.Events.UnityAction onClick)
+        {
+            var button = Child<Button>(parent, name);
+            Child<TextMeshProUGUI>(button.transform, "Label").text = label;
+            button.onClick.AddListener(onClick);
+            return button;
         }
     }
 }

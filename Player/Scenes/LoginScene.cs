@@ -14,9 +14,15 @@ namespace TelriVik.Player
             Transform canvas = Canvas();
             Child<TextMeshProUGUI>(canvas, "Title").text = "TelriVik";
             var panel = Child<LoginPanel>(canvas, "LoginPanel");
+            var email = Child<TMP_InputField>(panel.transform, "_emailInput");
+            var password = Child<TMP_InputField>(panel.transform, "_passwordInput");
             var button = Child<Button>(panel.transform, "_loginButton");
             Child<TextMeshProUGUI>(button.transform, "Label").text = "Log in";
-            panel.Set("_loginButton", button);
+            // One above the other, which is the order Tab moves through them.
+            ((RectTransform)email.transform).anchoredPosition = new Vector2(0f, 40f);
+            ((RectTransform)password.transform).anchoredPosition = new Vector2(0f, -40f);
+            ((RectTransform)button.transform).anchoredPosition = new Vector2(0f, -120f);
+            panel.Set("_emailInput", email).Set("_passwordInput", password).Set("_loginButton", button);
         }
     }
 }

@@ -2,7 +2,10 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
+using System.Text;
+using System.Text.Json.Nodes;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using TelriVik.Player;
@@ -18,6 +21,7 @@ namespace TelriVik.Tests
     internal sealed class Game
     {
         private static Process _server;
+        private static bool _killOnExit;
         private readonly StringWriter _output = new StringWriter();
         private readonly ConsoleActions _actions;
 
@@ -38,10 +42,16 @@ namespace TelriVik.Tests
             _actions = new ConsoleActions(_output);
         }
 
-        /// <summary>A fresh start of the game: scene 0 loaded and run until the login screen shows.</summary>
+        /// <summary>A fresh start of the game (and of the server, from its seed): scene 0 loaded and run until the login screen shows.</summary>
         public static Game Start(bool withServer = true)
         {
-            if (withServer) StartServer();
+            if (withServer) FreshServer();
+            return StartAgain();
+        }
+
+        /// <summary>The game started again against the server as it stands (what an earlier start left there stays).</summary>
+        public static Game StartAgain()
+        {
             PlayerLoop.Reset();
             Scenes.RegisterAll();
             SceneManager.LoadScene(0);
@@ -50,9 +60,14 @@ namespace TelriVik.Tests
             return game;
         }
 
-        private static void StartServer()
+        /// <summary>The server stand-in started anew from its seed, so no test sees what another changed.</summary>
+        public static void FreshServer()
         {
-            if (_server != null) return;
+            if (_server != null)
+            {
+                _server.Kill();
+                _server.WaitForExit();
+            }
             string dll = Path.Combine(AppContext.BaseDirectory, "GameServer.dll");
             _server = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\"")
             {
@@ -64,7 +79,11 @@ namespace TelriVik.Tests
             _server.ErrorDataReceived += (_, _) => { };
             _server.BeginOutputReadLine();
             _server.BeginErrorReadLine();
-            AppDomain.CurrentDomain.ProcessExit += (_, _) => _server.Kill();
+            if (!_killOnExit)
+            {
+                AppDomain.CurrentDomain.ProcessExit += (_, _) => _server.Kill();
+                _killOnExit = true;
+            }
             var uri = new Uri(Environment.GetEnvironmentVariable("TELRIVIK_SERVER"));
             var deadline = DateTime.UtcNow.AddSeconds(30);
             while (true)
@@ -79,6 +98,17 @@ namespace TelriVik.Tests
                     Thread.Sleep(100);
                 }
             }
+        }
+
+        /// <summary>The server stand-in asked directly, logged in as the seed's account (another client of the same account).</summary>
+        public static HttpClient Server()
+        {
+            var http = new HttpClient { BaseAddress = new Uri(Environment.GetEnvironmentVariable("TELRIVIK_SERVER")) };
+            var login = new StringContent("{\"email\":\"raider@telrivik.test\",\"password\":\"telrivik\",\"returnSecureToken\":true}",
+                Encoding.UTF8, "application/json");
+            string token = (string)JsonNode.Parse(http.PostAsync("api/auth/login", login).Result.Content.ReadAsStringAsync().Result)["idToken"];
+            http.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
+            return http;
         }
 
         /// <summary>Runs console actions (as the Player reads them), a few frames after each.</summary>

@@ -2,14 +2,22 @@
 using System;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace TMPro
 {
-    public class TMP_InputField : Selectable
+    public class TMP_InputField : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class OnChangeEvent : UnityEvent<string> { }
+
+        /// <summary>A click selects the field for typing.</summary>
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (!IsUsable) return;
+            Select();
+        }
 
         [SerializeField] private string m_Text = "";
         [SerializeField] private TMP_Text m_TextComponent;

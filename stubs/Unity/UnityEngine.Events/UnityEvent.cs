@@ -1,4 +1,4 @@
-// Stand-in for Unity: UnityEngine.Events.UnityEventBase, UnityEvent and UnityEvent<T0> (runtime listeners only).
+// Stand-in for Unity: UnityEngine.Events.UnityEventBase, UnityEvent and UnityEvent<T0> (runtime and persistent listeners).
 using System;
 using System.Collections.Generic;
 
@@ -11,6 +11,54 @@ namespace UnityEngine.Events
         [NonSerialized] private List<Delegate> _listeners = new List<Delegate>();
 
         private List<Delegate> Listeners => _listeners ??= new List<Delegate>();
+
+        // Listeners a scene or prefab file holds (target, public method, fixed argument): serialized, so Instantiate copies
+        // them with the target remapped into the copy. Added by the scene builders through UnityEditor.Events.UnityEventTools.
+        [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        [Serializable]
+        internal sealed class PersistentCall
+        {
+            public Object target;
+            public string methodName;
+            public bool hasArgument;
+            public int intArgument;
+            public bool boolArgument;
+            public bool isBool;
+        }
+
+        internal void AddPersistentCall(Object target, string methodName, bool hasArgument = false, int intArgument = 0, bool? boolArgument = null)
+        {
+            (m_PersistentCalls ??= new List<PersistentCall>()).Add(new PersistentCall
+            {
+                target = target, methodName = methodName, hasArgument = hasArgument || boolArgument.HasValue, intArgument = intArgument,
+                isBool = boolArgument.HasValue, boolArgument = boolArgument ?? false,
+            });
+        }
+
+        /// <summary>
+        /// Runs the persistent calls (before the runtime listeners, as Unity does): the method with no argument or with its
+        /// fixed one, whatever the event carries; a destroyed target is skipped.
+        /// </summary>
+        private protected void InvokePersistent()
+        {
+            if (m_PersistentCalls == null) return;
+            foreach (PersistentCall call in m_PersistentCalls.ToArray())
+            {
+                if (call.target == null) continue;
+                object[] args = !call.hasArgument ? Array.Empty<object>() : new object[] { call.isBool ? call.boolArgument : (object)call.intArgument };
+                System.Reflection.MethodInfo method = Array.Find(call.target.GetType().GetMethods(),
+                    m => m.Name == call.methodName && m.GetParameters().Length == args.Length);
+                try
+                {
+                    method?.Invoke(call.target, args);
+                }
+                catch (System.Reflection.TargetInvocationException e) when (e.InnerException != null)
+                {
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                }
+            }
+        }
 
         private protected void Add(Delegate call)
         {
@@ -33,6 +81,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistent();
             foreach (Delegate d in Snapshot()) ((UnityAction)d)();
         }
     }
@@ -45,6 +94,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            InvokePersistent();
             foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0);
         }
     }

@@ -23,6 +23,17 @@ namespace UnityEngine.Tilemaps
             if (tile != null) m_Cells.Add(new Cell { position = position, tile = tile });
         }
 
+        /// <summary>Stand-in API: the cells whose tile has a collider (what a TilemapCollider2D would collide with).</summary>
+        internal HashSet<Vector2Int> ColliderCells()
+        {
+            var cells = new HashSet<Vector2Int>();
+            foreach (Cell c in m_Cells)
+            {
+                if (c.tile is Tile t && t.colliderType != Tile.ColliderType.None) cells.Add(new Vector2Int(c.position.x, c.position.y));
+            }
+            return cells;
+        }
+
         /// <summary>The cell holding a world position, on Unity's default 2D grid: cells of size (1, 1, 0), so z is 0.</summary>
         public Vector3Int WorldToCell(Vector3 worldPosition)
         {

@@ -62,7 +62,9 @@ namespace UnityEngine
                     else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
                     else if (IsPlainClass(t))
                     {
-                        value = Activator.CreateInstance(t, true);
+                        // Like Unity, a class without a parameterless constructor is created without running one.
+                        value = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                            ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
                         f.SetValue(target, value);
                     }
                 }
@@ -182,7 +184,8 @@ namespace UnityEngine
             Type t = value.GetType();
             if (t.IsValueType) return true;
             if (depth >= MaxDepth || !IsSerializableType(t)) return false;
-            copy = Activator.CreateInstance(t, true);
+            copy = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
             CopyInto(value, copy, map, depth + 1);
             return true;
         }

@@ -111,6 +111,8 @@ namespace Gameplay.Dungeons
                     }
                 }
             }
+
+            yield return StartCoroutine(_tilemap.GetComponent<TilemapShadowCaster2D>().StartGeneratingShadows());
         }
 
         private static EVisualTiles GetWallTile(DungeonRoom room, int w, int h)

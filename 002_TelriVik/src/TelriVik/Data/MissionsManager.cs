@@ -72,10 +72,9 @@ namespace TelriVik.Data
             {
                 var currentDungeon = Instantiate(dungeonCardPrefab, dungeonParent).GetComponent<DungeonUI>();
                 _singleDungeonObjects.Add(currentDungeon.gameObject);
-                currentDungeon.OnRaidButtonPress += StartDungeon;
-                // Start is subscribed before the buttons are disabled, so the run request goes out
-                // before the buttons lock.
+                // The buttons lock before the run starts, so a run that cannot start unlocks them.
                 currentDungeon.OnRaidButtonPress += DisableOtherRaidButtons;
+                currentDungeon.OnRaidButtonPress += StartDungeon;
                 currentDungeon.transform.SetAsLastSibling();
                 raidsButtons.Add(currentDungeon.raidButton);
                 currentDungeon.iconNum = dungeonData.imageIndex;
@@ -459,6 +458,7 @@ namespace TelriVik.Data
             else
             {
                 GameManager.LogErrorManager.PopUpError($"You are out of runs.");
+                EnableAllRaidButtons();
             }
         }
         

@@ -71,7 +71,7 @@ namespace TelriVik.Data
 			paidResets = newRaiderData.paidResets;
 			raidsCompleted = newRaiderData.raidsCompleted;
 			updatedAt = newRaiderData.updatedAt;
-			rankedData = newRaiderData.rankedData;
+			rankedData = newRaiderData.rankedData ?? rankedData;
 		}
 
 		public void DownloadAvatarTextures(Action callback = null)

@@ -21,7 +21,24 @@ namespace EnhancedUI.EnhancedScroller
         private List<EnhancedScrollerCellView> _activeCellViews;
         private List<float> _cellSizes;
 
-        public IEnhancedScrollerDelegate Delegate { get; set; }
+        private IEnhancedScrollerDelegate _delegate;
+        private bool _reloadPending;
+
+        /// <summary>Setting it reloads the rows on the next frame, unless ReloadData runs before then.</summary>
+        public IEnhancedScrollerDelegate Delegate
+        {
+            get => _delegate;
+            set
+            {
+                _delegate = value;
+                _reloadPending = true;
+            }
+        }
+
+        private void Update()
+        {
+            if (_reloadPending) ReloadData();
+        }
 
         public float ScrollPosition { get; private set; }
 
@@ -59,6 +76,7 @@ namespace EnhancedUI.EnhancedScroller
         /// </summary>
         public void ReloadData(float scrollPositionFactor = 0f)
         {
+            _reloadPending = false;
             foreach (EnhancedScrollerCellView view in ActiveCellViews)
             {
                 if (!view) continue;
