@@ -18,9 +18,6 @@ namespace TelriVik.Player
     {
         public static void Add(BasicMenuScalerManager menus, RaiderSelectorManager selector, Transform canvas, Transform prefabs)
         {
-            // The floor layout and tile configurations the dungeon run reads (DungeonDataManager reads them lazily).
-            DungeonConfig.Apply(GameManager.Dungeon);
-
             // The raider panel's adventures button (MainMenuScene makes it) says "Adventures", or "Reconnect" with a run going.
             selector.AdventuresButtonText.text = "Adventures";
 

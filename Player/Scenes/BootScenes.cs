@@ -58,7 +58,7 @@ namespace TelriVik.Player
             services.Set("_gameServicesList", list);
 
             Child<PlayerRaidersDataManager>(root, "PlayerRaidersDataManager").Set("_accountRaiders", Asset<AccountRaiders>("AccountRaiders"));
-            Child<DungeonDataManager>(root, "DungeonDataManager");
+            DungeonConfig.Apply(Child<DungeonDataManager>(root, "DungeonDataManager"));
             Child<CombatDataManager>(root, "CombatDataManager");
             Child<ScenesTransitionManager>(root, "ScenesTransitionManager").Set("_scenesPairs", Enum.GetValues(typeof(Enums.ESceneID))
                 .Cast<Enums.ESceneID>()
@@ -118,13 +118,6 @@ namespace TelriVik.Player
             audio.gameObject.SetActive(false);
             popup.Set("popupCanvas", audio.gameObject).Set("toggleButton", open).Set("closeButton", close).Set("backgroundBlur", blur);
             music.Set("_audioSettigsButton", open).Set("_audioSettingsCanvas", audio.gameObject);
-        }
-
-        private static Button LabelledButton(Transform parent, string name, string label)
-        {
-            var button = Child<Button>(parent, name);
-            Child<TextMeshProUGUI>(button.transform, "Label").text = label;
-            return button;
         }
 
         private static GameService Service<T>(Transform parent) where T : GameService =>

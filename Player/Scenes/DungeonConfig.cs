@@ -17,7 +17,6 @@ namespace TelriVik.Player
 
         public static void Apply(DungeonDataManager dungeon)
         {
-            if (dungeon.layoutConfiguration != null && dungeon.layoutConfiguration.DungeonRoomConfiguration != null) return;
             var rooms = Asset<DungeonRoomConfiguration>("DungeonRoomConfiguration", r => r
                 .Set("_width", new DimensionConfiguration(5, 9, true, false))
                 .Set("_height", new DimensionConfiguration(5, 9, true, false))

@@ -85,10 +85,10 @@ namespace TelriVik.Player
             var filters = Rect(inventory, "Filters");
             var search = Child<TMP_InputField>(filters, "searchField");
             search.onValueChanged.AddListener(forge.OnSearchBarInput);
-            TextButton(filters, "SortByButton", "Sort", forge.OnPressSortByFilterDisplay);
-            TextButton(filters, "EquipmentButton", "Type", forge.OnPressEquipmentFilterDisplay);
-            TextButton(filters, "StatsButton", "Stats", forge.OnPressStatFilterDisplay);
-            TextButton(filters, "ResetButton", "Reset", forge.ResetAllFilters);
+            LabelledButton(filters, "SortByButton", "Sort", forge.OnPressSortByFilterDisplay);
+            LabelledButton(filters, "EquipmentButton", "Type", forge.OnPressEquipmentFilterDisplay);
+            LabelledButton(filters, "StatsButton", "Stats", forge.OnPressStatFilterDisplay);
+            LabelledButton(filters, "ResetButton", "Reset", forge.ResetAllFilters);
             // The filter menus start open: ForgingUI makes their toggles at Start (reading each toggle's label, found only
             // on active objects), then hides the whole Filters panel until the inventory opens.
             GameObject sortBy = Child(filters, "SortBy", typeof(ToggleGroup));
@@ -102,7 +102,7 @@ namespace TelriVik.Player
             Child<TextMeshProUGUI>(toggle.transform, "Label");
             forge.infiniteScroll = Scroll(inventory, "Scroll", CardRow(prefabs, "Row", 5), "Items");
 
-            TextButton(canvas, "ExitButton", "Exit", forge.ExitForge);
+            LabelledButton(canvas, "ExitButton", "Exit", forge.ExitForge);
 
             // The item tooltip: its canvas is off until an item is hovered.
             var info = Child(canvas, "ItemInfo", typeof(Canvas), typeof(ItemInfoShower)).GetComponent<ItemInfoShower>();
@@ -143,32 +143,6 @@ namespace TelriVik.Player
                 .Set("riskLimitInputField", risk)
                 .Set("levelCutOffInputField", level)
                 .Set("sfxList", sfx);
-        }
-
-        /// <summary>A row prefab of item cards (MenuItem with its Image and Button).</summary>
-        private static GameObject CardRow(Transform prefabs, string name, int cards)
-        {
-            GameObject row = Child(prefabs, name);
-            for (int i = 0; i < cards; i++) Child(row.transform, "Card", typeof(Image), typeof(Button), typeof(MenuItem));
-            return row;
-        }
-
-        /// <summary>A scroll list of rows made from the prefab, under its content.</summary>
-        private static InfiniteScroll Scroll(Transform parent, string name, GameObject rowPrefab, string content)
-        {
-            GameObject go = Child(parent, name, typeof(ScrollRect), typeof(InfiniteScroll));
-            var scroll = go.GetComponent<InfiniteScroll>();
-            scroll.Prefab = rowPrefab;
-            go.GetComponent<ScrollRect>().content = Rect(go.transform, content);
-            return scroll;
-        }
-
-        private static Button TextButton(Transform parent, string name, string label, UnityEngine.Events.UnityAction onClick)
-        {
-            var button = Child<Button>(parent, name);
-            Child<TextMeshProUGUI>(button.transform, "Label").text = label;
-            button.onClick.AddListener(onClick);
-            return button;
         }
 
         private static RectTransform Rect(Transform parent, string name) => (RectTransform)Child(parent, name).transform;

@@ -55,17 +55,17 @@ namespace TelriVik.Player
             GameObject filters = Child(host.transform, "Filters");
             var search = Child<TMP_InputField>(filters.transform, "Search");
             search.onValueChanged.AddListener(menu.OnSearchBarInput);
-            TextButton(filters.transform, "SortButton", "Sort", menu.OnPressSortByFilterDisplay);
-            var typeButton = TextButton(filters.transform, "TypeButton", "Type", menu.OnPressEquipmentFilterDisplay);
-            var statsButton = TextButton(filters.transform, "StatsButton", "Stats", menu.OnPressStatFilterDisplay);
-            TextButton(filters.transform, "ResetButton", "Reset", menu.ResetAllFilters);
+            LabelledButton(filters.transform, "SortButton", "Sort", menu.OnPressSortByFilterDisplay);
+            var typeButton = LabelledButton(filters.transform, "TypeButton", "Type", menu.OnPressEquipmentFilterDisplay);
+            var statsButton = LabelledButton(filters.transform, "StatsButton", "Stats", menu.OnPressStatFilterDisplay);
+            LabelledButton(filters.transform, "ResetButton", "Reset", menu.ResetAllFilters);
             GameObject sortBy = Group(filters.transform, "SortBy");
             GameObject equipment = Group(filters.transform, "Type");
-            TextButton(equipment.transform, "CloseButton", "Close", menu.CloseEquipmentToggleGroupDisplay);
+            LabelledButton(equipment.transform, "CloseButton", "Close", menu.CloseEquipmentToggleGroupDisplay);
             GameObject statMenu = Child(filters.transform, "StatMenu");
             GameObject statFilter = Child(statMenu.transform, "Filter");
             GameObject statSort = Group(statMenu.transform, "Sort");
-            TextButton(statMenu.transform, "CloseButton", "Close", menu.CloseStatToggleGroupDisplay);
+            LabelledButton(statMenu.transform, "CloseButton", "Close", menu.CloseStatToggleGroupDisplay);
 
             var toggle = Child(prefabs, "FilterToggle", typeof(Toggle));
             Child<TextMeshProUGUI>(toggle.transform, "Label");
@@ -90,8 +90,8 @@ namespace TelriVik.Player
             potion.textAmount = Child<TextMeshProUGUI>(potion.transform, "Amount");
 
             var scrollbar = Child<Scrollbar>(host.transform, "Scrollbar");
-            var up = TextButton(host.transform, "ScrollUpButton", "Up", () => menu.ScrollButtonHandler(false));
-            var down = TextButton(host.transform, "ScrollDownButton", "Down", () => menu.ScrollButtonHandler(true));
+            var up = LabelledButton(host.transform, "ScrollUpButton", "Up", () => menu.ScrollButtonHandler(false));
+            var down = LabelledButton(host.transform, "ScrollDownButton", "Down", () => menu.ScrollButtonHandler(true));
 
             // The item tooltip: its own canvas, off until an item is hovered; the two places it opens at.
             var info = Child(host.transform, "ItemInfo", typeof(Canvas), typeof(ItemInfoShower)).GetComponent<ItemInfoShower>();
@@ -137,12 +137,6 @@ namespace TelriVik.Player
         }
 
         // A toggle group that lets its one chosen toggle be turned off again (the menu maps "off" to "no sort").
-        private static GameObject Group(Transform parent, string name)
-        {
-            GameObject group = Child(parent, name, typeof(ToggleGroup));
-            group.GetComponent<ToggleGroup>().allowSwitchOff = true;
-            return group;
-        }
 
         private static void Text(ItemInfoShower info, string field, string name, string text = null)
         {
@@ -156,21 +150,6 @@ namespace TelriVik.Player
             var sprite = Sprite.Create(new Texture2D(32, 32), new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0.5f), 32f);
             sprite.name = name;
             return sprite;
-        }
-
-        private static Button TextButton(Transform parent, string name, string label, UnityEngine.Events.UnityAction onClick)
-        {
-            var button = Child<Button>(parent, name);
-            Label(button.transform, label);
-            button.onClick.AddListener(onClick);
-            return button;
-        }
-
-        private static TextMeshProUGUI Label(Transform parent, string text)
-        {
-            var label = Child<TextMeshProUGUI>(parent, "Label");
-            label.text = text;
-            return label;
         }
     }
 }

@@ -32,17 +32,17 @@ namespace TelriVik.Player
             GameObject filters = Child(inventory, "Filters");
             var search = Child<TMP_InputField>(filters.transform, "Search");
             search.onValueChanged.AddListener(laz.OnSearchBarInput);
-            TextButton(filters.transform, "SortButton", "Sort", laz.OnPressSortByFilterDisplay);
-            TextButton(filters.transform, "TypeButton", "Type", laz.OnPressEquipmentFilterDisplay);
-            TextButton(filters.transform, "StatsButton", "Stats", laz.OnPressStatFilterDisplay);
-            TextButton(filters.transform, "ResetButton", "Reset", laz.ResetAllFilters);
+            LabelledButton(filters.transform, "SortButton", "Sort", laz.OnPressSortByFilterDisplay);
+            LabelledButton(filters.transform, "TypeButton", "Type", laz.OnPressEquipmentFilterDisplay);
+            LabelledButton(filters.transform, "StatsButton", "Stats", laz.OnPressStatFilterDisplay);
+            LabelledButton(filters.transform, "ResetButton", "Reset", laz.ResetAllFilters);
             GameObject sortBy = Group(filters.transform, "SortBy");
             GameObject equipment = Group(filters.transform, "Type");
-            TextButton(equipment.transform, "CloseButton", "Close", laz.CloseEquipmentToggleGroupDisplay);
+            LabelledButton(equipment.transform, "CloseButton", "Close", laz.CloseEquipmentToggleGroupDisplay);
             GameObject statMenu = Child(filters.transform, "StatMenu");
             GameObject statFilter = Child(statMenu.transform, "Filter");
             GameObject statSort = Group(statMenu.transform, "Sort");
-            TextButton(statMenu.transform, "CloseButton", "Close", laz.CloseStatToggleGroupDisplay);
+            LabelledButton(statMenu.transform, "CloseButton", "Close", laz.CloseStatToggleGroupDisplay);
             var toggle = Child(prefabs, "FilterToggle", typeof(Toggle));
             Child<TextMeshProUGUI>(toggle.transform, "Label");
 
@@ -54,10 +54,10 @@ namespace TelriVik.Player
             // The sales panel: the chosen items and the sell button ("Choose Item", then the price).
             Transform sales = Child(canvas, "SalesPanel").transform;
             laz.salesScroll = Scroll(sales, "Scroll", CardRow(prefabs, "SalesRow", 3, false), "Items");
-            var sell = TextButton(sales, "SellButton", "Choose Item", laz.StartSale);
+            var sell = LabelledButton(sales, "SellButton", "Choose Item", laz.StartSale);
             sell.interactable = false;
 
-            TextButton(canvas, "ExitButton", "Exit", laz.ExitLaz);
+            LabelledButton(canvas, "ExitButton", "Exit", laz.ExitLaz);
 
             // The item tooltip: its canvas is off until an item is hovered.
             var info = Child(canvas, "ItemInfo", typeof(Canvas), typeof(ItemInfoShower)).GetComponent<ItemInfoShower>();
@@ -76,45 +76,6 @@ namespace TelriVik.Player
                 .Set("searchField", search)
                 .Set("EquipmentToggleGroupParent", equipment)
                 .Set("toggleGO", toggle);
-        }
-
-        /// <summary>
-        /// A row prefab of item cards (MenuItem with its Image and Button). The grid's cards call the MenuItem's click
-        /// handler from their button (the sales cards get theirs from LazUI).
-        /// </summary>
-        private static GameObject CardRow(Transform prefabs, string name, int cards, bool persistentClick)
-        {
-            GameObject row = Child(prefabs, name);
-            for (int i = 0; i < cards; i++)
-            {
-                var card = Child(row.transform, "Card", typeof(Image), typeof(Button), typeof(MenuItem)).GetComponent<MenuItem>();
-                if (persistentClick) UnityEventTools.AddPersistentListener(card.GetComponent<Button>().onClick, card.DynamicButtonClickHandler);
-            }
-            return row;
-        }
-
-        private static InfiniteScroll Scroll(Transform parent, string name, GameObject rowPrefab, string content)
-        {
-            GameObject go = Child(parent, name, typeof(ScrollRect), typeof(InfiniteScroll));
-            var scroll = go.GetComponent<InfiniteScroll>();
-            scroll.Prefab = rowPrefab;
-            go.GetComponent<ScrollRect>().content = (RectTransform)Child(go.transform, content).transform;
-            return scroll;
-        }
-
-        private static GameObject Group(Transform parent, string name)
-        {
-            GameObject group = Child(parent, name, typeof(ToggleGroup));
-            group.GetComponent<ToggleGroup>().allowSwitchOff = true;
-            return group;
-        }
-
-        private static Button TextButton(Transform parent, string name, string label, UnityEngine.Events.UnityAction onClick)
-        {
-            var button = Child<Button>(parent, name);
-            Child<TextMeshProUGUI>(button.transform, "Label").text = label;
-            button.onClick.AddListener(onClick);
-            return button;
         }
     }
 }

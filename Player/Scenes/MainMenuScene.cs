@@ -152,12 +152,5 @@ namespace TelriVik.Player
             keybindsButton.onClick.AddListener(() => keybinds.SetActive(true));
             settings.Set("_guildButton", guild.gameObject).Set("_keybindsButton", keybindsButton.gameObject).Set("_keybindsCanvas", keybinds);
         }
-
-        private static Button LabelledButton(Transform parent, string name, string label)
-        {
-            var button = Child<Button>(parent, name);
-            Child<TextMeshProUGUI>(button.transform, "Label").text = label;
-            return button;
-        }
     }
 }

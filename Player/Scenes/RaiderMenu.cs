@@ -451,12 +451,5 @@ namespace TelriVik.Player
             };
             SceneManager.sceneLoaded += clear;
         }
-
-        private static TextMeshProUGUI Label(Transform parent, string text)
-        {
-            var label = Child<TextMeshProUGUI>(parent, "Label");
-            label.text = text;
-            return label;
-        }
     }
 }

@@ -95,12 +95,5 @@ namespace TelriVik.Player
             cell.borderImage = Child<Image>(cell.transform, "Border");
             return cell;
         }
-
-        private static Button LabelledButton(Transform parent, string name, string label)
-        {
-            var button = Child<Button>(parent, name);
-            Child<TextMeshProUGUI>(button.transform, "Label").text = label;
-            return button;
-        }
     }
 }

@@ -119,12 +119,5 @@ namespace TelriVik.Player
             }
             return side;
         }
-
-        private static Button LabelledButton(Transform parent, string name, string label)
-        {
-            var button = Child<Button>(parent, name);
-            Child<TextMeshProUGUI>(button.transform, "Label").text = label;
-            return button;
-        }
     }
 }

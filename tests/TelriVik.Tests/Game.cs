@@ -29,10 +29,23 @@ namespace TelriVik.Tests
         [ModuleInitializer]
         internal static void Settings()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            // Below Linux's ephemeral range (32768-60999), so that no outgoing connection takes the port between restarts.
+            var random = new System.Random();
+            int port;
+            while (true)
+            {
+                port = random.Next(20000, 32000);
+                try
+                {
+                    var listener = new TcpListener(IPAddress.Loopback, port);
+                    listener.Start();
+                    listener.Stop();
+                    break;
+                }
+                catch (SocketException)
+                {
+                }
+            }
             Environment.SetEnvironmentVariable("TELRIVIK_SERVER", $"http://127.0.0.1:{port}/");
             Environment.SetEnvironmentVariable("TELRIVIK_DATA", Path.Combine(Path.GetTempPath(), "telrivik-tests-" + Environment.ProcessId));
         }
@@ -93,7 +106,7 @@ namespace TelriVik.Tests
                     using var client = new TcpClient("127.0.0.1", uri.Port);
                     return;
                 }
-                catch (SocketException) when (DateTime.UtcNow < deadline)
+                catch (SocketException) when (DateTime.UtcNow < deadline && !_server.HasExited)
                 {
                     Thread.Sleep(100);
                 }

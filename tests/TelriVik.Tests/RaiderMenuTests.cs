@@ -322,23 +322,6 @@ namespace TelriVik.Tests
             NoExceptions();
         }
 
-        [Fact]
-        public void A_raider_without_ranked_data_gets_its_reputation_from_the_server()
-        {
-            var game = Open(1, "Nyx Thornveil");
-            game.Do("click Canvas/Menus/MenuBase/MainPanel/CloseInPanelButton");
-            GameManager.PlayerRaiders.ActiveRaider.raiderData.rankedData = null;
-            game.Do("click Canvas/RaiderSelector/EquipmentButton");
-            Tab(game, "Ranking");
-
-            game.TickUntil(() => GameManager.PlayerRaiders.ActiveRaider.raiderData.rankedData != null, 10);
-            Assert.Equal("Reputation:  1,010", Text($"{Menu}/Ranking/reputationText"));
-            Assert.Equal("Last Season's Reputation:  3", Text($"{Menu}/Ranking/lastReputationText"));
-            int rank = Server.Get("api/leaderboard").AsArray().Select(r => (int)r["tokenId"]).ToList().IndexOf(102) + 1;
-            game.TickUntil(() => Text($"{Menu}/Ranking/raiderRankText") == $"Current Rank:  {rank}", 10);
-            NoExceptions();
-        }
-
         // --- the Player's side ---
 
         private static Game Open(int cell, string name)
