@@ -93,6 +93,7 @@ namespace TelriVik.Player
             missions.Set("partyRaidManager", partyRaid)
                 .Set("_selectRaiderCanvas", selector.gameObject)
                 .Set("_multiRaiderCanvas", multiRaider);
+            AutorunParts.Add(missions, autorunPopup, partyRaid, multiRaider, prefabs);
 
             // The reconnect popup: continue the ongoing run, or abandon it.
             var reconnect = Child(parent, "ReconnectPopup", typeof(RectTransform));
@@ -107,6 +108,7 @@ namespace TelriVik.Player
             cancelButton.onClick.AddListener(() => reconnect.SetActive(false));
             reconnect.SetActive(false);
             missions.reconnectPopupMenu = reconnect;
+            DuelParts.Add(missions, dungeons.transform);
 
             menus.presets.Add(new BasicMenuScalerManager.MenuPreset
             {

@@ -332,7 +332,7 @@ namespace TelriVik.Player
             return legacy.gameObject;
         }
 
-        // Ranking tab: the raider's ranked data and the leaderboard rows (one RaiderRanking per ranked raider).
+        // Ranking tab: the raider's ranked data, the leaderboard rows (one RaiderRanking per ranked raider) and the duel queue.
         private static void BuildRanking(Transform tab, Transform prefabs)
         {
             var row = Child<RaiderRanking>(prefabs, "RankingRow");
@@ -346,13 +346,25 @@ namespace TelriVik.Player
                 .Set("rankingListTransform", Child(leaderboard.transform, "Rows").transform)
                 .Set("leaderboardCanvas", leaderboard)
                 .Set("raiderSpriteManager", Doll(tab));
+            // The battle canvas: the ranked/unranked toggle (ranked only inside the ranked hours; off, the queue is
+            // unranked), the queue button, the search time and the clock. Close reloads the main menu, which leaves the queue.
+            GameObject battle = Child(tab, "Battle");
+            var rankedToggle = Child<Toggle>(battle.transform, "RankedToggle");
+            rankedToggle.isOn = false;
+            rankedToggle.onValueChanged.AddListener(ranked.OnRankedToggle);
+            ranked.Set("battleCanvas", battle)
+                .Set("rankedToggle", rankedToggle)
+                .Set("rankedText", Label(rankedToggle.transform, "Ranked"))
+                .Set("timeElapsedText", Child<TextMeshProUGUI>(battle.transform, "TimeElapsed"))
+                .Set("currentTimeText", Child<TextMeshProUGUI>(battle.transform, "CurrentTime"))
+                .Set("totalSearchTime", 90);
             foreach (var (field, label) in new[]
                      {
                          ("battleMenuButton", "Battle"), ("leaderboardMenuButton", "Leaderboard"), ("rewardCanvasButton", "Rewards"),
                          ("battleQueueButton", "Find a match"), ("closeButton", "Close"),
                      })
             {
-                var button = Child<Button>(tab, field);
+                var button = Child<Button>(field == "battleQueueButton" ? battle.transform : tab, field);
                 var text = Label(button.transform, label);
                 ranked.Set(field, button);
                 if (field == "battleQueueButton") ranked.Set("battleQueueButtonText", text);

@@ -226,6 +226,7 @@ namespace GameServer
             {
                 instance.Events.Add(Fill(e.DeepClone(), values).AsObject());
             }
+            SetUpCombatEvents(state, instance);
             DungeonInstances[instance.Secret] = instance;
             foreach (var raider in raiders)
             {

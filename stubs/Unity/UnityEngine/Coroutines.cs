@@ -76,6 +76,8 @@ namespace UnityEngine
                     Stop();
                     break;
                 }
+                // Stopped from inside its own step (e.g. StopCoroutine on itself): its stack is gone.
+                if (done) break;
                 if (!moved)
                 {
                     _stack.Pop();

@@ -109,8 +109,8 @@ namespace Gameplay.Combat
                 _button.onClick.AddListener(() => buttonPressCallBack());
             }
 
-            // The stock counter drops whenever any caster executes this action; each call to this
-            // method adds one more subscription.
+            // The stock counter drops whenever any caster executes this action.
+            CombatManager.Instance.CombatSlots.ActionExecuted -= ListenForPotionUsage;
             CombatManager.Instance.CombatSlots.ActionExecuted += ListenForPotionUsage;
 
             // The action is stored lower-cased so it matches executed action names and the

@@ -273,7 +273,7 @@ namespace TelriVik.GameServices
 			}
 		}
 
-		private void ClosePopup()
+		public void ClosePopup()
 		{
 			UpdateBalanceAndStash();
 			CloseSockets();
