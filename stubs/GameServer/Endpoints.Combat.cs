@@ -48,6 +48,12 @@ namespace GameServer
                 }
                 data["turns"] = Turns(data);
                 data["changes"] = new JsonArray();
+                if (instance.InstanceType == "ENDLESS_DUNGEON")
+                {
+                    // The endless run's floor and its points so far (a point per hit point taken from the mobs).
+                    data["floor"] = 1 + instance.Events.TakeWhile(x => x != e).Count(x => (string)x["eventType"] == "combat");
+                    data["totalPoints"] = 0;
+                }
             }
         }
 
@@ -108,9 +114,16 @@ namespace GameServer
         private static int PotionCount(State state, string potion) =>
             int.TryParse((string)state.Balance["balance"]?[potion.ToUpperInvariant()], out int n) ? n : 0;
 
-        // The raiders still standing act next (the mobs answer within the same state).
-        private static JsonArray Turns(JsonObject data) => new JsonArray(data["party1"].AsArray()
-            .Where(p => Hp(p) > 0).Select(p => (JsonNode)new JsonObject { ["participantId"] = (string)p["combatId"], ["timeToAction"] = 0 }).ToArray());
+        // The raiders still standing act next, in party order starting after the one that just acted (the mobs answer
+        // within the same state).
+        private static JsonArray Turns(JsonObject data, JsonNode actor = null)
+        {
+            var party1 = data["party1"].AsArray().ToList();
+            int after = actor == null ? -1 : party1.IndexOf(actor);
+            var order = party1.Skip(after + 1).Concat(party1.Take(after + 1));
+            return new JsonArray(order.Where(p => Hp(p) > 0)
+                .Select(p => (JsonNode)new JsonObject { ["participantId"] = (string)p["combatId"], ["timeToAction"] = 0 }).ToArray());
+        }
 
         private static int Hp(JsonNode p) => (int)p["activeStats"]["currHP"];
 
@@ -191,7 +204,12 @@ namespace GameServer
             }
 
             data["changes"] = changes;
-            data["turns"] = Turns(data);
+            data["turns"] = Turns(data, actor);
+            if (data["totalPoints"] != null)
+            {
+                data["totalPoints"] = (int)data["totalPoints"] + changes.Where(c => (string)c["actorId"] == (string)actor["combatId"]
+                    && (string)c["targetId"] != (string)actor["combatId"]).Sum(c => -(int)c["currHP"]);
+            }
             if (party2.All(m => Hp(m) <= 0))
             {
                 // Won: the reward of the event (seed) goes to each raider, into its inventory and xp.
@@ -248,11 +266,27 @@ namespace GameServer
             ["items"] = items,
         };
 
-        // The loot_result event after the current one shows this result.
+        // The loot_result event after the current one shows this result (endless: also the floor reached, the points,
+        // and the mob that ended the run or was last fought, with its hit points).
         private static void SetResult(DungeonInstance instance, JsonNode loot)
         {
             var next = instance.Events.Skip(instance.Index + 1).FirstOrDefault(e => (string)e["eventType"] == "loot_result");
-            if (next != null) next["eventData"]["loot"] = loot.DeepClone();
+            if (next == null) return;
+            next["eventData"]["loot"] = loot.DeepClone();
+            var data = instance.Current["eventData"].AsObject();
+            if (data["floor"] != null)
+            {
+                // A run away shows the current event as the result too.
+                var mob = data["party2"].AsArray().FirstOrDefault(m => Hp(m) > 0) ?? data["party2"].AsArray().Last();
+                foreach (var result in new[] { next["eventData"].AsObject(), data })
+                {
+                    result["floor"] = (int)data["floor"];
+                    result["totalPoints"] = (int)data["totalPoints"];
+                    result["mobName"] = (string)mob["name"];
+                    result["mobCurrHP"] = Hp(mob);
+                    result["mobMaxHP"] = (int)mob["activeStats"]["maxHP"];
+                }
+            }
         }
     }
 }
