@@ -131,6 +131,9 @@ namespace TelriVik.Tests
             {
                 float wait = _actions.Run(line);
                 Ticks(3);
+                // Opening the raider menu starts its downloads (the raider, the leaderboard): they land before the next
+                // action, as they would before a user's next click.
+                if (line == "click Canvas/RaiderSelector/EquipmentButton") TickFor(1);
                 if (wait > 0) TickFor(wait);
             }
             return this;
