@@ -198,10 +198,10 @@ namespace TelriVik.Tests
             Assert.Empty(PlayerLoop.Exceptions);
         }
 
-        private const string Party = "Canvas/MultiRaiderCanvas/PartyRaid/";
+        internal const string Party = "Canvas/MultiRaiderCanvas/PartyRaid/";
 
         // Logged in with Sir Aldric active, and the adventures menu open.
-        private static Game Adventures()
+        internal static Game Adventures()
         {
             var game = Game.Start().LogIn();
             game.TickUntil(() => game.List().Contains("Canvas/MainMenu/keysText \"Dungeon Keys:"), 15);
@@ -210,13 +210,13 @@ namespace TelriVik.Tests
             return game;
         }
 
-        private static string Card(Game game, string title)
+        internal static string Card(Game game, string title)
         {
             game.TickUntil(() => game.List().Contains($"/Title \"{title}\""), 10);
             return Regex.Match(game.List(), $@"(Canvas/Adventures/[^""\n]*?)/Title ""{Regex.Escape(title)}""").Groups[1].Value;
         }
 
-        private static string PartyCell(Game game, string name) =>
+        internal static string PartyCell(Game game, string name) =>
             Regex.Match(game.List(), $@"({Regex.Escape(Party)}Raiders/[^""\n]*?)/itemName ""{Regex.Escape(name)}""").Groups[1].Value;
 
         // Ends the run on the server (as the reconnect popup's abandon does) and closes the socket.

@@ -16,18 +16,18 @@ namespace TelriVik.Tests
     /// </summary>
     public class PartyTests
     {
-        private const string Party = "Canvas/MultiRaiderCanvas/PartyRaid/";
+        private const string Party = AutorunTests.Party;
         private const string WolfSlot = "Slots/Enemy/Place0/CombatSlot(Clone)/";
 
         [Fact]
         public void A_party_raid_fights_with_every_picked_raider_each_taking_its_turn_and_each_gets_the_loot()
         {
-            var game = Adventures();
+            var game = AutorunTests.Adventures();
             foreach (var raider in GameManager.PlayerRaiders.AccountRaiders.RaidersInAccount) raider.raiderData.level = 12;
             game.Do("click Canvas/Adventures/Dungeons/PartyButton");
-            game.Do("click " + Card(game, "The Hollow Keep") + "/RaidButton");
+            game.Do("click " + AutorunTests.Card(game, "The Hollow Keep") + "/RaidButton");
             game.TickUntil(() => game.List().Contains(Party + "Slot1/Name \"Sir Aldric\""), 5);
-            game.Do($"click {PartyCell(game, "Nyx Thornveil")}/backer", $"click {PartyCell(game, "Wren")}/backer");
+            game.Do($"click {AutorunTests.PartyCell(game, "Nyx Thornveil")}/backer", $"click {AutorunTests.PartyCell(game, "Wren")}/backer");
             game.Do($"click {Party}RaidButton");
             ToTheFight(game);
 
@@ -63,7 +63,7 @@ namespace TelriVik.Tests
         [Fact]
         public void The_endless_fight_shows_floor_and_points_and_its_results_the_endless_panel()
         {
-            var game = Adventures();
+            var game = AutorunTests.Adventures();
             game.Do("click Canvas/Adventures/Dungeons/EndlessButton");
             ToTheFight(game);
 
@@ -102,23 +102,5 @@ namespace TelriVik.Tests
         private static bool TurnOpen() =>
             CombatManager.Instance != null && CombatManager.Instance.CombatSlots.CurrentSelectedAction == "attack" &&
             ConsoleActions.Find("Canvas/Actions/AttackButton").GetComponent<UnityEngine.UI.Button>().interactable;
-
-        // Logged in with Sir Aldric active, and the adventures menu open.
-        private static Game Adventures()
-        {
-            var game = Game.Start().LogIn();
-            game.TickUntil(() => game.List().Contains("Canvas/MainMenu/keysText \"Dungeon Keys:"), 15);
-            game.Do("click Canvas/RaiderSelector/AdventuresButton");
-            return game;
-        }
-
-        private static string Card(Game game, string title)
-        {
-            game.TickUntil(() => game.List().Contains($"/Title \"{title}\""), 10);
-            return Regex.Match(game.List(), $@"(Canvas/Adventures/[^""\n]*?)/Title ""{Regex.Escape(title)}""").Groups[1].Value;
-        }
-
-        private static string PartyCell(Game game, string name) =>
-            Regex.Match(game.List(), $@"({Regex.Escape(Party)}Raiders/[^""\n]*?)/itemName ""{Regex.Escape(name)}""").Groups[1].Value;
     }
 }
