@@ -11,7 +11,7 @@ using UnityEngine.UI;
 namespace TelriVik.Player
 {
     /// <summary>
-    /// The console in place of mouse and keyboard: list, click, type, set, key, hover, wait and quit, each naming an object
+    /// The console in place of mouse and keyboard: list, click, type, set, key, hover, drag, wait and quit, each naming an object
     /// by its path in the scene ("Canvas/LoginPanel/_emailInput"). Siblings of the same name are told apart as "Name#2".
     /// </summary>
     public class ConsoleActions
@@ -38,9 +38,10 @@ namespace TelriVik.Player
                     case "set": Set(FindWithValue(path, out string value), value); break;
                     case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), path, true)); break;
                     case "hover": Hover(Find(path)); break;
+                    case "drag": Drag(FindWithValue(path, out string by), by); break;
                     case "wait": return float.Parse(path, CultureInfo.InvariantCulture);
                     case "quit": Application.Quit(); break;
-                    default: _out.WriteLine($"unknown action '{verb}' (list, click, type, set, key, hover, wait, quit)"); break;
+                    default: _out.WriteLine($"unknown action '{verb}' (list, click, type, set, key, hover, drag, wait, quit)"); break;
                 }
             }
             catch (Exception e) when (e is ArgumentException || e is FormatException || e is InvalidOperationException)
@@ -199,6 +200,21 @@ namespace TelriVik.Player
             }
             _hovered = go;
             foreach (IPointerEnterHandler h in SelfAndParents<IPointerEnterHandler>(go)) h.OnPointerEnter(data);
+        }
+
+        /// <summary>
+        /// Presses on the object, moves the pointer by "DX DY" screen pixels (y up) and lets go. As in Unity, the drag goes
+        /// to the nearest object up from it that takes drags (a scroll list).
+        /// </summary>
+        private static void Drag(GameObject go, string by)
+        {
+            float[] d = by.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+            if (d.Length != 2) throw new FormatException("drag PATH DX DY");
+            var target = SelfAndParents<IDragHandler>(go).OfType<Component>().FirstOrDefault()?.gameObject
+                ?? throw new ArgumentException($"'{go.name}' can't be dragged");
+            var data = new PointerEventData(EventSystem.current) { position = go.transform.position, delta = new Vector2(d[0], d[1]) };
+            foreach (IDragHandler h in target.GetComponents<IDragHandler>()) h.OnDrag(data);
+            foreach (IEndDragHandler h in target.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
         }
 
         /// <summary>The handlers a pointer event reaches: the object's and its parents', as Unity sends enter and exit.</summary>

@@ -103,35 +103,34 @@ namespace TelriVik.Tests
         public void A_party_is_picked_from_the_raiders_near_the_active_ones_level_and_its_raid_reaches_the_dungeon()
         {
             var game = Adventures();
-            // The seed's raiders are far apart in level (12, 8, 2): Nyx and Wren are brought to Sir Aldric's level here,
-            // as the party list only offers raiders within one level of the active one.
-            foreach (var raider in GameManager.PlayerRaiders.AccountRaiders.RaidersInAccount) raider.raiderData.level = 12;
+            // The party list only offers raiders within one level of the active one (12): Rowan and Sela (11), not Nyx (8).
             game.Do("click Canvas/Adventures/Dungeons/PartyButton");
             game.Do("click " + Card(game, "The Hollow Keep") + "/RaidButton");
             game.TickUntil(() => game.List().Contains(Party + "Slot1/Name \"Sir Aldric\""), 5);
             Assert.Contains(Party + "Title \"HOLLOW KEEP (N)\"", game.List());
+            Assert.Equal("", PartyCell(game, "Nyx Thornveil"));
             Assert.DoesNotContain("Canvas/Adventures/Dungeons", game.List());
 
             // Not full: no raid. Picking the other two fills the slots in order and allows it.
             Assert.Contains($"button   {Party}RaidButton \"Raid\" (disabled)", game.List());
-            game.Do($"click {PartyCell(game, "Nyx Thornveil")}/backer");
+            game.Do($"click {PartyCell(game, "Rowan Ashby")}/backer");
             Assert.Contains($"button   {Party}RaidButton \"Raid\" (disabled)", game.List());
-            game.Do($"click {PartyCell(game, "Wren")}/backer");
-            game.TickUntil(() => game.List().Contains(Party + "Slot3/Name \"Wren\""), 5);
-            game.TickUntil(() => game.List().Contains(Party + "Slot2/Name \"Nyx Thornveil\""), 5);
+            game.Do($"click {PartyCell(game, "Sela Marrow")}/backer");
+            game.TickUntil(() => game.List().Contains(Party + "Slot3/Name \"Sela Marrow\""), 5);
+            game.TickUntil(() => game.List().Contains(Party + "Slot2/Name \"Rowan Ashby\""), 5);
             Assert.Contains($"button   {Party}RaidButton \"Raid\"\n", game.List());
             // Unpicking one empties its slot and the party is not full again.
-            game.Do($"click {PartyCell(game, "Nyx Thornveil")}/backer");
+            game.Do($"click {PartyCell(game, "Rowan Ashby")}/backer");
             Assert.DoesNotContain(Party + "Slot2/Name", game.List());
             Assert.Contains($"button   {Party}RaidButton \"Raid\" (disabled)", game.List());
-            game.Do($"click {PartyCell(game, "Nyx Thornveil")}/backer");
+            game.Do($"click {PartyCell(game, "Rowan Ashby")}/backer");
 
             try
             {
                 game.Do($"click {Party}RaidButton");
                 game.TickUntil(() => game.List().Contains("_dungeonTitleText \"- The Hollow Keep -\""), 15);
                 // Every raider of the party is in the run, and spent one of its runs.
-                foreach (var (id, runs) in new[] { (101, 1), (102, 4), (103, 2) })
+                foreach (var (id, runs) in new[] { (101, 1), (104, 2), (105, 3) })
                 {
                     var raider = Raider(id);
                     Assert.Equal("HOLLOW_KEEP", (string)raider["OngoingInstance"]["instanceType"]);
@@ -170,13 +169,12 @@ namespace TelriVik.Tests
         public void A_full_party_of_raiders_that_unlocked_the_dungeon_auto_runs_it_with_a_tab_per_raider()
         {
             var game = Adventures();
-            foreach (var raider in GameManager.PlayerRaiders.AccountRaiders.RaidersInAccount) raider.raiderData.level = 12;
             game.Do("click Canvas/Adventures/Dungeons/PartyButton");
             game.Do("click " + Card(game, "The Hollow Keep") + "/RaidButton");
             game.TickUntil(() => game.List().Contains(Party + "Slot1/Name \"Sir Aldric\""), 5);
-            game.Do($"click {PartyCell(game, "Nyx Thornveil")}/backer");
+            game.Do($"click {PartyCell(game, "Rowan Ashby")}/backer");
             Assert.DoesNotContain(Party + "AutorunButton", game.List());
-            game.Do($"click {PartyCell(game, "Wren")}/backer");
+            game.Do($"click {PartyCell(game, "Sela Marrow")}/backer");
 
             // All three have progression 5 or more in the Hollow Keep: the party may auto-run it, 2 runs each.
             game.Do($"click {Party}AutorunButton");
@@ -185,8 +183,8 @@ namespace TelriVik.Tests
             game.Do("click " + Popup + "StartButton");
             game.TickUntil(() => game.List().Contains(Results + "CloseButton"), 20);
 
-            // Each tab lists what that raider found (the items added to its inventory, seeded with 15, 9 and 26).
-            foreach (var (tab, id, seeded) in new[] { (2, 102, 9), (3, 103, 26), (1, 101, 15) })
+            // Each tab lists what that raider found (the items added to its inventory, seeded with 15, 2 and 1).
+            foreach (var (tab, id, seeded) in new[] { (2, 104, 2), (3, 105, 1), (1, 101, 15) })
             {
                 game.Do($"click {Results}Raider{tab}Tab");
                 int found = Raider(id)["inventory"].AsArray().Count - seeded;

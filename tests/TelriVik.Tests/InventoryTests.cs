@@ -70,6 +70,23 @@ namespace TelriVik.Tests
         }
 
         [Fact]
+        public void Pulling_the_grid_down_downloads_the_raider_again()
+        {
+            var game = OpenInventory();
+            var inventory = Server.Raider(101)["inventory"].AsArray();
+            int mace = Enumerable.Range(0, inventory.Count).First(i => (string)inventory[i]["item"]["name"] == "Rusty Mace");
+            Assert.Equal(200, Server.Status(HttpMethod.Post, "api/laz/sell", Sale(mace, InventoryHash(inventory), SoldHash(inventory, mace))));
+            Assert.Contains(GameManager.PlayerRaiders.ActiveRaider.raiderData.inventory, i => i.item.name == "Rusty Mace");
+
+            game.Do($"drag {CardPath(game, "Longsword")} 0 -50");
+            game.TickFor(1f);
+            Assert.Contains(GameManager.PlayerRaiders.ActiveRaider.raiderData.inventory, i => i.item.name == "Rusty Mace");
+            game.Do($"drag {CardPath(game, "Longsword")} 0 -200");
+            game.TickUntil(() => !GameManager.PlayerRaiders.ActiveRaider.raiderData.inventory.Any(i => i.item.name == "Rusty Mace"), 10);
+            Assert.Empty(PlayerLoop.Exceptions);
+        }
+
+        [Fact]
         public void Hovering_an_item_shows_its_stats_beside_the_equipped_item_of_its_slot()
         {
             var game = OpenInventory();
@@ -216,8 +233,6 @@ namespace TelriVik.Tests
         {
             var inventory = Server.Raider(101)["inventory"].AsArray();
             int sword = Enumerable.Range(0, inventory.Count).First(i => (string)inventory[i]["item"]["name"] == "Longsword");
-            string Sale(int index, string inventoryHash, string soldHash) =>
-                $"{{\"id\":101,\"itemIds\":\"{index}\",\"unity_inventory_hash\":\"{inventoryHash}\",\"unity_soldItems_hash\":\"{soldHash}\"}}";
 
             Assert.Equal(409, Server.Status(HttpMethod.Post, "api/laz/sell", Sale(sword, "00", SoldHash(inventory, sword))));
             Assert.Equal(409, Server.Status(HttpMethod.Post, "api/laz/sell", Sale(sword, InventoryHash(inventory), SoldHash(inventory, sword + 1))));
@@ -300,6 +315,10 @@ namespace TelriVik.Tests
         private static int Scrolls() => (int)Server.Get("api/stash")["products"]["GAME_SCROLL_OF_KNOWLEDGE_0002"];
 
         private static BigInteger Aurum() => BigInteger.Parse((string)Server.Get("api/balance")["balance"]["AURUM"]);
+
+        // A Laz sale of Sir Aldric's item at this index, as the client sends it.
+        private static string Sale(int index, string inventoryHash, string soldHash) =>
+            $"{{\"id\":101,\"itemIds\":\"{index}\",\"unity_inventory_hash\":\"{inventoryHash}\",\"unity_soldItems_hash\":\"{soldHash}\"}}";
 
         // The client's ItemHashGenerator over the server's inventory: Json.NET text, MD5 as hex.
         private static string InventoryHash(JsonArray inventory) => Md5("[" + string.Join(",", inventory

@@ -22,7 +22,7 @@ namespace TelriVik.Tests
         public void Clicking_a_row_selects_the_raider_and_search_sort_and_favourites_narrow_and_order_the_rows()
         {
             var game = MainMenu();
-            game.Do($"click {Rows}/Cell 1/backer");
+            game.Do($"click {Rows}/Cell 3/backer");
 
             string screen = game.List();
             Assert.Contains("Canvas/RaiderSelector/SelectedRaiderName \"Nyx Thornveil\"", screen);
@@ -34,7 +34,7 @@ namespace TelriVik.Tests
             try
             {
                 game.Do("set Canvas/Roster/sorter Name");
-                Assert.Equal(new[] { "Nyx Thornveil", "Sir Aldric", "Wren" }, Names(game));
+                Assert.Equal(new[] { "Nyx Thornveil", "Rowan Ashby", "Sela Marrow", "Sir Aldric", "Wren" }, Names(game));
                 game.Do("type Canvas/Roster/itemSearch WR");
                 Assert.Equal(new[] { "Wren" }, Names(game));
                 game.Do("click Canvas/Roster/ClearSearch", "set Canvas/Roster/favoritesEnabled on");
@@ -47,7 +47,7 @@ namespace TelriVik.Tests
             {
                 game.Do("click Canvas/Roster/ClearSearch", "set Canvas/Roster/favoritesEnabled off", "set Canvas/Roster/sorter Level");
             }
-            Assert.Equal(new[] { "Sir Aldric", "Nyx Thornveil", "Wren" }, Names(game));
+            Assert.Equal(new[] { "Sir Aldric", "Rowan Ashby", "Sela Marrow", "Nyx Thornveil", "Wren" }, Names(game));
             NoExceptions();
         }
 
@@ -55,29 +55,29 @@ namespace TelriVik.Tests
         public void The_star_toggles_a_favourite_on_the_server_and_favourites_come_first_after_logging_in_again()
         {
             var game = MainMenu();
-            var star = Find($"{Rows}/Cell 2/star");
+            var star = Find($"{Rows}/Cell 4/star");
             try
             {
-                game.Do($"click {Rows}/Cell 2/star");
+                game.Do($"click {Rows}/Cell 4/star");
                 Assert.Equal("starFilled", star.GetComponent<Image>().sprite.name);
                 game.Do("set Canvas/Roster/favoritesEnabled on");
                 Assert.Equal(new[] { "Nyx Thornveil", "Wren" }, Names(game));
 
                 game = LogOutAndIn(game);
                 Assert.Equal(new[] { "102", "103" }, ServiceLocator.Get<PlayerData>().Favorites.OrderBy(f => f).ToArray());
-                Assert.Equal(new[] { 103, 102, 101 }, GameManager.PlayerRaiders.AccountRaiders.RaidersInAccount.Select(r => r.raiderData.tokenId).ToArray());
-                Assert.Equal("starFilled", Find($"{Rows}/Cell 2/star").GetComponent<Image>().sprite.name);
+                Assert.Equal(new[] { 103, 102, 101, 104, 105 }, GameManager.PlayerRaiders.AccountRaiders.RaidersInAccount.Select(r => r.raiderData.tokenId).ToArray());
+                Assert.Equal("starFilled", Find($"{Rows}/Cell 4/star").GetComponent<Image>().sprite.name);
             }
             finally
             {
                 if (ServiceLocator.Get<PlayerData>().Favorites.Contains("103"))
                 {
                     game.TickFor(0.6f);
-                    game.Do($"click {Rows}/Cell 2/star");
+                    game.Do($"click {Rows}/Cell 4/star");
                     game.TickFor(0.3f);
                 }
             }
-            Assert.Equal("starEmpty", Find($"{Rows}/Cell 2/star").GetComponent<Image>().sprite.name);
+            Assert.Equal("starEmpty", Find($"{Rows}/Cell 4/star").GetComponent<Image>().sprite.name);
             NoExceptions();
         }
 
@@ -93,7 +93,7 @@ namespace TelriVik.Tests
 
             game.LogIn();
             game.TickUntil(() => game.List().Contains("Dungeon Keys: 4"), 15);
-            Assert.Equal(new[] { "Sir Aldric", "Nyx Thornveil", "Wren" }, Names(game));
+            Assert.Equal(new[] { "Sir Aldric", "Rowan Ashby", "Sela Marrow", "Nyx Thornveil", "Wren" }, Names(game));
             Assert.Contains("Canvas/RaiderSelector/SelectedRaiderName \"Sir Aldric\"", game.List());
             NoExceptions();
         }
@@ -106,19 +106,19 @@ namespace TelriVik.Tests
             Assert.Contains("toggle   Canvas/Settings/SettingsPanel/ShowGuildRaiders = off", game.List());
 
             game.Do("set Canvas/Settings/SettingsPanel/ShowGuildRaiders on", "click Canvas/Settings/SettingsPanel/CloseButton");
-            game.TickUntil(() => Names(game).Length == 5, 10);
+            game.TickUntil(() => Names(game).Length == 7, 10);
             // Wren is both the account's and in the guild list: she shows once, and gives the account's username.
-            Assert.Equal(new[] { "Sir Aldric", "Brother Osric", "Nyx Thornveil", "Kaela Dawnspire", "Wren" }, Names(game));
+            Assert.Equal(new[] { "Sir Aldric", "Rowan Ashby", "Sela Marrow", "Brother Osric", "Nyx Thornveil", "Kaela Dawnspire", "Wren" }, Names(game));
             Assert.Contains("Canvas/RaiderSelector/SelectUserName \"raider\"", game.List());
-            game.Do($"click {Rows}/Cell 1/backer");
+            game.Do($"click {Rows}/Cell 3/backer");
             Assert.Contains("Canvas/RaiderSelector/SelectUserName \"osric\"", game.List());
             Assert.True(GameManager.PlayerRaiders.ActiveRaider.guildRaider);
 
             game.Do("click Canvas/SettingsButton");
             Assert.Contains("toggle   Canvas/Settings/SettingsPanel/ShowGuildRaiders = on", game.List());
             game.Do("set Canvas/Settings/SettingsPanel/ShowGuildRaiders off", "click Canvas/Settings/SettingsPanel/CloseButton");
-            game.TickUntil(() => Names(game).Length == 3, 10);
-            Assert.Equal(new[] { "Sir Aldric", "Nyx Thornveil", "Wren" }, Names(game));
+            game.TickUntil(() => Names(game).Length == 5, 10);
+            Assert.Equal(new[] { "Sir Aldric", "Rowan Ashby", "Sela Marrow", "Nyx Thornveil", "Wren" }, Names(game));
             NoExceptions();
         }
 
@@ -235,7 +235,7 @@ namespace TelriVik.Tests
             var game = MainMenu();
             Assert.DoesNotContain("GameManager/Canvas/NotAllowedGuildRun", game.List());
             game.Do("click Canvas/SettingsButton", "set Canvas/Settings/SettingsPanel/ShowGuildRaiders on", "click Canvas/Settings/SettingsPanel/CloseButton");
-            game.TickUntil(() => Names(game).Length == 5, 10);
+            game.TickUntil(() => Names(game).Length == 7, 10);
             try
             {
                 var osric = GameManager.PlayerRaiders.AccountRaiders.GetRaiderById(201);

@@ -23,23 +23,22 @@ namespace TelriVik.Tests
         public void A_party_raid_fights_with_every_picked_raider_each_taking_its_turn_and_each_gets_the_loot()
         {
             var game = AutorunTests.Adventures();
-            foreach (var raider in GameManager.PlayerRaiders.AccountRaiders.RaidersInAccount) raider.raiderData.level = 12;
             game.Do("click Canvas/Adventures/Dungeons/PartyButton");
             game.Do("click " + AutorunTests.Card(game, "The Hollow Keep") + "/RaidButton");
             game.TickUntil(() => game.List().Contains(Party + "Slot1/Name \"Sir Aldric\""), 5);
-            game.Do($"click {AutorunTests.PartyCell(game, "Nyx Thornveil")}/backer", $"click {AutorunTests.PartyCell(game, "Wren")}/backer");
+            game.Do($"click {AutorunTests.PartyCell(game, "Rowan Ashby")}/backer", $"click {AutorunTests.PartyCell(game, "Sela Marrow")}/backer");
             game.Do($"click {Party}RaidButton");
             ToTheFight(game);
 
-            // All three stand in party1, each in its slot; Sir Aldric acts first, then Nyx, then Wren.
+            // All three stand in party1, each in its slot; Sir Aldric acts first, then Rowan, then Sela.
             var party1 = GameManager.Dungeon.CurrentResponse.eventData.party1;
-            Assert.Equal(new[] { 101, 102, 103 }, party1.Select(p => p.tokenId));
+            Assert.Equal(new[] { 101, 104, 105 }, party1.Select(p => p.tokenId));
             Assert.Contains("Slots/Friendly/Place2/CombatSlot(Clone)/", game.List());
             Assert.Equal("101", CombatManager.Instance.CurrentFight.NextRaiderTurnID);
             game.Do("key Space");
-            game.TickUntil(() => TurnOpen() && CombatManager.Instance.CurrentFight.NextRaiderTurnID == "102", 10);
+            game.TickUntil(() => TurnOpen() && CombatManager.Instance.CurrentFight.NextRaiderTurnID == "104", 10);
             game.Do("key Space");
-            game.TickUntil(() => TurnOpen() && CombatManager.Instance.CurrentFight.NextRaiderTurnID == "103", 10);
+            game.TickUntil(() => TurnOpen() && CombatManager.Instance.CurrentFight.NextRaiderTurnID == "105", 10);
             game.Do("key Space");
 
             // The wolf (30 HP) falls to the third attack: each raider's results panel.
@@ -48,15 +47,15 @@ namespace TelriVik.Tests
             game.Do("click Canvas/Chest");
             game.TickUntil(() => game.List().Contains("Canvas/ContinueButton"), 5);
             string screen = game.List();
-            foreach (var (panel, name) in new[] { (1, "Sir Aldric"), (2, "Nyx Thornveil"), (3, "Wren") })
+            foreach (var (panel, name) in new[] { (1, "Sir Aldric"), (2, "Rowan Ashby"), (3, "Sela Marrow") })
             {
                 Assert.Contains($"Canvas/Results/Raider{panel}/RaiderName \"{name}\"", screen);
                 Assert.Contains($"Canvas/Results/Raider{panel}/XPEarned \"+150 XP\"", screen);
             }
             game.Do("click Canvas/ContinueButton");
             game.TickUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 10);
-            var wren = JsonNode.Parse(Game.Server().GetStringAsync("api/raider?id=103&inventory=true").Result);
-            Assert.Contains(wren["inventory"].AsArray(), i => (string)i["item"]["name"] == "Iron Dagger");
+            var sela = JsonNode.Parse(Game.Server().GetStringAsync("api/raider?id=105&inventory=true").Result);
+            Assert.Contains(sela["inventory"].AsArray(), i => (string)i["item"]["name"] == "Iron Dagger");
             Assert.Empty(PlayerLoop.Exceptions);
         }
 

@@ -38,7 +38,7 @@ namespace TelriVik.Tests
         [Fact]
         public void A_new_hair_and_name_are_saved_with_the_raider_when_leaving_for_the_forge()
         {
-            var game = Open(2, "Wren");
+            var game = Open(4, "Wren");
             try
             {
                 Tab(game, "Appearance");
@@ -74,7 +74,7 @@ namespace TelriVik.Tests
         [Fact]
         public void A_name_too_short_is_marked_red_and_the_servers_refusal_shows_in_the_error_popup()
         {
-            var game = Open(2, "Wren");
+            var game = Open(4, "Wren");
             Tab(game, "Appearance");
             game.Do($"type {Menu}/Appearance/RaiderNameInput Wy");
             Assert.Equal(Color.red, Find($"{Menu}/Appearance/RaiderNameInput").GetComponent<TMP_InputField>().textComponent.color);
@@ -87,7 +87,7 @@ namespace TelriVik.Tests
         [Fact]
         public void Stat_points_are_spent_up_to_the_levels_points_drawn_on_the_radar_and_saved()
         {
-            var game = Open(2, "Wren");
+            var game = Open(4, "Wren");
             try
             {
                 Tab(game, "Stats");
@@ -139,7 +139,7 @@ namespace TelriVik.Tests
         [Fact]
         public void The_scroll_of_knowledge_asks_twice_resets_the_stats_uses_a_scroll_and_is_refused_without_one()
         {
-            var game = Open(2, "Wren");
+            var game = Open(4, "Wren");
             Tab(game, "Stats");
             game.TickUntil(() => Text($"{Menu}/Stats/PointsLeft") == "You have 7 unallocated stat points.", 10);
             int scrolls = int.Parse(Text($"{Menu}/Stats/ScrollsOfKnowledge").Split('x').Last());
@@ -169,7 +169,7 @@ namespace TelriVik.Tests
         [Fact]
         public void A_guild_raider_is_refused_the_scroll_before_anything_is_sent()
         {
-            var game = Open(2, "Wren");
+            var game = Open(4, "Wren");
             Tab(game, "Stats");
             game.TickUntil(() => Text($"{Menu}/Stats/PointsLeft") == "You have 7 unallocated stat points.", 10);
             game.Do($"click {Menu}/Stats/Agility/PlusButton");
@@ -193,7 +193,7 @@ namespace TelriVik.Tests
         [Fact]
         public void Basic_abilities_are_equipped_within_the_levels_slots_and_saved_with_the_raider()
         {
-            var game = Open(2, "Wren");
+            var game = Open(4, "Wren");
             try
             {
                 Tab(game, "Abilities");
@@ -221,7 +221,7 @@ namespace TelriVik.Tests
         [Fact]
         public void A_second_ability_of_the_same_kind_is_refused_even_with_a_free_slot()
         {
-            var game = Open(2, "Wren");
+            var game = Open(4, "Wren");
             Tab(game, "Abilities");
             GameManager.PlayerRaiders.ActiveRaider.raiderData.level = 4;
             game.Do($"click {Menu}/Abilities/BasicAbilities/Abilities/battle_cry", $"click {Menu}/Abilities/BasicAbilities/Abilities/imbue_weapon");
@@ -236,7 +236,7 @@ namespace TelriVik.Tests
         [Fact]
         public void A_talent_point_is_spent_in_the_raiders_class_and_saved_through_specialize()
         {
-            var game = Open(1, "Nyx Thornveil");
+            var game = Open(3, "Nyx Thornveil");
             try
             {
                 Tab(game, "Abilities");
@@ -272,7 +272,7 @@ namespace TelriVik.Tests
         [Fact]
         public void Unequipping_from_the_preview_is_saved_when_leaving_for_a_trade()
         {
-            var game = Open(1, "Nyx Thornveil");
+            var game = Open(3, "Nyx Thornveil");
             try
             {
                 Tab(game, "Inventory");

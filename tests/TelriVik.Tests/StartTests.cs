@@ -35,8 +35,10 @@ namespace TelriVik.Tests
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
             string screen = game.List();
             Assert.Contains("Cell 0/itemName \"Sir Aldric\"", screen);
-            Assert.Contains("Cell 1/itemName \"Nyx Thornveil\"", screen);
-            Assert.Contains("Cell 2/itemName \"Wren\"", screen);
+            Assert.Contains("Cell 1/itemName \"Rowan Ashby\"", screen);
+            Assert.Contains("Cell 2/itemName \"Sela Marrow\"", screen);
+            Assert.Contains("Cell 3/itemName \"Nyx Thornveil\"", screen);
+            Assert.Contains("Cell 4/itemName \"Wren\"", screen);
             Assert.Contains("Canvas/TradesButton \"Trades (1)\"", screen);
         }
 

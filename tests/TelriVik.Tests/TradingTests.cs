@@ -133,7 +133,7 @@ namespace TelriVik.Tests
         {
             var game = Game.Start().LogIn();
             game.TickUntil(() => game.List().Contains("Canvas/RaiderSelector/EquipmentButton"), 15);
-            game.Do("click Canvas/Roster/Scroller/Container/Cell 2/backer");
+            game.Do("click Canvas/Roster/Scroller/Container/Cell 4/backer");
             game.TickUntil(() => game.List().Contains("Canvas/RaiderSelector/SelectedRaiderName \"Wren\""), 10);
             game.Do("click Canvas/RaiderSelector/EquipmentButton");
             game.TickUntil(() => game.List().Contains("Canvas/RaiderMenu/EquippedItems/TradeButton"), 10);
@@ -182,12 +182,14 @@ namespace TelriVik.Tests
         }
 
         [Fact]
-        public void An_unknown_token_id_finds_no_recipient_and_leaves_the_trade_button_off()
+        public void An_unknown_token_id_says_so_finds_no_recipient_and_leaves_the_trade_button_off()
         {
             var game = NewTrade(Aldric, "99999", found: false);
             game.TickUntil(() => game.List().Contains("Canvas/TradeUI/SearchButton \"Search\"\n"), 10);
 
             string screen = game.List();
+            Assert.Contains("GameManager/Canvas/LogErrorPopup/_debugText", screen);
+            Assert.Contains("Failed: HTTP/1.1 404 Not Found", screen);
             Assert.DoesNotContain("TheirItems/Scroller/Container/Cell", screen);
             Assert.Contains("Canvas/TradeUI/TradeButton \"Submit Trade\" (disabled)", screen);
             Assert.Empty(PlayerLoop.Exceptions);

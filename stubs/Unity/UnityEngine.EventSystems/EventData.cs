@@ -13,5 +13,8 @@ namespace UnityEngine.EventSystems
 
         /// <summary>Screen position of the pointer.</summary>
         public Vector2 position { get; set; }
+
+        /// <summary>How far the pointer moved since the last event (a drag's move).</summary>
+        public Vector2 delta { get; set; }
     }
 }

@@ -23,6 +23,16 @@ namespace UnityEngine.EventSystems
         void OnPointerClick(PointerEventData eventData);
     }
 
+    public interface IDragHandler : IEventSystemHandler
+    {
+        void OnDrag(PointerEventData eventData);
+    }
+
+    public interface IEndDragHandler : IEventSystemHandler
+    {
+        void OnEndDrag(PointerEventData eventData);
+    }
+
     public interface IDeselectHandler : IEventSystemHandler
     {
         void OnDeselect(BaseEventData eventData);

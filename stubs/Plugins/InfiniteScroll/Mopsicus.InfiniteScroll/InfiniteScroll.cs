@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Mopsicus.InfiniteScroll
@@ -11,8 +12,11 @@ namespace Mopsicus.InfiniteScroll
     /// exists as an object, filled through OnFill and laid out top-down with the heights OnHeight gives.
     /// </summary>
     [RequireComponent(typeof(ScrollRect))]
-    public class InfiniteScroll : MonoBehaviour
+    public class InfiniteScroll : MonoBehaviour, IDragHandler, IEndDragHandler
     {
+        // How far past an end the list must be dragged for a pull.
+        private const float PullDistance = 100f;
+
         public enum Direction
         {
             Top,
@@ -28,11 +32,11 @@ namespace Mopsicus.InfiniteScroll
         public event Action<int, GameObject> OnFill;
         public event Func<int, int> OnHeight;
 
-        // Raised upstream when the list is dragged past an end and let go. The stand-in's input has no drag, so
-        // nothing raises it here.
-#pragma warning disable CS0067
+        // Raised when the list is dragged past an end and let go. Nothing is laid out here, so the list stands at both
+        // ends: dragging it down (the pointer's y falls) pulls at the top, dragging it up pulls at the bottom.
         public event Action<Direction> OnPull;
-#pragma warning restore CS0067
+
+        private float _dragged;
 
         private Transform _content;
         private List<GameObject> _rows;
@@ -54,6 +58,16 @@ namespace Mopsicus.InfiniteScroll
         private void Awake()
         {
             _scroll = GetComponent<ScrollRect>();
+        }
+
+        public void OnDrag(PointerEventData eventData) => _dragged += eventData.delta.y;
+
+        public void OnEndDrag(PointerEventData eventData)
+        {
+            float dragged = _dragged;
+            _dragged = 0f;
+            if (dragged <= -PullDistance) OnPull?.Invoke(Direction.Top);
+            else if (dragged >= PullDistance) OnPull?.Invoke(Direction.Bottom);
         }
 
         /// <summary>Replaces the rows with <paramref name="count"/> new ones and fills each.</summary>
