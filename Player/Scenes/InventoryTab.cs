@@ -50,25 +50,8 @@ namespace TelriVik.Player
             menu.equipFilter = tabButtons[0].GetComponent<Image>();
             menu.Set("_lastButtonFilter", tabButtons[0]);
 
-            // The filters: search, the three displays (sort, item type, stats) with their toggle groups, and reset. The
-            // groups start shown: the menu makes their toggles at Awake and finds each label among active children.
-            GameObject filters = Child(host.transform, "Filters");
-            var search = Child<TMP_InputField>(filters.transform, "Search");
-            search.onValueChanged.AddListener(menu.OnSearchBarInput);
-            LabelledButton(filters.transform, "SortButton", "Sort", menu.OnPressSortByFilterDisplay);
-            var typeButton = LabelledButton(filters.transform, "TypeButton", "Type", menu.OnPressEquipmentFilterDisplay);
-            var statsButton = LabelledButton(filters.transform, "StatsButton", "Stats", menu.OnPressStatFilterDisplay);
-            LabelledButton(filters.transform, "ResetButton", "Reset", menu.ResetAllFilters);
-            GameObject sortBy = Group(filters.transform, "SortBy");
-            GameObject equipment = Group(filters.transform, "Type");
-            LabelledButton(equipment.transform, "CloseButton", "Close", menu.CloseEquipmentToggleGroupDisplay);
-            GameObject statMenu = Child(filters.transform, "StatMenu");
-            GameObject statFilter = Child(statMenu.transform, "Filter");
-            GameObject statSort = Group(statMenu.transform, "Sort");
-            LabelledButton(statMenu.transform, "CloseButton", "Close", menu.CloseStatToggleGroupDisplay);
-
-            var toggle = Child(prefabs, "FilterToggle", typeof(Toggle));
-            Child<TextMeshProUGUI>(toggle.transform, "Label");
+            // The filters (search, sort, item type, stats, reset); the menu makes their toggles at Awake.
+            GameObject filters = FilterPanel(host.transform, prefabs, menu);
 
             // The card grid (the scroll's content) and, beside it, the potions list the potions tab swaps in.
             var row = Child(prefabs, "InventoryRow");
@@ -121,16 +104,9 @@ namespace TelriVik.Player
             menu._inventoryScrollbar = scrollbar;
             menu.scrollUpButton = up;
             menu.scrollDownButton = down;
-            menu.Set("StatsDisplayButton", statsButton)
-                .Set("EquipmentFilterDisplayButton", typeButton)
-                .Set("SortByTogglesGroupParent", sortBy)
-                .Set("statMenuToggleGroupParent", statMenu)
-                .Set("statFilterToggleGroupParent", statFilter)
-                .Set("statSortToggleGroupParent", statSort)
-                .Set("searchField", search)
-                .Set("EquipmentToggleGroupParent", equipment)
+            menu.Set("StatsDisplayButton", filters.transform.Find("StatsButton").GetComponent<Button>())
+                .Set("EquipmentFilterDisplayButton", filters.transform.Find("TypeButton").GetComponent<Button>())
                 .Set("mainFiltersParent", filters)
-                .Set("toggleGO", toggle)
                 .Set("_itemInfoSelectItem", Child(host.transform, "ItemInfoAnchor").transform)
                 .Set("_itemInfoEquipedItem", Child(host.transform, "EquippedInfoAnchor").transform);
             return menu;

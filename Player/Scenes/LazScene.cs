@@ -26,25 +26,9 @@ namespace TelriVik.Player
             laz._ilvlRange = Child<TextMeshProUGUI>(canvas, "LevelRange");
             laz._aurumText = Child<TextMeshProUGUI>(canvas, "Aurum");
 
-            // The inventory panel: filters (their groups start shown: LazUI makes the toggles at Start and finds each label
-            // among active children), the card grid and the "no items" message.
+            // The inventory panel: filters (LazUI makes their toggles at Start), the card grid and the "no items" message.
             Transform inventory = Child(canvas, "InventoryPanel").transform;
-            GameObject filters = Child(inventory, "Filters");
-            var search = Child<TMP_InputField>(filters.transform, "Search");
-            search.onValueChanged.AddListener(laz.OnSearchBarInput);
-            LabelledButton(filters.transform, "SortButton", "Sort", laz.OnPressSortByFilterDisplay);
-            LabelledButton(filters.transform, "TypeButton", "Type", laz.OnPressEquipmentFilterDisplay);
-            LabelledButton(filters.transform, "StatsButton", "Stats", laz.OnPressStatFilterDisplay);
-            LabelledButton(filters.transform, "ResetButton", "Reset", laz.ResetAllFilters);
-            GameObject sortBy = Group(filters.transform, "SortBy");
-            GameObject equipment = Group(filters.transform, "Type");
-            LabelledButton(equipment.transform, "CloseButton", "Close", laz.CloseEquipmentToggleGroupDisplay);
-            GameObject statMenu = Child(filters.transform, "StatMenu");
-            GameObject statFilter = Child(statMenu.transform, "Filter");
-            GameObject statSort = Group(statMenu.transform, "Sort");
-            LabelledButton(statMenu.transform, "CloseButton", "Close", laz.CloseStatToggleGroupDisplay);
-            var toggle = Child(prefabs, "FilterToggle", typeof(Toggle));
-            Child<TextMeshProUGUI>(toggle.transform, "Label");
+            FilterPanel(inventory, prefabs, laz);
 
             laz.infiniteScroll = Scroll(inventory, "Scroll", CardRow(prefabs, "Row", 7, true), "Items");
             laz._noItemsForSaleMessage = Child<TextMeshProUGUI>(inventory, "NoItems");
@@ -68,14 +52,7 @@ namespace TelriVik.Player
             laz.Set("inventoryParent", laz.infiniteScroll.GetComponent<ScrollRect>().content)
                 .Set("salesInventoryParent", laz.salesScroll.GetComponent<ScrollRect>().content)
                 .Set("itemInfoShower", info)
-                .Set("sellButton", sell)
-                .Set("SortByTogglesGroupParent", sortBy)
-                .Set("statMenuToggleGroupParent", statMenu)
-                .Set("statFilterToggleGroupParent", statFilter)
-                .Set("statSortToggleGroupParent", statSort)
-                .Set("searchField", search)
-                .Set("EquipmentToggleGroupParent", equipment)
-                .Set("toggleGO", toggle);
+                .Set("sellButton", sell);
         }
     }
 }
