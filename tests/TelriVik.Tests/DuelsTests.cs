@@ -179,6 +179,8 @@ namespace TelriVik.Tests
             Assert.Null(ServerGet("api/raider?id=101")["OngoingInstance"]);
             game.Do("click Canvas/RaiderSelector/EquipmentButton");
             game.TickUntil(() => game.List().Contains("Canvas/Menus/MenuBase/MainPanel/NavBar/Ranking_button"), 10);
+            // The raider menu downloads the raider again; the Ranking tab shows the reputation held when it opens.
+            game.TickUntil(() => GameManager.PlayerRaiders.ActiveRaider.raiderData.rankedData.reputation == 1215, 10);
             game.Do("click Canvas/Menus/MenuBase/MainPanel/NavBar/Ranking_button");
             game.TickUntil(() => game.List().Contains($"{Ranking}reputationText \"Reputation:  1,215\""), 10);
             NoExceptions();
