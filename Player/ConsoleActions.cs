@@ -170,6 +170,8 @@ namespace TelriVik.Player
 
         private void Set(GameObject go, string value)
         {
+            // As a pointer can't, set doesn't move a control that isn't interactable.
+            if (go.TryGetComponent(out Selectable selectable) && !selectable.interactable) throw new ArgumentException($"'{go.name}' is disabled");
             if (go.TryGetComponent(out Toggle toggle))
             {
                 toggle.isOn = value == "on" || value == "true" || value == "1";

@@ -163,8 +163,14 @@ public class DungeonClearedManager : MonoBehaviour
         var raider = GameManager.PlayerRaiders.LoadedRaiders.FirstOrDefault(loaded => loaded != null && loaded.raiderData.tokenId == result.tokenId);
         if (raider != null)
         {
-            int runs = isEndless ? raider.raiderData.endlessRaidsRemaining : raider.raiderData.raidsRemaining;
-            handler.RunsRemainingText.text = $"Runs remaining: {runs}";
+            // The server spent a run when the raid started: the count shown (and the roster's) is the one it holds now.
+            ServiceLocator.Get<BackendService>().DownloadRaiderData(result.tokenId.ToString(), json =>
+            {
+                var downloaded = new LoadedRaider(JsonUtility.FromJson<RaiderData>(json), raider.guildRaider, LoadedRaider.GetNameForInit());
+                GameManager.PlayerRaiders.UpdateRaiderMetaData(downloaded);
+                int runs = isEndless ? downloaded.raiderData.endlessRaidsRemaining : downloaded.raiderData.raidsRemaining;
+                handler.RunsRemainingText.text = $"Runs remaining: {runs}";
+            });
         }
 
         foreach (Transform child in handler.LootInfoParent.transform)

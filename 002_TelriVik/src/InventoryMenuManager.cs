@@ -523,15 +523,17 @@ public class InventoryMenuManager : MonoBehaviour ,ITooltipFacilitator
     {
         _logger.LogInfo("Refreshing Inventory...");
         
-        // The count is in rows of four, taken before the download replaces the inventory.
+        // The count is in rows of four, as InitInfinite counts them, taken before the download replaces the inventory.
         // ApplyDataTo can then append only the rows that are new.
-        int oldCount = Mathf.Abs(_filteredEquipment.Count/4);
+        int oldCount = _filteredEquipment.Count < 4 ? 1 : _filteredEquipment.Count / 4 + 1;
         ServiceLocator.Get<BackendService>().DownloadRaiderData(GameManager.PlayerRaiders.ActiveRaider.raiderData.tokenId.ToString(), r =>
         {
             UpdateRaiderInfo(r);
-            int newCount = Mathf.Abs(_filteredEquipment.Count/4);
+            ResetInventory();
+            _filteredEquipment = _filterHandler.ExecuteAllFiltersAndSort(_inventory);
+            int newCount = _filteredEquipment.Count < 4 ? 1 : _filteredEquipment.Count / 4 + 1;
             _logger.LogSuccess("Refreshing Inventory - Old Count: "+oldCount + " ; New Count " + newCount);
-            infiniteScroll.ApplyDataTo(oldCount,(newCount - oldCount),direction);
+            infiniteScroll.ApplyDataTo(newCount,(newCount - oldCount),direction);
         });
     }
     #endregion
@@ -689,7 +691,7 @@ public class InventoryMenuManager : MonoBehaviour ,ITooltipFacilitator
     public void UnequipItem(ESlot slot)
     {
         _logger.LogInfo("Unequipping "+slot.ToString());
-        if (_equippedItemButtons.ContainsKey(slot))
+        if (_equippedItemButtons.ContainsKey(slot) && _equippedItemButtons[slot] != null)
         {
             _equippedItemButtons[slot].itemInventory.equipped = false;
 

@@ -44,17 +44,25 @@ namespace TelriVik.Player
                 .Set("_friendlyMinionSlotsPlacements", Placements(slots.transform, "FriendlyMinions"))
                 .Set("_enemyMinionSlotsPlacements", Placements(slots.transform, "EnemyMinions"));
 
-            // The action bar: attack, defend, the abilities (a template cloned per skill), rune, run away.
+            // The action bar: attack, defend, the abilities, rune, run away.
             var ui = Child<CombatSceneUI>(canvas, "CombatUI");
             var raiderUI = Child<RaiderCombatUI>(ui.transform, "RaiderCombatUI");
             var enemyUI = Child<EnemyCombatUI>(ui.transform, "EnemyCombatUI");
             Transform actions = Child(canvas, "Actions", typeof(RectTransform)).transform;
             var attack = ActionButton(actions, "AttackButton", Enums.EKeyBindCombatOptions.Attack);
             var defend = ActionButton(actions, "DefendButton", Enums.EKeyBindCombatOptions.Defend);
-            var ability = ActionButton(Child(actions, "Abilities", typeof(RectTransform)).transform, "AbilityButton", Enums.EKeyBindCombatOptions.Skill1);
+            // The ability buttons: one per skill key, hidden and disabled until a skill fills it; a seventh skill clones the first.
+            Transform abilities = Child(actions, "Abilities", typeof(RectTransform)).transform;
+            var abilityButtons = new List<CombatActionButton>();
+            for (int i = 0; i < 6; i++)
+            {
+                abilityButtons.Add(ActionButton(abilities, $"Skill{i + 1}Button", Enums.EKeyBindCombatOptions.Skill1 + i));
+                abilityButtons[i].gameObject.SetActive(false);
+                abilityButtons[i].CombatButton.interactable = false;
+            }
+            var ability = abilityButtons[0];
             var rune = ActionButton(actions, "RuneButton", Enums.EKeyBindCombatOptions.Rune);
             var runAway = ActionButton(actions, "RunAwayButton", Enums.EKeyBindCombatOptions.RunAway, pressSelects: false);
-            ability.gameObject.SetActive(false);
 
             // Potions: the panel the consumable buttons are made in (prefab wired in code by the game).
             var consumablesCanvas = Child<Canvas>(canvas, "Consumables");
@@ -63,7 +71,7 @@ namespace TelriVik.Player
             var potionsButton = Child<Button>(actions, "PotionsButton");
             UnityEventTools.AddPersistentListener(potionsButton.onClick, raiderUI.TogglePotionsPanel);
 
-            raiderUI.Set("_basicAttackButton", attack).Set("_defendButton", defend).Set("abilityButton", ability)
+            raiderUI.Set("_basicAttackButton", attack).Set("_defendButton", defend).Set("abilityButton", ability).Set("AllAbilityButtons", abilityButtons)
                 .Set("_runeButton", rune).Set("_runAwayButton", runAway)
                 .Set("potionsButton", potionsButton)
                 .Set("_consumablesCanvas", consumablesCanvas).Set("_consumablesPanel", consumablesPanel)

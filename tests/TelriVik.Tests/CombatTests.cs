@@ -45,6 +45,9 @@ namespace TelriVik.Tests
             Assert.Contains(WolfSlot + "SlotCanvas/HpBar/_soloCurrHp \"30\"", screen);
             Assert.Contains(WolfSlot + "SlotCanvas/TargetButton", screen);
             Assert.Equal("lacerate", CombatManager.Instance.GetParticipantViewForCurrentTurn().actions[2].classTalent.id);
+            // The key of a skill slot Nyx has no skill in (3, which Defend shares) leaves the attack chosen.
+            game.Do("key Alpha3");
+            Assert.Equal("attack", CombatManager.Instance.CombatSlots.CurrentSelectedAction);
             Assert.Empty(PlayerLoop.Exceptions);
         }
 
@@ -153,10 +156,14 @@ namespace TelriVik.Tests
             Assert.Contains("Canvas/Results/Raider1/XPEarned \"+150 XP\"", screen);
             Assert.Contains("Canvas/Results/Raider1/ItemsEarned \"1 item earned\"", screen);
             Assert.Contains("Canvas/Results/Raider1/Items/LootCard(Clone)/_itemName \"Iron Dagger\"", screen);
+            // The raid spent one of Nyx's five runs on the server when it started.
+            game.TickUntil(() => game.List().Contains("Canvas/Results/Raider1/RunsRemaining \"Runs remaining: 4\""), 5);
 
-            // Continue: the instance ends, the main menu comes back, and the dagger is in Nyx's inventory.
+            // Continue: the instance ends, the main menu comes back (its roster with Nyx's four runs), and the dagger is
+            // in Nyx's inventory.
             game.Do("click Canvas/ContinueButton");
             game.TickUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 10);
+            game.TickUntil(() => Regex.IsMatch(game.List(), @"(Cell \d+)/itemName ""Nyx Thornveil""[\s\S]*?\1/runsRemaining ""4 runs left"""), 10);
             Assert.False(PlayerPrefs.HasKey("secret-102"));
             var raider = JsonNode.Parse(Game.Server().GetStringAsync("api/raider?id=102&inventory=true").Result);
             Assert.Contains(raider["inventory"].AsArray(), i => (string)i["item"]["name"] == "Iron Dagger" && !(bool)i["equipped"]);

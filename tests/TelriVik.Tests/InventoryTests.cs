@@ -81,8 +81,12 @@ namespace TelriVik.Tests
             game.Do($"drag {CardPath(game, "Longsword")} 0 -50");
             game.TickFor(1f);
             Assert.Contains(GameManager.PlayerRaiders.ActiveRaider.raiderData.inventory, i => i.item.name == "Rusty Mace");
+            int cards = Cards(game).Length;
             game.Do($"drag {CardPath(game, "Longsword")} 0 -200");
             game.TickUntil(() => !GameManager.PlayerRaiders.ActiveRaider.raiderData.inventory.Any(i => i.item.name == "Rusty Mace"), 10);
+            // The grid shows the downloaded inventory: the sold card is gone, the others stay.
+            game.TickUntil(() => !Cards(game).Contains("Rusty Mace"), 10);
+            Assert.Equal(cards - 1, Cards(game).Length);
             Assert.Empty(PlayerLoop.Exceptions);
         }
 

@@ -81,6 +81,8 @@ namespace TelriVik.Tests
             Assert.Contains("Canvas/Results/Endless/_bossHP \"18/30\"", screen);
             Assert.Contains("Canvas/Results/Endless/_points \"12\"", screen);
             Assert.Contains("Canvas/Results/Endless/RaiderName \"Sir Aldric\"", screen);
+            // The run spent Sir Aldric's one endless run on the server when it started.
+            game.TickUntil(() => game.List().Contains("Canvas/Results/Endless/RunsRemaining \"Runs remaining: 0\""), 5);
             Assert.DoesNotContain("Canvas/Results/Raider1", screen);
             Assert.Empty(PlayerLoop.Exceptions);
             game.Do("click Canvas/ContinueButton");

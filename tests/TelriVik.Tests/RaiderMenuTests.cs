@@ -139,7 +139,8 @@ namespace TelriVik.Tests
         [Fact]
         public void The_scroll_of_knowledge_asks_twice_resets_the_stats_uses_a_scroll_and_is_refused_without_one()
         {
-            var game = Open(4, "Wren");
+            // Sir Aldric holds two scrolls (the stash's and his bound one), so the second use in one session is tried too.
+            var game = Open(0, "Sir Aldric");
             Tab(game, "Stats");
             game.TickUntil(() => Text($"{Menu}/Stats/PointsLeft") == "You have 7 unallocated stat points.", 10);
             int scrolls = int.Parse(Text($"{Menu}/Stats/ScrollsOfKnowledge").Split('x').Last());
