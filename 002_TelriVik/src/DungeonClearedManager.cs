@@ -6,6 +6,7 @@ using TelriVik.Data;
 using TelriVik.GameServices;
 using Extensions;
 using Managers;
+using Newtonsoft.Json;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -166,7 +167,7 @@ public class DungeonClearedManager : MonoBehaviour
             // The server spent a run when the raid started: the count shown (and the roster's) is the one it holds now.
             ServiceLocator.Get<BackendService>().DownloadRaiderData(result.tokenId.ToString(), json =>
             {
-                var downloaded = new LoadedRaider(JsonUtility.FromJson<RaiderData>(json), raider.guildRaider, LoadedRaider.GetNameForInit());
+                var downloaded = new LoadedRaider(JsonConvert.DeserializeObject<RaiderData>(json), raider.guildRaider, LoadedRaider.GetNameForInit());
                 GameManager.PlayerRaiders.UpdateRaiderMetaData(downloaded);
                 int runs = isEndless ? downloaded.raiderData.endlessRaidsRemaining : downloaded.raiderData.raidsRemaining;
                 handler.RunsRemainingText.text = $"Runs remaining: {runs}";

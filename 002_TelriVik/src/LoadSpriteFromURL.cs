@@ -9,7 +9,7 @@ public class LoadSpriteFromURL : MonoBehaviour
     public bool isLoaded;
     public Action downloadCallback;
 
-    [field: SerializeField]
+    [SerializeField]
     public string url {
         get {
             return _url;

@@ -21,7 +21,7 @@ public class RaiderParticipant : CombatParticipant
     private List<SpriteRenderer> spriteRendererParts = new List<SpriteRenderer>();
     public override SpriteRenderer ParticipantSpriteRenderer => _headSpriteRenderer;
 
-    [field: SerializeField]
+    [SerializeField]
     private RaiderCombatAnimations _raiderCombatAnimations => _combatAnimations as RaiderCombatAnimations;
 
     /// <summary>

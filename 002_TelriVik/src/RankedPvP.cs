@@ -216,7 +216,6 @@ public class RankedPvP : MonoBehaviour
             {
                 // Set it to finished so that it can leave the loop.
                 isQueueFinished = true;
-                GameManager.Instance.CloseSockets(null);
             }
             
             yield return null; // waits a frame.

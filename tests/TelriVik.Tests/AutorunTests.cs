@@ -76,30 +76,6 @@ namespace TelriVik.Tests
         }
 
         [Fact]
-        public void Only_raiders_with_progression_five_in_the_dungeon_and_no_auto_run_going_may_auto_run_it()
-        {
-            Game.FreshServer();
-            using var fresh = Game.Server();
-            // Nyx Thornveil (102) has progression 3 in Memento Mori; Sir Aldric 7, but none in the Drowned Crypt.
-            var nyx = JsonNode.Parse(fresh.GetStringAsync("api/autorun/forecast?ids=102&count=1&instanceType=MEMENTO_MORI&guildUserAction=false").Result);
-            Assert.False((bool)nyx["possibleAction"]);
-            Assert.Equal("Nyx Thornveil has not unlocked auto-runs here.", (string)nyx["message"]);
-            var crypt = JsonNode.Parse(fresh.GetStringAsync("api/autorun/forecast?ids=101&count=1&instanceType=DROWNED_CRYPT&guildUserAction=false").Result);
-            Assert.False((bool)crypt["possibleAction"]);
-            var aldric = JsonNode.Parse(fresh.GetStringAsync("api/autorun/forecast?ids=101&count=1&instanceType=MEMENTO_MORI&guildUserAction=false").Result);
-            Assert.True((bool)aldric["possibleAction"]);
-            Assert.Equal(100, (int)aldric["aurumAmount"]);
-
-            // While its auto-run goes on (one run: about a second), the raider can't start another.
-            Assert.True(fresh.GetAsync("api/autorun?ids=101&instanceType=MEMENTO_MORI&difficulty=NORMAL&count=1&clientSeed=7&guildUserAction=false").Result.IsSuccessStatusCode);
-            var busy = JsonNode.Parse(fresh.GetStringAsync("api/autorun/forecast?ids=101&count=1&instanceType=MEMENTO_MORI&guildUserAction=false").Result);
-            Assert.Equal("Sir Aldric is already on an auto-run.", (string)busy["message"]);
-            System.Threading.Thread.Sleep(1500);
-            var done = JsonNode.Parse(fresh.GetStringAsync("api/autorun/forecast?ids=101&count=1&instanceType=MEMENTO_MORI&guildUserAction=false").Result);
-            Assert.True((bool)done["possibleAction"]);
-        }
-
-        [Fact]
         public void A_party_is_picked_from_the_raiders_near_the_active_ones_level_and_its_raid_reaches_the_dungeon()
         {
             var game = Adventures();

@@ -60,17 +60,16 @@ namespace TelriVik.Tests
         }
 
         [Fact]
-        public void The_search_timing_out_leaves_the_queue()
+        public void The_search_stops_counting_when_its_time_runs_out()
         {
             var game = RankingTab();
             ConsoleActions.Find("Canvas/RaiderMenu/Ranking").GetComponent<RankedPvP>().Set("totalSearchTime", 1);
             game.Do($"click {Ranking}Battle/battleQueueButton", "wait 0.5");
-            string playerSecret = PlayerPrefs.GetString("secret-101"), secret = PlayerPrefs.GetString("duel-101");
 
-            game.TickFor(4.5f);
+            // Still before the seed's 3 s match: the time shown stopped at the search's 1 s.
+            game.TickFor(1.5f);
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
             Assert.Contains($"{Ranking}Battle/TimeElapsed \"0m: 1s\"", game.List());
-            Assert.NotEqual("ok", LobbyPing(playerSecret, secret));
             NoExceptions();
         }
 

@@ -6,7 +6,6 @@ using TelriVik.GameServices;
 using UnityEngine;
 using UnityEngine.Rendering.Universal;
 using UnityEngine.SceneManagement;
-using UnityEngine.Tilemaps;
 using Xunit;
 using static TelriVik.Player.SceneData;
 
@@ -77,8 +76,15 @@ namespace TelriVik.Tests
                 var composite = Object.FindObjectOfType<CompositeCollider2D>();
                 Assert.True(composite.pathCount > 0);
                 game.TickFor(0.3f);
-                Assert.Equal(composite.pathCount, composite.transform.childCount);
-                Assert.All(composite.GetComponentsInChildren<ShadowCaster2D>(), c => Assert.True(c.gameObject.activeSelf && c.shapePath.Length >= 4));
+                var casters = composite.GetComponentsInChildren<ShadowCaster2D>();
+                Assert.Equal(composite.pathCount, casters.Length);
+                var points = new List<Vector2>();
+                for (int i = 0; i < casters.Length; i++)
+                {
+                    composite.GetPath(i, points);
+                    Assert.Equal(points.Select(p => new Vector3(p.x, p.y, 0)), casters[i].shapePath);
+                    Assert.True(casters[i].gameObject.activeSelf && casters[i].selfShadows);
+                }
                 Assert.Equal(0, GameManager.Dungeon.CurrentFloor);
 
                 game.Do("key Space");
@@ -184,52 +190,6 @@ namespace TelriVik.Tests
                 intensities.Add(light.intensity);
             }
             Assert.True(intensities.Count > 100);
-            Assert.Empty(PlayerLoop.Exceptions);
-        }
-
-        [Fact]
-        public void The_shadow_generator_makes_one_caster_per_outline_of_the_tilemaps_walls()
-        {
-            PlayerLoop.Reset();
-            CompositeCollider2D composite = null;
-            SceneManager.RegisterScene("ShadowTest", () =>
-            {
-                GameObject walls = Child(null, "Walls", typeof(Tilemap), typeof(CompositeCollider2D));
-                composite = walls.GetComponent<CompositeCollider2D>();
-                var tilemap = walls.GetComponent<Tilemap>();
-                var wall = ScriptableObject.CreateInstance<Tile>();
-                wall.colliderType = Tile.ColliderType.Grid;
-                var floor = ScriptableObject.CreateInstance<Tile>();
-                floor.colliderType = Tile.ColliderType.None;
-                // A 5x5 ring with a floor cell inside (two outlines), and a separate 2x1 block (one outline).
-                for (int x = 0; x < 5; x++)
-                {
-                    for (int y = 0; y < 5; y++)
-                    {
-                        bool inside = x > 0 && x < 4 && y > 0 && y < 4;
-                        tilemap.SetTile(new Vector3Int(x, y, 0), inside ? floor : wall);
-                    }
-                }
-                tilemap.SetTile(new Vector3Int(8, 0, 0), wall);
-                tilemap.SetTile(new Vector3Int(9, 0, 0), wall);
-            });
-            SceneManager.LoadScene("ShadowTest");
-            PlayerLoop.Tick();
-
-            ShadowCaster2DGeneratorCustom.GenerateTilemapShadowCasters(composite, true);
-
-            Assert.Equal(3, composite.pathCount);
-            var casters = composite.GetComponentsInChildren<ShadowCaster2D>();
-            Assert.Equal(3, casters.Length);
-            var points = new List<Vector2>();
-            for (int i = 0; i < 3; i++)
-            {
-                composite.GetPath(i, points);
-                Assert.Equal(4, points.Count);
-                Assert.Equal(points.Select(p => new Vector3(p.x, p.y, 0)), casters[i].shapePath);
-                Assert.True(casters[i].selfShadows);
-            }
-            Assert.Contains(casters, c => c.shapePath.Contains(new Vector3(10, 1, 0)));
             Assert.Empty(PlayerLoop.Exceptions);
         }
 

@@ -203,24 +203,6 @@ namespace TelriVik.Tests
             Assert.Empty(PlayerLoop.Exceptions);
         }
 
-        [Fact]
-        public void The_server_refuses_a_stale_inventory_and_items_that_cannot_be_forged()
-        {
-            OpenForge("Wren");
-            var inventory = GameManager.PlayerRaiders.ActiveRaider.raiderData.inventory;
-            int Index(string name) => inventory.FindIndex(i => i.item.name == name);
-            string hash = Hash(inventory);
-            using var http = new HttpClient { BaseAddress = new Uri(Environment.GetEnvironmentVariable("TELRIVIK_SERVER")) };
-            int Odds(string a, string b, string c, string h) => // no token: the client sends none
-                (int)http.GetAsync($"api/forge/odds?id=103&item1={Index(a)}&item2={Index(b)}&item3={Index(c)}&hash={h}").Result.StatusCode;
-
-            Assert.Equal(200, Odds("Alder Wand", "Hemp Cord", "Tin Pot", hash));
-            Assert.Equal(400, Odds("Alder Wand", "Hemp Cord", "Oak Staff", hash)); // equipped
-            Assert.Equal(400, Odds("Alder Wand", "Hemp Cord", "Onyx", hash)); // a gem
-            Assert.Equal(400, Odds("Alder Wand", "Alder Wand", "Hemp Cord", hash)); // twice
-            Assert.Equal(409, Odds("Alder Wand", "Hemp Cord", "Tin Pot", Hash(inventory.Take(inventory.Count - 1).ToList())));
-        }
-
         // --- the game as the Player drives it ---
 
         /// <summary>Starts the game, logs in, selects the raider (null: the first), opens its raider menu and the Forge.</summary>

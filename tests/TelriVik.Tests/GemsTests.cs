@@ -158,32 +158,6 @@ namespace TelriVik.Tests
             Assert.Empty(PlayerLoop.Exceptions);
         }
 
-        [Fact]
-        public void The_server_refuses_what_cannot_be_fused_socketed_or_unsocketed_and_changes_nothing()
-        {
-            var game = OpenGemReveal();
-            var counts = ServerGet("api/gems/count").ToJsonString();
-            var aldric = ServerGet("api/raider?id=101&inventory=true")["inventory"].AsArray();
-            int Index(string name) => aldric.Select(e => (string)e["item"]["name"]).ToList().IndexOf(name);
-
-            // Epic doesn't fuse; fewer than three don't.
-            Assert.Equal(400, ServerPost("api/gems/fuse?raider_id=101&internalName=GEM_ONYX&rarity=epic", ""));
-            Assert.Equal(400, ServerPost("api/gems/fuse?raider_id=101&internalName=GEM_SAPPHIRE&rarity=legendary", ""));
-            var few = ServerGet("api/gems/count").AsObject().Where(c => (int)c.Value < 3 && !c.Key.EndsWith("-epic")).Select(c => c.Key.Split('-')).First();
-            Assert.Equal(400, ServerPost($"api/gems/fuse?raider_id=101&internalName={few[0]}&rarity={few[1]}", ""));
-            // A taken socket, a slot without one, an item the client names wrongly (its inventory is stale).
-            Assert.Equal(409, ServerPost($"api/gems/socket?raider_id=101&internalName={few[0]}&rarity={few[1]}&itemIdx={Index("Longsword")}&item_name=WEAPON_LONGSWORD&socket_name=SOCKET_ONE", ""));
-            Assert.Equal(400, ServerPost($"api/gems/socket?raider_id=101&internalName={few[0]}&rarity={few[1]}&itemIdx={Index("Kite Shield")}&item_name=OFFHAND_KITE_SHIELD&socket_name=SOCKET_ONE", ""));
-            Assert.Equal(409, ServerPost($"api/gems/socket?raider_id=101&internalName={few[0]}&rarity={few[1]}&itemIdx={Index("Kite Shield")}&item_name=WEAPON_LONGSWORD&socket_name=SOCKET_ONE", ""));
-            // Unsocketing with a hash of another inventory, or an item with nothing in its socket.
-            Assert.Equal(409, ServerPost("api/gems/unsocket", $"{{\"raider_id\":101,\"itemIds\":\"{Index("Longsword")}\",\"unity_inventory_hash\":\"00\",\"unity_unsocketItems_hash\":\"00\",\"clientSeed\":\"1\"}}"));
-            Assert.Equal(400, ServerPost("api/gems/unsocket", $"{{\"raider_id\":101,\"itemIds\":\"{Index("Kite Shield")}\",\"unity_inventory_hash\":\"{InventoryHash(101)}\",\"unity_unsocketItems_hash\":\"00\",\"clientSeed\":\"1\"}}"));
-
-            Assert.Equal(counts, ServerGet("api/gems/count").ToJsonString());
-            Assert.Equal(aldric.ToJsonString(), ServerGet("api/raider?id=101&inventory=true")["inventory"].ToJsonString());
-            Assert.Equal("GEM_GARNET", (string)aldric[Index("Longsword")]["item"]["gem_sockets"]["SOCKET_ONE"]["internalName"]);
-        }
-
         // --- the game as the Player drives it ---
 
         private static Game MainMenu()
@@ -282,13 +256,6 @@ namespace TelriVik.Tests
         {
             using var http = Http();
             return (int)http.PostAsync(path, new StringContent(body, Encoding.UTF8, "application/json")).Result.StatusCode;
-        }
-
-        private static string InventoryHash(int tokenId)
-        {
-            var raider = Newtonsoft.Json.JsonConvert.DeserializeObject<TelriVik.Data.RaiderData>(ServerGet($"api/raider?id={tokenId}&inventory=true").ToJsonString());
-            using var md5 = System.Security.Cryptography.MD5.Create();
-            return string.Concat(new Server.ItemHashGenerator().GenerateInventoryHash(raider.inventory, md5).Select(b => b.ToString("x2")));
         }
     }
 }

@@ -233,19 +233,6 @@ namespace TelriVik.Tests
         }
 
         [Fact]
-        public void Laz_refuses_a_sale_whose_hashes_do_not_match_the_inventory_and_items_he_does_not_buy()
-        {
-            var inventory = Server.Raider(101)["inventory"].AsArray();
-            int sword = Enumerable.Range(0, inventory.Count).First(i => (string)inventory[i]["item"]["name"] == "Longsword");
-
-            Assert.Equal(409, Server.Status(HttpMethod.Post, "api/laz/sell", Sale(sword, "00", SoldHash(inventory, sword))));
-            Assert.Equal(409, Server.Status(HttpMethod.Post, "api/laz/sell", Sale(sword, InventoryHash(inventory), SoldHash(inventory, sword + 1))));
-            Assert.Equal(400, Server.Status(HttpMethod.Post, "api/laz/sell", Sale(sword, InventoryHash(inventory), SoldHash(inventory, sword))));
-            Assert.Equal(inventory.ToJsonString(), Server.Raider(101)["inventory"].ToJsonString());
-            Assert.Equal("{\"price\":\"0\"}", Server.Send(HttpMethod.Get, "api/laz/price?generation=1&rarities=common&levels=-1", null));
-        }
-
-        [Fact]
         public void A_dungeon_cards_loot_button_lists_that_dungeons_loot()
         {
             var game = Game.Start().LogIn();

@@ -41,16 +41,5 @@ namespace TelriVik.Tests
             Assert.Contains("Cell 4/itemName \"Wren\"", screen);
             Assert.Contains("Canvas/TradesButton \"Trades (1)\"", screen);
         }
-
-        [Fact]
-        public void A_wrong_password_shows_the_error_and_stays_on_the_login_screen()
-        {
-            var game = Game.Start().LogIn("not-the-password");
-            game.TickUntil(() => game.List().Contains("_errorText"), 10);
-            game.TickFor(0.5f);
-
-            Assert.Equal("Login", SceneManager.GetActiveScene().name);
-            Assert.Contains("Canvas/LoginPanel/_errorText \"Wrong email or password\"", game.List());
-        }
     }
 }

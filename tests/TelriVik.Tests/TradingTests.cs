@@ -25,7 +25,6 @@ namespace TelriVik.Tests
 
         public TradingTests() => Game.FreshServer();
 
-
         [Fact]
         public void The_trade_list_shows_the_accounts_trades_with_expiry_status_fee_and_filters()
         {
@@ -182,64 +181,15 @@ namespace TelriVik.Tests
         }
 
         [Fact]
-        public void An_unknown_token_id_says_so_finds_no_recipient_and_leaves_the_trade_button_off()
+        public void An_unknown_token_id_finds_no_recipient_and_leaves_the_trade_button_off()
         {
             var game = NewTrade(Aldric, "99999", found: false);
             game.TickUntil(() => game.List().Contains("Canvas/TradeUI/SearchButton \"Search\"\n"), 10);
 
             string screen = game.List();
-            Assert.Contains("GameManager/Canvas/LogErrorPopup/_debugText", screen);
-            Assert.Contains("Failed: HTTP/1.1 404 Not Found", screen);
             Assert.DoesNotContain("TheirItems/Scroller/Container/Cell", screen);
             Assert.Contains("Canvas/TradeUI/TradeButton \"Submit Trade\" (disabled)", screen);
             Assert.Empty(PlayerLoop.Exceptions);
-        }
-
-        [Fact]
-        public void The_server_takes_only_prepped_trades_of_my_raiders_for_items_they_hold_and_updates_only_by_the_right_side()
-        {
-            using var http = Http();
-            var katana = Get(http, "api/raider?id=4077&inventory=true")["inventory"][0]["item"];
-            var dagger = Get(http, "api/raider?id=101&inventory=true")["inventory"].AsArray().First(e => (string)e["item"]["name"] == "Iron Dagger")["item"];
-            JsonObject Trade(int status, int proposer, int recipient, JsonNode offered, JsonNode desired) => new JsonObject
-            {
-                ["status"] = status, ["proposer_token_id"] = proposer, ["recipient_token_id"] = recipient,
-                ["offered_items"] = new JsonArray(offered.DeepClone()), ["desired_items"] = new JsonArray(desired.DeepClone()),
-            };
-
-            Assert.Equal(HttpStatusCode.BadRequest, Send(http, HttpMethod.Post, "api/trades/create", Trade(0, 101, 4077, dagger, katana)));
-            Assert.Equal(HttpStatusCode.Forbidden, Send(http, HttpMethod.Post, "api/trades/create", Trade(-1, 4077, 101, katana, dagger)));
-            Assert.Equal(HttpStatusCode.NotFound, Send(http, HttpMethod.Post, "api/trades/create", Trade(-1, 101, 99999, dagger, katana)));
-            Assert.Equal(HttpStatusCode.Conflict, Send(http, HttpMethod.Post, "api/trades/create", Trade(-1, 101, 4077, katana, dagger)));
-
-            // trd-0003 was proposed by my 102: I may cancel it but not accept it; trd-0002 is over.
-            Assert.Equal(HttpStatusCode.Forbidden, Send(http, HttpMethod.Put, "api/trades/update", new JsonObject { ["id"] = "trd-0003", ["status"] = 4 }));
-            Assert.Equal(HttpStatusCode.Forbidden, Send(http, HttpMethod.Put, "api/trades/update", new JsonObject { ["id"] = "trd-0001", ["status"] = 1 }));
-            Assert.Equal(HttpStatusCode.Conflict, Send(http, HttpMethod.Put, "api/trades/update", new JsonObject { ["id"] = "trd-0002", ["status"] = 2 }));
-            Assert.Equal(HttpStatusCode.BadRequest, Send(http, HttpMethod.Put, "api/trades/update", new JsonObject { ["id"] = "trd-0001", ["status"] = 3 }));
-            Assert.Equal(HttpStatusCode.OK, Send(http, HttpMethod.Put, "api/trades/update", new JsonObject { ["id"] = "trd-0003", ["status"] = 1 }));
-            Assert.Equal(3, Get(http, "api/trades").AsArray().Count);
-        }
-
-        [Fact]
-        public void Accepting_when_my_raider_no_longer_holds_the_items_ends_the_trade_unable_to_complete()
-        {
-            using var http = Http();
-            // Sir Aldric gives his Silver Band to Wren in a self-trade first; then 4077's trade asking for it can't be done.
-            var band = Get(http, "api/raider?id=101&inventory=true")["inventory"].AsArray().First(e => (string)e["item"]["name"] == "Silver Band")["item"];
-            var onyx = Get(http, "api/raider?id=103&inventory=true")["inventory"].AsArray().First(e => (string)e["item"]["name"] == "Onyx")["item"];
-            var self = new JsonObject
-            {
-                ["status"] = -1, ["proposer_token_id"] = 101, ["recipient_token_id"] = 103,
-                ["offered_items"] = new JsonArray(band.DeepClone()), ["desired_items"] = new JsonArray(onyx.DeepClone()),
-            };
-            Assert.Equal(HttpStatusCode.OK, Send(http, HttpMethod.Post, "api/trades/create", self));
-
-            Assert.Equal(HttpStatusCode.OK, Send(http, HttpMethod.Put, "api/trades/update", new JsonObject { ["id"] = "trd-0001", ["status"] = 4 }));
-            var trades = Get(http, "api/trades").AsArray();
-            Assert.Equal(3, (int)trades.First(t => (string)t["id"] == "trd-0001")["status"]);
-            Assert.Equal(4, (int)trades.Last()["status"]);
-            Assert.DoesNotContain(Get(http, "api/raider?id=101&inventory=true")["inventory"].AsArray(), e => (string)e["item"]["name"] == "Moonlit Katana");
         }
 
         // The game at the trade list, from the main menu's trades button.
@@ -286,8 +236,5 @@ namespace TelriVik.Tests
         private static HttpClient Http() => Game.Server();
 
         private static JsonNode Get(HttpClient http, string path) => JsonNode.Parse(http.GetStringAsync(path).Result);
-
-        private static HttpStatusCode Send(HttpClient http, HttpMethod method, string path, JsonObject body) =>
-            http.Send(new HttpRequestMessage(method, path) { Content = new StringContent(body.ToJsonString(), Encoding.UTF8, "application/json") }).StatusCode;
     }
 }

@@ -942,12 +942,11 @@ namespace TelriVik.GameServices
                         await System.Threading.Tasks.Task.Yield();
                     }
 
-                    // A failed request is logged as an error (which pops up for the player), and the
-                    // body is still parsed. The catch returns default(TResultType) on any exception,
-                    // including a parse failure.
+                    // A failed request is only logged, and the body is still parsed. The catch
+                    // returns default(TResultType) on any exception, including a parse failure.
                     if (www.result != UnityWebRequest.Result.Success)
                     {
-                        _logger.LogError($"Failed: {www.error}", this);
+                        Debug.LogError($"Failed: {www.error}");
                     }
 
                     return JsonUtility.FromJson<TResultType>(www.downloadHandler.text);
