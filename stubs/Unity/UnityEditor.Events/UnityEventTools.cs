@@ -11,9 +11,6 @@ namespace UnityEditor.Events
         public static void AddPersistentListener(UnityEventBase unityEvent, UnityAction call) =>
             unityEvent.AddPersistentCall(Target(call), call.Method.Name);
 
-        public static void AddIntPersistentListener(UnityEventBase unityEvent, UnityAction<int> call, int argument) =>
-            unityEvent.AddPersistentCall(Target(call), call.Method.Name, hasArgument: true, intArgument: argument);
-
         public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument) =>
             unityEvent.AddPersistentCall(Target(call), call.Method.Name, boolArgument: argument);
 

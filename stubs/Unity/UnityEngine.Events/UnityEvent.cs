@@ -22,17 +22,14 @@ namespace UnityEngine.Events
             public Object target;
             public string methodName;
             public bool hasArgument;
-            public int intArgument;
             public bool boolArgument;
-            public bool isBool;
         }
 
-        internal void AddPersistentCall(Object target, string methodName, bool hasArgument = false, int intArgument = 0, bool? boolArgument = null)
+        internal void AddPersistentCall(Object target, string methodName, bool? boolArgument = null)
         {
             (m_PersistentCalls ??= new List<PersistentCall>()).Add(new PersistentCall
             {
-                target = target, methodName = methodName, hasArgument = hasArgument || boolArgument.HasValue, intArgument = intArgument,
-                isBool = boolArgument.HasValue, boolArgument = boolArgument ?? false,
+                target = target, methodName = methodName, hasArgument = boolArgument.HasValue, boolArgument = boolArgument ?? false,
             });
         }
 
@@ -46,7 +43,7 @@ namespace UnityEngine.Events
             foreach (PersistentCall call in m_PersistentCalls.ToArray())
             {
                 if (call.target == null) continue;
-                object[] args = !call.hasArgument ? Array.Empty<object>() : new object[] { call.isBool ? call.boolArgument : (object)call.intArgument };
+                object[] args = !call.hasArgument ? Array.Empty<object>() : new object[] { call.boolArgument };
                 System.Reflection.MethodInfo method = Array.Find(call.target.GetType().GetMethods(),
                     m => m.Name == call.methodName && m.GetParameters().Length == args.Length);
                 try

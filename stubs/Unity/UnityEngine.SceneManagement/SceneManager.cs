@@ -59,10 +59,8 @@ namespace UnityEngine.SceneManagement
         internal static Scene SceneForNewObjects => _loading.handle != 0 ? _loading : _active;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityAction<Scene> sceneUnloaded;
 
         public static int sceneCount => Loaded.Count;
-        public static int sceneCountInBuildSettings => Registry.Count;
 
         /// <summary>Stand-in API: adds a scene to the build list; its build index is its place in the list.</summary>
         public static void RegisterScene(string name, Action build)
@@ -74,13 +72,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() => _active;
         public static Scene GetSceneAt(int index) => Loaded[index];
         public static Scene GetSceneByName(string name) => Loaded.FirstOrDefault(s => s.name == name);
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            _active = scene;
-            return true;
-        }
 
         /// <summary>Loads at the start of the next frame, as Unity does.</summary>
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Queue(IndexOf(sceneName), mode);
@@ -174,7 +165,6 @@ namespace UnityEngine.SceneManagement
             foreach (GameObject root in scene.GetRootGameObjects()) root.DestroyNow();
             Loaded.RemoveAll(s => s.handle == scene.handle);
             if (_active.handle == scene.handle) _active = Loaded.FirstOrDefault();
-            sceneUnloaded?.Invoke(scene);
             op.Complete();
             return op;
         }

@@ -29,9 +29,6 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) => _bools[StringToHash(name)] = value;
 
-        /// <summary>Reads a bool or trigger parameter (false when never set).</summary>
-        public bool GetBool(string name) => _bools.TryGetValue(StringToHash(name), out bool v) && v;
-
         public void Play(string stateName) => _playedState = stateName;
     }
 }

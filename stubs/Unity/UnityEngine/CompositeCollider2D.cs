@@ -83,12 +83,5 @@ namespace UnityEngine
             points.AddRange(m_Paths[index].points);
             return m_Paths[index].points.Length;
         }
-
-        /// <summary>Stand-in API: sets the outlines (in Unity they come from the merged tile colliders).</summary>
-        public void SetPaths(params Vector2[][] paths)
-        {
-            m_Paths.Clear();
-            foreach (Vector2[] p in paths) m_Paths.Add(new Path { points = (Vector2[])p.Clone() });
-        }
     }
 }

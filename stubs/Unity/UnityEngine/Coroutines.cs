@@ -45,8 +45,6 @@ namespace UnityEngine
                     return endOfFrame && (!_yieldedAtEndOfFrame || PlayerLoop.Frame > _yieldFrame);
                 case WaitForSeconds _:
                     return !endOfFrame && PlayerLoop.Frame > _yieldFrame && Time.time >= _resumeTime;
-                case WaitForSecondsRealtime _:
-                    return !endOfFrame && PlayerLoop.Frame > _yieldFrame && Time.realtimeSinceStartup >= _resumeTime;
                 case Coroutine other:
                     return !endOfFrame && other.done;
                 case AsyncOperation op:
@@ -84,7 +82,7 @@ namespace UnityEngine
                     continue;
                 }
                 object yielded = top.Current;
-                // A custom instruction (WaitUntil, WaitWhile, ...) is first asked the next frame, after Update.
+                // A custom instruction (WaitUntil, ...) is first asked the next frame, after Update.
                 if (yielded is IEnumerator nested && !(yielded is CustomYieldInstruction))
                 {
                     _stack.Push(nested);
@@ -94,7 +92,6 @@ namespace UnityEngine
                 _yieldFrame = PlayerLoop.Frame;
                 _yieldedAtEndOfFrame = PlayerLoop.InEndOfFrame;
                 if (yielded is WaitForSeconds w) _resumeTime = Time.time + w.seconds;
-                if (yielded is WaitForSecondsRealtime wr) _resumeTime = Time.realtimeSinceStartup + wr.waitTime;
                 return;
             }
             done = true;
@@ -118,36 +115,11 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        public float waitTime { get; set; }
-        private float _until = -1f;
-        public WaitForSecondsRealtime(float time) => waitTime = time;
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (_until < 0f) _until = Time.realtimeSinceStartup + waitTime;
-                if (Time.realtimeSinceStartup < _until) return true;
-                _until = -1f;
-                return false;
-            }
-        }
-    }
-
     public sealed class WaitUntil : CustomYieldInstruction
     {
         private readonly Func<bool> _predicate;
         public WaitUntil(Func<bool> predicate) => _predicate = predicate;
         public override bool keepWaiting => !_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-        public WaitWhile(Func<bool> predicate) => _predicate = predicate;
-        public override bool keepWaiting => _predicate();
     }
 
     public class AsyncOperation : YieldInstruction
@@ -157,7 +129,6 @@ namespace UnityEngine
 
         public bool isDone { get; private set; }
         public float progress => isDone ? 1f : _progress;
-        public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
 
         public event Action<AsyncOperation> completed

@@ -1,6 +1,6 @@
 // Stand-in for Unity: UnityEngine.Input (only what the game calls). There is no keyboard or mouse:
-// the Player presses keys and buttons through PressKey / PressMouseButton, and each press counts
-// as down (and held) for exactly one frame, the tick after the call.
+// the Player presses keys through PressKey, and each press counts as down (and held) for exactly
+// one frame, the tick after the call.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,31 +9,23 @@ namespace UnityEngine
     {
         private static readonly object Gate = new object();
         private static readonly List<KeyCode> PendingKeys = new List<KeyCode>();
-        private static readonly HashSet<int> PendingButtons = new HashSet<int>();
         private static readonly List<KeyCode> KeysDown = new List<KeyCode>();
-        private static readonly HashSet<int> ButtonsDown = new HashSet<int>();
 
-        public static bool anyKeyDown => KeysDown.Count > 0 || ButtonsDown.Count > 0;
+        public static bool anyKeyDown => KeysDown.Count > 0;
 
         public static bool GetKeyDown(KeyCode key) => key != KeyCode.None && KeysDown.Contains(key);
 
         // A press lasts one frame, so a key is held exactly in the frame it went down.
         public static bool GetKey(KeyCode key) => key != KeyCode.None && KeysDown.Contains(key);
 
-        public static bool GetMouseButtonDown(int button) => ButtonsDown.Contains(button);
+        // No mouse: no button ever goes down.
+        public static bool GetMouseButtonDown(int button) => false;
 
         // Stand-in API (not Unity's): the key counts as pressed during the next frame.
         public static void PressKey(KeyCode key)
         {
             lock (Gate)
                 PendingKeys.Add(key);
-        }
-
-        // Stand-in API (not Unity's): the mouse button (0 = left) counts as pressed during the next frame.
-        public static void PressMouseButton(int button)
-        {
-            lock (Gate)
-                PendingButtons.Add(button);
         }
 
         // The keys pressed this frame, in press order (the loop turns them into OnGUI key events).
@@ -46,14 +38,10 @@ namespace UnityEngine
             lock (Gate)
             {
                 KeysDown.Clear();
-                ButtonsDown.Clear();
                 foreach (KeyCode key in PendingKeys)
                     if (!KeysDown.Contains(key))
                         KeysDown.Add(key);
-                foreach (int button in PendingButtons)
-                    ButtonsDown.Add(button);
                 PendingKeys.Clear();
-                PendingButtons.Clear();
             }
         }
 
@@ -63,7 +51,6 @@ namespace UnityEngine
             lock (Gate)
             {
                 KeysDown.Clear();
-                ButtonsDown.Clear();
             }
         }
     }

@@ -106,12 +106,9 @@ namespace UnityEngine
             coroutines.Clear();
         }
 
-        public void Invoke(string methodName, float time) => PlayerLoop.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => PlayerLoop.AddInvoke(this, methodName, time, repeatRate);
+        public void Invoke(string methodName, float time) => PlayerLoop.AddInvoke(this, methodName, time);
         public void CancelInvoke() => PlayerLoop.CancelInvokes(this, null);
         public void CancelInvoke(string methodName) => PlayerLoop.CancelInvokes(this, methodName);
-        public bool IsInvoking(string methodName) => PlayerLoop.HasInvoke(this, methodName);
-        public bool IsInvoking() => PlayerLoop.HasInvoke(this, null);
 
         public static void print(object message) => Debug.Log(message);
     }

@@ -22,8 +22,6 @@ namespace UnityEngine
         internal virtual string GetName() => _name;
         internal virtual void SetName(string value) => _name = value ?? "";
 
-        public int GetInstanceID() => _id;
-
         public override string ToString() => $"{name} ({GetType().FullName})";
         public override bool Equals(object other) => ReferenceEquals(this, other) || (other is null && destroyed);
         public override int GetHashCode() => _id;

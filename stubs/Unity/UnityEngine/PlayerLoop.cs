@@ -26,7 +26,6 @@ namespace UnityEngine
             public MonoBehaviour Target;
             public string Method;
             public float Time;
-            public float Repeat;
         }
 
         private static readonly LoopContext Context = new LoopContext();
@@ -185,16 +184,13 @@ namespace UnityEngine
             }
         }
 
-        internal static void AddInvoke(MonoBehaviour target, string method, float delay, float repeat)
+        internal static void AddInvoke(MonoBehaviour target, string method, float delay)
         {
-            Invokes.Add(new PendingInvoke { Target = target, Method = method, Time = Time.time + delay, Repeat = repeat });
+            Invokes.Add(new PendingInvoke { Target = target, Method = method, Time = Time.time + delay });
         }
 
         internal static void CancelInvokes(MonoBehaviour target, string method) =>
             Invokes.RemoveAll(i => i.Target == target && (method == null || i.Method == method));
-
-        internal static bool HasInvoke(MonoBehaviour target, string method) =>
-            Invokes.Any(i => i.Target == target && (method == null || i.Method == method));
 
         private static void RunInvokes()
         {
@@ -206,8 +202,7 @@ namespace UnityEngine
                     Invokes.Remove(inv);
                     continue;
                 }
-                if (inv.Repeat > 0f) inv.Time += inv.Repeat;
-                else Invokes.Remove(inv);
+                Invokes.Remove(inv);
                 MethodInfo m = Messages.Find(inv.Target.GetType(), inv.Method);
                 if (m == null) Debug.LogError($"Trying to Invoke method: {inv.Target.GetType().Name}.{inv.Method} couldn't be called.");
                 else Call(inv.Target, m);

@@ -23,7 +23,6 @@ namespace UnityEngine
         public int childCount => Children.Count;
 
         public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
-        public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
         public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
 
         public Vector3 lossyScale => _parent == null ? m_LocalScale : Vector3.Scale(_parent.lossyScale, m_LocalScale);
@@ -41,7 +40,6 @@ namespace UnityEngine
         }
 
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => m_LocalRotation = Quaternion.Euler(value); }
         public Vector3 up => rotation * Vector3.up;
         public Vector3 right => rotation * Vector3.right;
 
@@ -135,8 +133,6 @@ namespace UnityEngine
             return current;
         }
 
-        public int GetSiblingIndex() => _parent == null ? 0 : _parent.Children.IndexOf(this);
-
         public void SetSiblingIndex(int index)
         {
             if (_parent == null) return;
@@ -146,15 +142,6 @@ namespace UnityEngine
 
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        public bool IsChildOf(Transform other)
-        {
-            for (Transform t = this; t != null; t = t._parent)
-            {
-                if (t == other) return true;
-            }
-            return false;
-        }
 
         public IEnumerator GetEnumerator() => new List<Transform>(Children).GetEnumerator();
     }

@@ -74,8 +74,6 @@ namespace BestHTTP.SocketIO3
             });
         }
 
-        internal bool IsClosed => _closed;
-
         internal Uri ConnectUri()
         {
             var query = string.Join("&", (_options.AdditionalQueryParams ?? new ObservableDictionary<string, string>())
