@@ -118,19 +118,7 @@ namespace TelriVik.Player
         /// <summary>The results: runs left, and per raider (tabs when several) the loot found and the xp gained.</summary>
         private static AutoRunResultsPopup ResultsPopup(Transform parent, Transform prefabs)
         {
-            var cell = Child<AutorunResultCellView>(prefabs, "AutorunResultCell");
-            Transform c = cell.transform;
-            cell.iconImage = Child<Image>(c, "Icon");
-            cell.borderImage = Child<Image>(c, "Border");
-            cell.itemName = Child<TextMeshProUGUI>(c, "Name");
-            cell.level = Child<TextMeshProUGUI>(c, "Level");
-            cell.rarity = Child<TextMeshProUGUI>(c, "Rarity");
-            cell.strengthText = Child<TextMeshProUGUI>(c, "Strength");
-            cell.intelligenceText = Child<TextMeshProUGUI>(c, "Intelligence");
-            cell.agilityText = Child<TextMeshProUGUI>(c, "Agility");
-            cell.wisdomText = Child<TextMeshProUGUI>(c, "Wisdom");
-            cell.charmText = Child<TextMeshProUGUI>(c, "Charm");
-            cell.luckText = Child<TextMeshProUGUI>(c, "Luck");
+            var cell = ItemRow(Child<AutorunResultCellView>(prefabs, "AutorunResultCell"));
 
             var results = Child<AutoRunResultsPopup>(parent, "AutorunResults");
             Transform t = results.transform;

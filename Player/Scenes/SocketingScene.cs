@@ -147,19 +147,7 @@ namespace TelriVik.Player
         /// <summary>An item row: name, level, rarity, stats and icon; a clickable one (a list's prefab) selects the item.</summary>
         private static TradeCellView ItemCell(Transform parent, string name, bool clickable)
         {
-            var cell = Child(parent, name, typeof(Image), typeof(TradeCellView)).GetComponent<TradeCellView>();
-            Transform t = cell.transform;
-            cell.itemName = Child<TextMeshProUGUI>(t, "Name");
-            cell.level = Child<TextMeshProUGUI>(t, "Level");
-            cell.rarity = Child<TextMeshProUGUI>(t, "Rarity");
-            cell.strengthText = Child<TextMeshProUGUI>(t, "Strength");
-            cell.intelligenceText = Child<TextMeshProUGUI>(t, "Intelligence");
-            cell.agilityText = Child<TextMeshProUGUI>(t, "Agility");
-            cell.wisdomText = Child<TextMeshProUGUI>(t, "Wisdom");
-            cell.charmText = Child<TextMeshProUGUI>(t, "Charm");
-            cell.luckText = Child<TextMeshProUGUI>(t, "Luck");
-            cell.iconImage = Child<Image>(t, "Icon");
-            cell.borderImage = Child<Image>(t, "Border");
+            var cell = ItemRow(Child(parent, name, typeof(Image), typeof(TradeCellView)).GetComponent<TradeCellView>());
             if (clickable)
             {
                 UnityEventTools.AddPersistentListener(cell.gameObject.AddComponent<Button>().onClick, cell.CellButtonFixedInteger_OnClick);

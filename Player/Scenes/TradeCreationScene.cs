@@ -82,18 +82,7 @@ namespace TelriVik.Player
         {
             var cell = Child(prefabs, "ItemCell", typeof(Image), typeof(Button), typeof(TradeCellView)).GetComponent<TradeCellView>();
             UnityEventTools.AddPersistentListener(cell.GetComponent<Button>().onClick, cell.CellButtonFixedInteger_OnClick);
-            cell.itemName = Child<TextMeshProUGUI>(cell.transform, "itemName");
-            cell.level = Child<TextMeshProUGUI>(cell.transform, "level");
-            cell.rarity = Child<TextMeshProUGUI>(cell.transform, "rarity");
-            cell.strengthText = Child<TextMeshProUGUI>(cell.transform, "strength");
-            cell.intelligenceText = Child<TextMeshProUGUI>(cell.transform, "intelligence");
-            cell.agilityText = Child<TextMeshProUGUI>(cell.transform, "agility");
-            cell.wisdomText = Child<TextMeshProUGUI>(cell.transform, "wisdom");
-            cell.charmText = Child<TextMeshProUGUI>(cell.transform, "charm");
-            cell.luckText = Child<TextMeshProUGUI>(cell.transform, "luck");
-            cell.iconImage = Child<Image>(cell.transform, "Icon");
-            cell.borderImage = Child<Image>(cell.transform, "Border");
-            return cell;
+            return ItemRow(cell);
         }
     }
 }
