@@ -71,14 +71,8 @@ namespace GameServer
                 await Task.Delay(delay);
                 lock (state.Gate)
                 {
-                    var error = ForgeRules.Materials(state, body["id"]?.ToString(),
-                        new[] { body["item1"], body["item2"], body["item3"] }.Select(n => n?.ToString()).ToArray(),
-                        (string)body["hash"], out var raider, out var items);
-                    var recipe = error == null ? ForgeRules.Recipe(recipes, minLevel, raider, (string)body["item_name"], (string)body["item_slot"]) : null;
-                    if (error == null && recipe == null)
-                    {
-                        error = Error(400, "UNKNOWN_RECIPE");
-                    }
+                    var error = ForgeRules.Check(state, body, new[] { body["item1"], body["item2"], body["item3"] }.Select(n => n?.ToString()).ToArray(),
+                        (string)body["hash"], massForge: false, recipes, minLevel, out var raider, out var items, out var recipe);
                     if (error != null)
                     {
                         return error;
@@ -127,17 +121,8 @@ namespace GameServer
                 lock (state.Gate)
                 {
                     var indices = ((string)body["itemIds"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries);
-                    var error = ForgeRules.Materials(state, body["id"]?.ToString(), indices, (string)body["unity_inventory_hash"],
-                        out var raider, out var items);
-                    if (error == null && ForgeRules.SelectedHash(raider, items) != (string)body["unity_forgeItems_hash"])
-                    {
-                        error = Error(409, "SELECTED_ITEMS_OUT_OF_SYNC");
-                    }
-                    var recipe = error == null ? ForgeRules.Recipe(recipes, minLevel, raider, (string)body["item_name"], (string)body["item_slot"]) : null;
-                    if (error == null && recipe == null)
-                    {
-                        error = Error(400, "UNKNOWN_RECIPE");
-                    }
+                    var error = ForgeRules.Check(state, body, indices, (string)body["unity_inventory_hash"], massForge: true, recipes, minLevel,
+                        out var raider, out var items, out var recipe);
                     if (error != null)
                     {
                         return error;
@@ -230,6 +215,25 @@ namespace GameServer
                     }
                 }
                 return null;
+            }
+
+            // What both forges check: the materials (Materials), for a mass forge the selected items' hash too, then the
+            // recipe the body names (item_name, item_slot). Returns the error to answer, or null.
+            public static IResult Check(State state, JsonObject body, string[] positions, string hash, bool massForge,
+                JsonObject recipes, JsonObject minLevel, out JsonObject raider, out List<int> items, out JsonObject recipe)
+            {
+                recipe = null;
+                var error = Materials(state, body["id"]?.ToString(), positions, hash, out raider, out items);
+                if (error == null && massForge && SelectedHash(raider, items) != (string)body["unity_forgeItems_hash"])
+                {
+                    error = Error(409, "SELECTED_ITEMS_OUT_OF_SYNC");
+                }
+                if (error != null)
+                {
+                    return error;
+                }
+                recipe = Recipe(recipes, minLevel, raider, (string)body["item_name"], (string)body["item_slot"]);
+                return recipe == null ? Error(400, "UNKNOWN_RECIPE") : null;
             }
 
             // The recipe of that name and slot among the categories the raider's level opens, or null.
