@@ -3,7 +3,7 @@
 // sends a side the changes it has not seen yet) and the duel_result (a ranked one moves both raiders' reputation). The
 // server plays the other side with the seeded raider (seed "duels"): it is matched to a queued raider after
 // queueSeconds, joins a room nobody joined after roomSeconds, and attacks on its turn; seeded standing rooms can be
-// joined by their code. Simple rules of our own, as in [combat]: fixed damage per action, fixed heals per potion.
+// joined by their code. Simple rules of our own, as in Endpoints.Combat.cs: fixed damage per action and heals per potion.
 using System.Security.Cryptography;
 using System.Text.Json.Nodes;
 using static GameServer.Http;

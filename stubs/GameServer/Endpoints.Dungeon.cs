@@ -1,6 +1,6 @@
 // Stand-in for the game's server: the dungeon area — starting a raid (solo, party), abandoning one, and the dungeon
 // instance each raid's secret names, answered over the socket hub (Sockets.cs) as the client's DungeonDataManager
-// reads it: intro, explore (its floors are client-side), combat (the [combat] area adds the "combat" action), loot_result.
+// reads it: intro, explore (its floors are client-side), combat (its action is in Endpoints.Combat.cs), loot_result.
 using System.Text.Json.Nodes;
 using static GameServer.Http;
 
@@ -38,8 +38,8 @@ namespace GameServer
         public static readonly Dictionary<string, DungeonInstance> DungeonInstances = new Dictionary<string, DungeonInstance>();
 
         /// <summary>
-        /// Event actions other than "ready_for_next_event" (e.g. "combat", added by [combat]): the instance, the action's
-        /// arguments (UserAction, or null); the result is the ack, WebSocketResponse {status, data}.
+        /// Event actions other than "ready_for_next_event" (e.g. "combat", added in Endpoints.Combat.cs): the instance,
+        /// the action's arguments (UserAction, or null); the result is the ack, WebSocketResponse {status, data}.
         /// </summary>
         public static readonly Dictionary<string, Func<DungeonInstance, JsonNode, JsonObject>> DungeonActions =
             new Dictionary<string, Func<DungeonInstance, JsonNode, JsonObject>>();

@@ -1,4 +1,4 @@
-// Stand-in for the game's server: gems (backend.md #37–#42) — counts, reveal, fuse, socketing prices, socket, unsocket.
+// Stand-in for the game's server: gems — counts, reveal, fuse, socketing prices, socket, unsocket.
 using System.Globalization;
 using System.Numerics;
 using System.Security.Cryptography;
