@@ -57,7 +57,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; }
 
         public Result result { get; private set; } = Result.InProgress;
-        public long responseCode { get; private set; }
         public string error { get; private set; }
         public bool isDone { get; private set; }
 
@@ -104,7 +103,7 @@ namespace UnityEngine.Networking
             }
             catch (Exception e) when (e is UriFormatException || e is ArgumentException || e is FormatException)
             {
-                PlayerLoop.Post(() => Finish(Result.ConnectionError, 0, "Malformed URL", null));
+                PlayerLoop.Post(() => Finish(Result.ConnectionError, "Malformed URL", null));
                 return _operation;
             }
             CancellationToken token = _abort.Token;
@@ -138,7 +137,6 @@ namespace UnityEngine.Networking
         private async Task SendAsync(HttpRequestMessage message, CancellationToken token)
         {
             Result outcome;
-            long code = 0;
             string err = null;
             byte[] body = null;
             try
@@ -146,7 +144,7 @@ namespace UnityEngine.Networking
                 using (message)
                 using (HttpResponseMessage response = await Client.SendAsync(message, HttpCompletionOption.ResponseContentRead, token).ConfigureAwait(false))
                 {
-                    code = (long)response.StatusCode;
+                    long code = (long)response.StatusCode;
                     body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
                     if (code >= 400)
                     {
@@ -176,7 +174,7 @@ namespace UnityEngine.Networking
                 outcome = Result.ConnectionError;
                 err = e.Message;
             }
-            PlayerLoop.Post(() => Finish(outcome, code, err, body));
+            PlayerLoop.Post(() => Finish(outcome, err, body));
         }
 
         private static T Find<T>(Exception e) where T : Exception
@@ -189,9 +187,8 @@ namespace UnityEngine.Networking
         }
 
         /// <summary>On the loop's thread: fills the download handler, then completes the operation.</summary>
-        private void Finish(Result outcome, long code, string err, byte[] body)
+        private void Finish(Result outcome, string err, byte[] body)
         {
-            responseCode = code;
             if (body != null && downloadHandler != null)
             {
                 string processingError = downloadHandler.Receive(body, outcome == Result.Success);

@@ -1,16 +1,10 @@
-// Stand-in for Unity: UnityEngine.Animator — records the parameters and states the game sets; nothing is animated.
-using System.Collections.Generic;
+// Stand-in for Unity: UnityEngine.Animator — takes the parameters and states the game sets; nothing is animated.
 using System.Text;
 
 namespace UnityEngine
 {
     public sealed class Animator : Behaviour
     {
-        // Parameter values by hash. With no controller to consume them, a trigger stays set, as it does in Unity until a
-        // transition uses it.
-        private readonly Dictionary<int, bool> _bools = new Dictionary<int, bool>();
-        private string _playedState = "";
-
         /// <summary>The CRC-32 of the name, as Unity hashes animator parameter and state names.</summary>
         public static int StringToHash(string name)
         {
@@ -25,10 +19,10 @@ namespace UnityEngine
 
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
 
-        public void SetTrigger(int id) => _bools[id] = true;
+        public void SetTrigger(int id) { }
 
-        public void SetBool(string name, bool value) => _bools[StringToHash(name)] = value;
+        public void SetBool(string name, bool value) { }
 
-        public void Play(string stateName) => _playedState = stateName;
+        public void Play(string stateName) { }
     }
 }

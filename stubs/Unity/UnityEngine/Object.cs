@@ -44,12 +44,6 @@ namespace UnityEngine
             PlayerLoop.ScheduleDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!obj) return;
-            obj.DestroyNow();
-        }
-
         internal virtual void DestroyNow() => destroyed = true;
 
         public static void DontDestroyOnLoad(Object target)

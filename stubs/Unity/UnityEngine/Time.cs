@@ -11,9 +11,6 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
 
-        // The sum of the real durations passed to Advance, so a loop that feeds fixed steps stays
-        // deterministic.
-        public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
 
         internal static void Advance(float realDt)
@@ -21,7 +18,6 @@ namespace UnityEngine
             if (realDt < 0f)
                 realDt = 0f;
             unscaledDeltaTime = realDt;
-            realtimeSinceStartup += realDt;
             deltaTime = realDt > MaximumDeltaTime ? MaximumDeltaTime : realDt;
             time += deltaTime;
             frameCount++;
