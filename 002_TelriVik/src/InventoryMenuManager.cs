@@ -512,26 +512,28 @@ public class InventoryMenuManager : MonoBehaviour ,ITooltipFacilitator
     {
         _logger.Log("init in finite lioadsds0 " + Mathf.CeilToInt(_filteredEquipment.Count/4) + " A " + _filteredEquipment.Count);
 
-        // The division is integer division before CeilToInt, so the ceiling has no effect. Adding
-        // one covers the remainder and the hidden slots fill the gap. For example, 9 items give
-        // 9/4 = 2, plus 1 = 3 rows. 8 items also give 3 rows, with the last row empty. Fewer than
-        // 4 items give one row.
-        infiniteScroll.InitData(_filteredEquipment.Count < 4 ? 1 : Mathf.CeilToInt(_filteredEquipment.Count / 4) + 1);
+        infiniteScroll.InitData(RowCount());
     }
+
+    // The division is integer division before CeilToInt, so the ceiling has no effect. Adding
+    // one covers the remainder and the hidden slots fill the gap. For example, 9 items give
+    // 9/4 = 2, plus 1 = 3 rows. 8 items also give 3 rows, with the last row empty. Fewer than
+    // 4 items give one row.
+    private int RowCount() => _filteredEquipment.Count < 4 ? 1 : Mathf.CeilToInt(_filteredEquipment.Count / 4) + 1;
 
     private void OnRefreshInventory(InfiniteScroll.Direction direction)
     {
         _logger.LogInfo("Refreshing Inventory...");
         
-        // The count is in rows of four, as InitInfinite counts them, taken before the download replaces the inventory.
+        // The count is in rows of four, taken before the download replaces the inventory.
         // ApplyDataTo can then append only the rows that are new.
-        int oldCount = _filteredEquipment.Count < 4 ? 1 : _filteredEquipment.Count / 4 + 1;
+        int oldCount = RowCount();
         ServiceLocator.Get<BackendService>().DownloadRaiderData(GameManager.PlayerRaiders.ActiveRaider.raiderData.tokenId.ToString(), r =>
         {
             UpdateRaiderInfo(r);
             ResetInventory();
             _filteredEquipment = _filterHandler.ExecuteAllFiltersAndSort(_inventory);
-            int newCount = _filteredEquipment.Count < 4 ? 1 : _filteredEquipment.Count / 4 + 1;
+            int newCount = RowCount();
             _logger.LogSuccess("Refreshing Inventory - Old Count: "+oldCount + " ; New Count " + newCount);
             infiniteScroll.ApplyDataTo(newCount,(newCount - oldCount),direction);
         });

@@ -17,7 +17,7 @@ namespace UnityEngine
             return unchecked((int)~crc);
         }
 
-        public void SetTrigger(string name) => SetTrigger(StringToHash(name));
+        public void SetTrigger(string name) { }
 
         public void SetTrigger(int id) { }
 
