@@ -39,7 +39,7 @@ public class LightIntensityVariation : MonoBehaviour
         // a target between 1.6 and 2.4.
         _finalIntensity = Random.Range (_initIntensity - _variation * _initIntensity, _initIntensity + _variation * _initIntensity);
         _finalOuterRadius = Random.Range (_initOuterRadius - _variation * _initOuterRadius, _initOuterRadius + _variation * _initOuterRadius);
-        _material = GetComponent<SpriteRenderer> ().material;
+        _material = TryGetComponent (out SpriteRenderer spriteRenderer) ? spriteRenderer.material : null;
         // The light's own colour overrides the serialized one, so the material always starts
         // matching the light.
         _lightColor = _light2D.color;
