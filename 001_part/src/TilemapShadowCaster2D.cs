@@ -118,11 +118,11 @@ public class TilemapShadowCaster2D : MonoBehaviour
             shape.Clear();
         }
  
-        // Casters are activated in batches of _maxConcurrentGenerations per frame; zero causes a
-        // division by zero here.
+        // Casters are activated in batches of _maxConcurrentGenerations per frame; zero activates
+        // them all without waiting.
         for (int i = 0; i < transform.childCount; i++)
         {
-            if (i % _maxConcurrentGenerations == 0)
+            if (_maxConcurrentGenerations > 0 && i % _maxConcurrentGenerations == 0)
             {
                 yield return new WaitForEndOfFrame ();
             }
