@@ -80,6 +80,7 @@ public class AbilitiesMenuManager : MonoBehaviour
         // only the class talent tree applies.
         if (inventoryManager.currentRaider.raiderData.level < MINIMUM_TALENT_LEVEL)
         {
+            lastAbilitySelectedImg.transform.parent.gameObject.SetActive(true);
             SetAbilitiesForRaider();
         }
         else
@@ -200,6 +201,10 @@ public class AbilitiesMenuManager : MonoBehaviour
     /// <param name="selectedAbility">The ability being selected</param>
     public void EquipAbility(AbilityMenuUI selectedAbility)
     {
+        if (IsRaiderClassLevel())
+        {
+            return;
+        }
         // Clicking an equipped ability unequips it without any checks; equipping goes through
         // CanBeEquipped and stops at the first matching ability.
         Debug.Log(selectedAbility.currentAbility.ability ?? "");

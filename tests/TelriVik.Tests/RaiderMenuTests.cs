@@ -241,6 +241,9 @@ namespace TelriVik.Tests
             try
             {
                 Tab(game, "Abilities");
+                // From level 8 the basic abilities are disabled: a click neither unequips nor equips one.
+                game.Do($"click {Menu}/Abilities/BasicAbilities/Abilities/sneak");
+                Assert.Equal(new[] { "sneak" }, GameManager.PlayerRaiders.ActiveRaider.raiderData.GetAbilitiesEquipped().Select(a => a.ability));
                 var legacy = Find($"{Menu}/Abilities").GetComponent<AbilitiesMenuManager>().classTalentsMenu.GetComponent<CharacterClassUIManager>();
                 Assert.Equal(("rogue", CharacterClassType.ROGUE), (legacy.CharClass.type, legacy.Classes));
 
