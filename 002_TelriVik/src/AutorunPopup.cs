@@ -202,6 +202,9 @@ public class AutorunPopup : MonoBehaviour
         if (loadedRaidersCount == 1)
         {
             RaiderData raider = GameManager.PlayerRaiders.ActiveRaider.raiderData;
+            stats.gameObject.SetActive(true);
+            avatarMask.gameObject.SetActive(true);
+            _raiderXPSlider.gameObject.SetActive(true);
             raiderStats = raider.stats;
             _raiderLvl.text = raider.level.ToString();
             UpdateGearStats();
@@ -213,7 +216,7 @@ public class AutorunPopup : MonoBehaviour
         else
         {
             // With zero or several raiders, the stats, avatar mask and XP bar are hidden. They are
-            // never re-enabled here.
+            // shown again when exactly one raider is loaded.
             disableRaiderStats();
             stats.gameObject.SetActive(false);
             avatarMask.gameObject.SetActive(false);
