@@ -16,11 +16,18 @@ public class AutorunResultCellView :EnhancedScrollerCellView
     public TMP_Text luckText;
     public Image iconImage;
     public Image borderImage;
+    private AutorunScrollerData currentData;
 
     public void SetData(AutorunScrollerData data)
     {
+        currentData = data;
+        iconImage.sprite = null;
         data.item.DownloadItemIcon(() =>
         {
+            if (currentData != data)
+            {
+                return;
+            }
             // The sprite spans the whole icon texture and is built only after the download
             // callback fires.
             var sprite = Sprite.Create(data.item.iconTexture, new Rect(0, 0, data.item.iconTexture.width, data.item.iconTexture.height), new Vector2(.5f, .5f));
