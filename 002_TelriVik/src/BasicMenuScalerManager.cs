@@ -45,12 +45,19 @@ public class BasicMenuScalerManager : MonoBehaviour
             AddTabsToNavBar(presets[i].Tabs, presets[i].AllCanvasInMenu, presets[i].NavBarMargins, presets[i].MenuParent);
             _currentParentMenu = presets[i];
             CloseInPanelButton.gameObject.SetActive(true);
-            // The lambdas read _currentParentMenu when clicked, not when added, so they close
+            // The listener reads _currentParentMenu when clicked, not when added, so it closes
             // whichever preset was applied last.
-            CloseInPanelButton.onClick.AddListener(() =>{CloseMenu(_currentParentMenu.MenuParent, _currentParentMenu.OnCloseAction);});
-            BlackCloseBackground.onClick.AddListener(() =>{CloseMenu(_currentParentMenu.MenuParent, _currentParentMenu.OnCloseAction);});
+            CloseInPanelButton.onClick.RemoveListener(CloseCurrentMenu);
+            CloseInPanelButton.onClick.AddListener(CloseCurrentMenu);
+            BlackCloseBackground.onClick.RemoveListener(CloseCurrentMenu);
+            BlackCloseBackground.onClick.AddListener(CloseCurrentMenu);
 
         }
+    }
+
+    private void CloseCurrentMenu()
+    {
+        CloseMenu(_currentParentMenu.MenuParent, _currentParentMenu.OnCloseAction);
     }
 
     public void GoTrading()
