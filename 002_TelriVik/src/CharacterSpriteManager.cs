@@ -128,7 +128,7 @@ public class CharacterSpriteManager : MonoBehaviour
     
     /// <summary>
     /// Uses the same visibility rules as SetCharacter but does not reload textures. Here the mask
-    /// interaction is set on the helmet renderer at index 5.
+    /// interaction is set on the hair renderer at index 0.
     /// </summary>
     public void EnableSprites(LoadedRaider raiderData)
     {
@@ -167,7 +167,7 @@ public class CharacterSpriteManager : MonoBehaviour
             if (_renderers.Length != 0)
             {
                 _renderers[5].gameObject.SetActive(true);
-                _renderers[5].maskInteraction = SpriteMaskInteraction.VisibleInsideMask;
+                _renderers[0].maskInteraction = SpriteMaskInteraction.VisibleInsideMask;
             }
             else
             {
@@ -180,7 +180,7 @@ public class CharacterSpriteManager : MonoBehaviour
             if (_renderers.Length != 0)
             {
                 _renderers[5].gameObject.SetActive(false);
-                _renderers[5].maskInteraction = SpriteMaskInteraction.None;
+                _renderers[0].maskInteraction = SpriteMaskInteraction.None;
             }
             else
             {
@@ -229,9 +229,9 @@ public class CharacterSpriteManager : MonoBehaviour
                 }
             }
             
-            // This line runs whichever branch was taken above. If the slot is empty, it throws and
-            // control goes to the catch.
-            _spriteSheet[0].filterMode = FilterMode.Point;
+            // This line runs whichever branch was taken above. An empty slot is skipped.
+            if (_spriteSheet[0])
+                _spriteSheet[0].filterMode = FilterMode.Point;
 
             if (raiderData.raiderData.avatar.FaceTexture)
             {
@@ -247,7 +247,8 @@ public class CharacterSpriteManager : MonoBehaviour
                     SetSprites(1, raiderData.raiderData.avatar.FaceTexture);
             }
 
-            _spriteSheet[1].filterMode = FilterMode.Point;
+            if (_spriteSheet[1])
+                _spriteSheet[1].filterMode = FilterMode.Point;
 
             if (raiderData.raiderData.avatar.BodyTexture)
             {
@@ -263,7 +264,8 @@ public class CharacterSpriteManager : MonoBehaviour
                     SetSprites(2, raiderData.raiderData.avatar.BodyTexture);
             }
 
-            _spriteSheet[2].filterMode = FilterMode.Point;
+            if (_spriteSheet[2])
+                _spriteSheet[2].filterMode = FilterMode.Point;
 
             var dress = raiderData.GetEquippedItem(ESlot.Dress);
             if (dress != null)
@@ -305,6 +307,7 @@ public class CharacterSpriteManager : MonoBehaviour
                 // A mask is chosen when its name, minus MASK_ARMOR_, ends the helmet's internal
                 // name and is strictly shorter than it. For example, MASK_ARMOR_X matches a helmet
                 // named NAME_X. When several masks match, the last one wins.
+                _spriteSheet[6] = null;
                 foreach (Sprite i in hairMaskSprites)
                 {
                     string maskInternalName = i.name.Replace("MASK_ARMOR_", "");
@@ -369,9 +372,10 @@ public class CharacterSpriteManager : MonoBehaviour
         // Point filtering keeps the pixel-art edges sharp instead of blurring them.
         _spriteSheet[index].filterMode = FilterMode.Point;
            
-        // The column count comes from the hair sheet's width for every part, so all sheets must
-        // share that width. For example, a sheet 96 pixels wide gives 4 columns.
-        _tilesetWidth = _spriteSheet[0].width / _widthAndHeight.x;
+        // The column count comes from the hair sheet's width for every part (or this sheet's while
+        // the hair is not loaded), so all sheets must share that width. For example, a sheet 96
+        // pixels wide gives 4 columns.
+        _tilesetWidth = (_spriteSheet[0] ? _spriteSheet[0] : _spriteSheet[index]).width / _widthAndHeight.x;
         for (var sIndex = 0; sIndex < 16; sIndex++)
         {
             var (row, column) = SpriteHelper.GetRowAndColumnWithIndex(sIndex, _tilesetWidth);
