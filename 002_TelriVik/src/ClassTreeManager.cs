@@ -312,7 +312,8 @@ public class ClassTreeManager : MonoBehaviour
         }
         
         // Re-enable the subclass to visually clear progress on page
-        EnableSubclassTree(talentTreeManager.activeSubclassTree);
+        if (talentTreeManager.activeSubclassTree) talentTreeManager.activeSubclassTree.EnableSubclassTree();
+        else EnableSubclassTree(null);
     }
 
     /// <summary>
