@@ -59,7 +59,10 @@ public class CombatSceneEffectsSquare : MonoBehaviour
 
         // The stack count is shown only above 1.
         if(effect.stacks != null && effect.stacks > 1)
+        {
             _stacksAmount.text = effect.stacks.ToString();
+            _stacksAmount.enabled = true;
+        }
         else
             _stacksAmount.enabled = false;
 
