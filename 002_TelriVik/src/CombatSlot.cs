@@ -153,6 +153,7 @@ public class CombatSlot : MonoBehaviour
     public void ReviveSlot()
     {
         this.gameObject.SetActive(true);
+        _combatParticipant.gameObject.SetActive(true);
         _combatParticipant.PlayIdleAnimation();
     }
 
