@@ -399,7 +399,7 @@ public class CombatSlotManager : MonoBehaviour
     // This method is to cycle the target within the current target's team.
     private void OnNextTargetPressed()
     {
-        if (_canCycleThroughTargets)
+        if (_canCycleThroughTargets && !string.IsNullOrEmpty(_autoCastTarget))
         {
             HideAutoCastTarget();
             // The next target is taken from the same team as the current one. The last target for
@@ -615,7 +615,7 @@ public class CombatSlotManager : MonoBehaviour
                 break;
             case Enums.ETargetType.enemy_minion:
                 _enemyMinionCombatSlots.Keys.ToList().ForEach(x => x.SetPossibleTargetState(false)); // This should be handled by set hp target handler
-                GetAllPossibleMinionTargets(false);
+                GetAllPossibleMinionTargets(false).ForEach(minionSlot => minionSlot.SetPossibleTargetState(true));
                 break;
             default:
                 _logger.LogError(_currentSelectedAction + " target types are not set. Showing all targets as default.");
@@ -653,7 +653,7 @@ public class CombatSlotManager : MonoBehaviour
     }
 
     private List<CombatSlot> GetAllPossibleMinionTargets(bool isAlly = true) =>
-        _friendlyMinionCombatSlots.Where(minionSlot => minionSlot.Key.IsEmpty || minionSlot.Key.CombatParticipant.Participant.summonerId.Equals(_currentActorID) || minionSlot.Value.Equals(_currentActorID))
+        (isAlly ? _friendlyMinionCombatSlots : _enemyMinionCombatSlots).Where(minionSlot => minionSlot.Key.IsEmpty || minionSlot.Key.CombatParticipant.Participant.summonerId.Equals(_currentActorID) || minionSlot.Value.Equals(_currentActorID))
         .Select(x => x.Key).ToList();
 
     private void ShowAllPossibleTargets()
@@ -914,9 +914,9 @@ public class CombatSlotManager : MonoBehaviour
     /// </summary>
     private void AddAllToTargetList(string targetIdToAdd)
     {
-        // Any ID not among the friendly raiders picks the enemy team, and that includes "" and
-        // minion IDs.
-        Dictionary<string, CombatSlot> currentCombatSlotsTeam = _friendlySlots.ContainsKey(targetIdToAdd) ? _friendlySlots : _enemySlots;
+        // Any ID not among the friendly raiders or friendly minions picks the enemy team, and
+        // that includes "".
+        Dictionary<string, CombatSlot> currentCombatSlotsTeam = _friendlySlots.ContainsKey(targetIdToAdd) || _friendlyMinionSlots.ContainsKey(targetIdToAdd) ? _friendlySlots : _enemySlots;
 
         foreach (var slot in currentCombatSlotsTeam.Keys)
         {
