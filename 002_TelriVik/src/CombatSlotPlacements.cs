@@ -46,15 +46,16 @@ public class CombatSlotPlacements : MonoBehaviour
             selectedTransform = _currentPlacementList.Contains(combatSlot.transform.parent.transform) 
                                     ? combatSlot.transform.parent.transform : _currentPlacementList[GetFirstAvailableSlotIndex()];
             SetNextAvailableSlotIndex(_currentPlacementList.IndexOf(selectedTransform));
+            combatSlot.transform.SetParent(selectedTransform, false);
             return combatSlot;
 
         }
 
         selectedTransform = _currentPlacementList[
              shouldUseFirstAvailable ? GetFirstAvailableSlotIndex() : _nextAvailableSlotIndex];
-        // The cursor is advanced from its own value, not the chosen index, so a first-available
-        // pick does not move it unless both match.
-        SetNextAvailableSlotIndex(_nextAvailableSlotIndex);
+        // The cursor is updated from the chosen index, so a first-available pick only moves it
+        // when that index matches or precedes it.
+        SetNextAvailableSlotIndex(_currentPlacementList.IndexOf(selectedTransform));
 
         var go = Instantiate(combatSlotPrefab, selectedTransform);
         return go.GetComponent<CombatSlot>();
