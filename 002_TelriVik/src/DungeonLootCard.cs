@@ -29,10 +29,12 @@ public class DungeonLootCard : MonoBehaviour
         _rarityImage.color = ItemRarityColors.GetRarityColor(_item.rarity);
         // The icon arrives later; FillUpImage runs from the download callback, so the image stays
         // as it was until then.
-        _item.DownloadItemIcon(FillUpImage);
+        Item requested = _item;
+        _item.DownloadItemIcon(() => { if (_item == requested) FillUpImage(); });
     }
     private void FillUpImage()
     {
+        if (_item == null || _item.iconTexture == null) return;
         // Pivot at the centre and 100 pixels per unit; the rect covers the whole downloaded
         // texture.
         _itemImage.sprite = Sprite.Create(_item.iconTexture, new Rect(0, 0, _item.iconTexture.width, _item.iconTexture.height), new Vector2(0.5f, 0.5f), 100);
