@@ -107,9 +107,9 @@ namespace Gameplay.Dungeons
         public void SetUpPositions()
         {
             // Room 0 is the first, centred room. Random.Range(1, Count) excludes the upper bound,
-            // so the stairs room is any other room, and at least two rooms are needed.
+            // so the stairs room is any other room; with a single room, the stairs go in room 0.
             _initialRoom = _rooms[0];
-            _finalRoom = _rooms[Random.Range(1, _rooms.Count)];
+            _finalRoom = _rooms.Count > 1 ? _rooms[Random.Range(1, _rooms.Count)] : _initialRoom;
             // Stairs are written only into Tiles, after CreateTilesMap, so the room's own tiles
             // still hold Floor at that cell.
             _tiles[_finalRoom.Center.x, _finalRoom.Center.y] = Enums.ELogicalTiles.Stairs;
