@@ -7,7 +7,7 @@ using Newtonsoft.Json;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using BigInteger = System.Numerics.BigInteger;
+using System.Numerics;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -32,6 +32,7 @@ public class GemRevealUI : MonoBehaviour
     [SerializeField] private GameObject _viewContent;
 
     private const int _rowAmount = 5;
+    private Coroutine _revealRoutine;
 
     void Start()
     {
@@ -122,7 +123,7 @@ public class GemRevealUI : MonoBehaviour
         for (int i = 0; i < x; i++) {
             Destroy(_viewContent.transform.GetChild(i).gameObject);
         }
-        StartCoroutine(StartRevealGemsMultiple());
+        _revealRoutine = StartCoroutine(StartRevealGemsMultiple());
     }
 
     private IEnumerator StartRevealGemsMultiple() {
@@ -150,9 +151,10 @@ public class GemRevealUI : MonoBehaviour
     private void ProcessFailedSale(string text)
     {
         SetButtonText("Sorry, error");
-        // This creates a new enumerator, so it does not stop the reveal loop that is already
-        // running; the remaining reveals still go ahead.
-        StopCoroutine(StartRevealGemsMultiple());
+        // Stops the reveal loop that is already running, so the remaining reveals do not go ahead;
+        // the reload after the reveals still runs, so the counts catch up.
+        if (_revealRoutine != null) StopCoroutine(_revealRoutine);
+        HandlePostReveal();
         StartCoroutine(ResetButton());
     }
 
@@ -198,7 +200,7 @@ public class GemRevealUI : MonoBehaviour
         thisItem.item.FillEnums();
         thisItem.item.DownloadItemIcon(() => {
             string uiName = $"{thisItem.item.name} ({GemStuff.GemRarityMapping[thisItem.item.eRarity]})";
-            Sprite icon = Sprite.Create(thisItem.item.iconTexture, new Rect(0, 0, thisItem.item.iconTexture.width, thisItem.item.iconTexture.height), new Vector2(0.5f, 0.5f));
+            Sprite icon = Sprite.Create(thisItem.item.iconTexture, new Rect(0, 0, thisItem.item.iconTexture.width, thisItem.item.iconTexture.height), new UnityEngine.Vector2(0.5f, 0.5f));
             gemUI.transform.SetParent(rowTransform);
             gemUI.SetUIInfo(uiName, icon);
             gemUI.gameObject.SetActive(true);
