@@ -41,9 +41,9 @@ public class GemRow: EnhancedScrollerCellView
     {
         _storedCount = count;
         _storedItem = item;
-        // The icon arrives asynchronously; a recycled row may receive the icon of an earlier item
-        // if it loads late.
+        // The icon arrives asynchronously; a late icon is ignored if the row now shows another item.
         item.DownloadItemIcon(() => {
+            if (!ReferenceEquals(_storedItem, item)) return;
             Sprite icon = Sprite.Create(item.iconTexture, new Rect(0, 0, item.iconTexture.width, item.iconTexture.height), new Vector2(0.5f, 0.5f));
             iconImage.sprite = icon;
         });
