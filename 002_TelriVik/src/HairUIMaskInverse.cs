@@ -9,10 +9,11 @@ public class HairUIMaskInverse : MonoBehaviour
     void Start()
     {
         hairImage = gameObject.GetComponent<UnityEngine.UI.Image>();
-        _uiMaterial = hairImage.material;
+        _uiMaterial = new Material(hairImage.materialForRendering);
         // The NotEqual stencil test draws the hair only where the mask did not write, which
         // inverts the UI mask.
         _uiMaterial.SetInt("_StencilComp", (int)CompareFunction.NotEqual);
+        hairImage.maskable = false;
         hairImage.material = _uiMaterial;
     }
 }

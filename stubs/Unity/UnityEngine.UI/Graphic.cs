@@ -25,6 +25,12 @@ namespace UnityEngine.UI
             set => m_Material = value;
         }
 
+        /// <summary>No mask changes the material here, so this is the material itself.</summary>
+        public Material materialForRendering => material;
+
+        /// <summary>Whether a parent mask may change how this is drawn.</summary>
+        public bool maskable { get; set; } = true;
+
         public RectTransform rectTransform => transform as RectTransform;
 
         private static Material DefaultMaterial

@@ -15,7 +15,7 @@ namespace UnityEngine
         /// <summary>A blank placeholder with no properties set.</summary>
         private Material() { }
 
-        internal Material(Material source)
+        public Material(Material source)
         {
             name = source.name;
             foreach (var p in source._colors) _colors[p.Key] = p.Value;
