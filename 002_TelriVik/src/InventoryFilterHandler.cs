@@ -136,22 +136,22 @@ public class InventoryFilterHandler : MonoBehaviour, IFiltering<InventoryItem, i
                 action = o => (int) o.item.eRarity;
                 break;
             case Enums.ESortByFilter.Agility:
-                action = o => o.item.stats.agility;
+                action = o => o.item.stats != null ? o.item.stats.agility : 0;
                 break;
             case Enums.ESortByFilter.Charm:
-                action = o => o.item.stats.charm;
+                action = o => o.item.stats != null ? o.item.stats.charm : 0;
                 break;
             case Enums.ESortByFilter.Intelligence:
-                action = o => o.item.stats.intelligence;
+                action = o => o.item.stats != null ? o.item.stats.intelligence : 0;
                 break;
             case Enums.ESortByFilter.Luck:
-                action = o => o.item.stats.luck;
+                action = o => o.item.stats != null ? o.item.stats.luck : 0;
                 break;
             case Enums.ESortByFilter.Wisdom:
-                action = o => o.item.stats.wisdom;
+                action = o => o.item.stats != null ? o.item.stats.wisdom : 0;
                 break;
             case Enums.ESortByFilter.Strength:
-                action = o => o.item.stats.strength;
+                action = o => o.item.stats != null ? o.item.stats.strength : 0;
                 break;
             case Enums.ESortByFilter.WithGem:
                 // With the descending default, items whose first socket is filled come first (key
