@@ -151,7 +151,7 @@ public class ItemInfoShower : MonoBehaviour {
         if (itemReqs is not null && itemReqs.Count > 0) {
             classText.gameObject.SetActive(true);
             var firstPrimary = GameManager.PlayerRaiders.ActiveRaider.raiderData.classes?.FirstOrDefault()?.type
-                .ToLower() ?? "None";
+                .ToLower() ?? "none";
             var reqClass = item.requirements[0].FirstToUpperRestLower();
             classText.text = "Req. Class: " + reqClass.AddColor(firstPrimary.Equals(reqClass.ToLower())
                 ? Color.green
@@ -185,7 +185,8 @@ public class ItemInfoShower : MonoBehaviour {
 
             _equipedItemRarityType.text += $" - {equippedItem.eSlot.ToString().HumanizeString()}";
             UpdateClassInfo(equippedItem, _equipedItemClassReq);
-        }
+        } else
+            ToggleEquipedItem(false);
 
         ResetLayoutSize();
     }
