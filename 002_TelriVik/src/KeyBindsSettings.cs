@@ -19,15 +19,14 @@ public class KeyBindsSettings:MonoBehaviour
     }
 
     /// <summary>
-    /// Overwrites every combat binding. Defend and Skill3 both default to Alpha3, and Rune and
-    /// Skill5 both default to Alpha5.
+    /// Overwrites every combat binding. Each combat option gets its own default key.
     /// </summary>
     private static void SetDefaultKeyBinds()
     {
         PlayerPrefs.SetString(EKeyBindCombatOptions.Attack.ToString(), KeyCode.Space.ToString());
         PlayerPrefs.SetString(EKeyBindCombatOptions.NextTarget.ToString(), KeyCode.Tab.ToString());
-        PlayerPrefs.SetString(EKeyBindCombatOptions.Defend.ToString(), KeyCode.Alpha3.ToString());
-        PlayerPrefs.SetString(EKeyBindCombatOptions.Rune.ToString(), KeyCode.Alpha5.ToString());
+        PlayerPrefs.SetString(EKeyBindCombatOptions.Defend.ToString(), KeyCode.D.ToString());
+        PlayerPrefs.SetString(EKeyBindCombatOptions.Rune.ToString(), KeyCode.F.ToString());
         PlayerPrefs.SetString(EKeyBindCombatOptions.RunAway.ToString(), KeyCode.P.ToString());
         PlayerPrefs.SetString(EKeyBindCombatOptions.Skill1.ToString(), KeyCode.Alpha1.ToString());
         PlayerPrefs.SetString(EKeyBindCombatOptions.Skill2.ToString(), KeyCode.Alpha2.ToString());

@@ -39,15 +39,17 @@ namespace TelriVik.Tests
             Assert.Contains("LogEntry(Clone)/Text \"<color=#4682B4>Nyx Thornveil</color> challenges <color=#DC143C>Wolf</color> to battle.\"", screen);
             Assert.Contains(Actions + "AttackButton \"Space\"", screen);
             Assert.Contains(Actions + "Abilities/Skill1Button \"1\"", screen);
-            Assert.Contains(Actions + "RuneButton \"5\"", screen);
+            Assert.Contains(Actions + "RuneButton \"F\"", screen);
             Assert.Contains(Actions + "RunAwayButton \"P\"", screen);
             Assert.Contains(RaiderSlot + "SlotCanvas/HpBar/_dualCurrHp \"100\"", screen);
             Assert.Contains(WolfSlot + "SlotCanvas/HpBar/_soloCurrHp \"30\"", screen);
             Assert.Contains(WolfSlot + "SlotCanvas/TargetButton", screen);
             Assert.Equal("lacerate", CombatManager.Instance.GetParticipantViewForCurrentTurn().actions[2].classTalent.id);
-            // The key of a skill slot Nyx has no skill in (3, which Defend shares) leaves the attack chosen.
+            // The key of a skill slot Nyx has no skill in (3) leaves the attack chosen; Defend has a key of its own.
             game.Do("key Alpha3");
             Assert.Equal("attack", CombatManager.Instance.CombatSlots.CurrentSelectedAction);
+            game.Do("key D");
+            Assert.Equal("defend", CombatManager.Instance.CombatSlots.CurrentSelectedAction);
             Assert.Empty(PlayerLoop.Exceptions);
         }
 

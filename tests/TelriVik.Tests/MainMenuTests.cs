@@ -166,17 +166,17 @@ namespace TelriVik.Tests
 
                 game.Do($"click {binds}/Attack/_button");
                 Assert.Contains($"{binds}/PressAKey/Label \"Press a key (Escape cancels)\"", game.List());
-                game.Do("key F");
-                Assert.Contains($"{binds}/Attack/_button \"F\"", game.List());
-                Assert.Equal("F", PlayerPrefs.GetString("Attack"));
+                game.Do("key G");
+                Assert.Contains($"{binds}/Attack/_button \"G\"", game.List());
+                Assert.Equal("G", PlayerPrefs.GetString("Attack"));
                 Assert.DoesNotContain($"{binds}/PressAKey", game.List());
 
-                game.Do($"click {binds}/NextTarget/_button", "key F");
-                Assert.Contains($"{binds}/NextTarget/_button \"F\"", game.List());
+                game.Do($"click {binds}/NextTarget/_button", "key G");
+                Assert.Contains($"{binds}/NextTarget/_button \"G\"", game.List());
                 Assert.Contains($"{binds}/Attack/_button \"Empty\"", game.List());
 
                 game.Do($"click {binds}/Rune/_button", "key Escape");
-                Assert.Contains($"{binds}/Rune/_button \"5\"", game.List());
+                Assert.Contains($"{binds}/Rune/_button \"F\"", game.List());
                 Assert.DoesNotContain($"{binds}/PressAKey", game.List());
             }
             finally
