@@ -412,7 +412,10 @@ public class LazUI : MonoBehaviour, ITooltipFacilitator
         ServiceLocator.Get<BackendService>().DownloadRaiderData(
             GameManager.PlayerRaiders.ActiveRaider.raiderData.tokenId.ToString(),(r) =>
             {
-                UpdateRaiderInfo(r);
+                LoadedRaider newRaider = new LoadedRaider(JsonUtility.FromJson<RaiderData>(r), GameManager.PlayerRaiders.ActiveRaider.guildRaider, LoadedRaider.GetNameForInit());
+                GameManager.PlayerRaiders.UpdateRaiderInventory(newRaider);
+                _inventory = newRaider.raiderData.inventory;
+                _equipment = FilterInventory(_inventory);
 
                 int newCount = Mathf.Abs(_equipment.Count / _numOfCardsPerRow);
 

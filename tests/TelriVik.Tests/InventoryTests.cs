@@ -226,6 +226,11 @@ namespace TelriVik.Tests
             Assert.Equal("Frayed Cloak (Lvl 7)", Text("Canvas/ItemInfo/_currentlyItemName"));
             Assert.StartsWith("+2 Agility", Text("Canvas/ItemInfo/_currentlyItemStats"));
 
+            // A full pull downloads the raider again and stays with Laz.
+            game.Do($"drag {LazCardPath(game, "Frayed Cloak")} 0 -200");
+            game.TickFor(2f);
+            Assert.Equal("Laz", SceneManager.GetActiveScene().name);
+
             game.Do("click Canvas/ExitButton");
             game.TickUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 15);
             Assert.DoesNotContain(GameManager.PlayerRaiders.ActiveRaider.raiderData.inventory, i => i.item.name == "Rusty Mace");
