@@ -97,11 +97,11 @@ public class MinionMirageCombatAnimations : CombatAnimations
             // is caught below.
             _staticSprites = (summoner.CombatParticipant as RaiderParticipant).GetStaticSprites();
             _attackMovementAnimationSprites = (summoner.CombatParticipant as RaiderParticipant).GetAttackMovementSprites();
-            // Only layers the summoner already built are marked done, so AllPartsProcessed stays
-            // false until all seven exist.
+            // Only layers the summoner already built, or layers of empty slots, are marked done, so
+            // AllPartsProcessed stays false until all seven are settled.
             for (int i = 0; i < _staticSprites.Length; i++)
             {
-                if (_staticSprites[i] != null)
+                if (_staticSprites[i] != null || (i == 3 && !HasDress()) || (i == 4 && !HasMainHand()) || (i >= 5 && !HasHelmet()))
                 {
                     _bodyPartsProcessed[i] = true;
                 }
