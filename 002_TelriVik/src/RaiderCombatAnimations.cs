@@ -196,6 +196,7 @@ public class RaiderCombatAnimations : CombatAnimations
                         _helmetTextureDownloaded = true;
                     });
 
+                _hairMaskTexture = null;
                 // Matches a mask whose name after "MASK_ARMOR_" ends the item name; the item name
                 // must be strictly longer.
                 foreach (Sprite maskSprite in hairMask)
@@ -212,9 +213,10 @@ public class RaiderCombatAnimations : CombatAnimations
                     }
                 }
                 
-                // Always runs after the loop, so the blank helmet mask replaces any match found
+                // Runs after the loop, so the blank helmet mask is used only when no match was found
                 // above.
-                _hairMaskTexture = hairMask.Find(sprite => sprite.name == "MASK_HELMET_BLANK").texture;
+                if (_hairMaskTexture == null)
+                    _hairMaskTexture = hairMask.Find(sprite => sprite.name == "MASK_HELMET_BLANK").texture;
                 
                 break;
         }
