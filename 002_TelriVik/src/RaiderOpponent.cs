@@ -1,3 +1,4 @@
+using System.Linq;
 using TelriVik.Data;
 using TelriVik.GameServices;
 using TMPro;
@@ -24,8 +25,9 @@ public class RaiderOpponent : MonoBehaviour
         SetRaiderInfoText(loadedRaider);
         raiderSpriteManager.SetCharacter(loadedRaider);
 
-        // A new listener is added on every call, so reinitialising the same card makes one click
-        // trigger several duel requests.
+        // Cleared first so reinitialising the same card does not make one click trigger several
+        // duel requests.
+        duelButton.onClick.RemoveAllListeners();
         duelButton.onClick.AddListener(() => {
             RequestDuel(loadedRaider);
         });
@@ -39,7 +41,8 @@ public class RaiderOpponent : MonoBehaviour
     {
         raiderInfoText.text = loadedRaider.raiderData.name + "\n\n +" +
             string.Format("{0}\n\n", loadedRaider.raiderData.level) +
-            loadedRaider.raiderData.classes[0].type + "\n\n" + "<sprite=0>" + "  " + "1,234";
+            (loadedRaider.raiderData.classes != null && loadedRaider.raiderData.classes.Any()
+                ? loadedRaider.raiderData.classes[0].type : "") + "\n\n" + "<sprite=0>" + "  " + "1,234";
     }
 
     private void SetRewardsText()
