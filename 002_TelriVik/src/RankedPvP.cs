@@ -120,6 +120,11 @@ public class RankedPvP : MonoBehaviour
         DestroyAllPrefabs();
         
         // MenuButtons
+        battleQueueButton.onClick.RemoveAllListeners();
+        battleMenuButton.onClick.RemoveAllListeners();
+        leaderboardMenuButton.onClick.RemoveAllListeners();
+        rewardCanvasButton.onClick.RemoveAllListeners();
+        closeButton.onClick.RemoveAllListeners();
         battleQueueButton.onClick.AddListener(() => {StartCoroutine(AwaitMatch());});
         battleMenuButton.onClick.AddListener(() => ToggleRankedCanvas(ViewingState.Battle));
         leaderboardMenuButton.onClick.AddListener(() => ToggleRankedCanvas(ViewingState.Leaderboard));
@@ -194,6 +199,7 @@ public class RankedPvP : MonoBehaviour
         float elapsedSeconds = 0f;
         rankedToggle.enabled = false;
         
+        string queueButtonLabel = battleQueueButtonText.text;
         battleQueueButtonText.text = "Searching...";
         battleQueueButton.enabled = false;
         
@@ -220,6 +226,10 @@ public class RankedPvP : MonoBehaviour
             
             yield return null; // waits a frame.
         } 
+        
+        rankedToggle.enabled = true;
+        battleQueueButton.enabled = true;
+        battleQueueButtonText.text = queueButtonLabel;
     }
 
     private void UpdateLeaderboardData()

@@ -70,6 +70,8 @@ namespace TelriVik.Tests
             game.TickFor(1.5f);
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
             Assert.Contains($"{Ranking}Battle/TimeElapsed \"0m: 1s\"", game.List());
+            // The queue button offers a new search.
+            Assert.Contains($"{Ranking}Battle/battleQueueButton \"Find a match\"", game.List());
             NoExceptions();
         }
 
