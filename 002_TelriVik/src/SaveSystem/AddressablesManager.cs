@@ -17,7 +17,7 @@ namespace SaveSystem
     {
         public async Task IstantiateAsset<T>(AssetReference reference, T completedObjs, Vector3 spawnPos, Quaternion rot, Transform parent) where T : UnityEngine.Object
         {
-            GameObject obj = await Addressables.InstantiateAsync(reference,spawnPos, Quaternion.identity, parent).Task;
+            GameObject obj = await Addressables.InstantiateAsync(reference,spawnPos, rot, parent).Task;
             completedObjs = obj as T;
         }
 
