@@ -75,24 +75,23 @@ public class ScrollerController : MonoBehaviour, IEnhancedScrollerDelegate, IToo
                 });
                 break;
             case "Strength":
-                // .Value throws if the left item has no stats; the right side compares as a
-                // nullable.
-                _data.Sort((a, b) => (b.item.item.stats?.strength).Value.CompareTo(a.item.item.stats?.strength));
+                // Items with no stats compare as null and sort after items that have stats.
+                _data.Sort((a, b) => Nullable.Compare(b.item.item.stats?.strength, a.item.item.stats?.strength));
                 break;
             case "Intelligence":
-                _data.Sort((a, b) => (b.item.item.stats?.intelligence).Value.CompareTo(a.item.item.stats?.intelligence));
+                _data.Sort((a, b) => Nullable.Compare(b.item.item.stats?.intelligence, a.item.item.stats?.intelligence));
                 break;
             case "Agility":
-                _data.Sort((a, b) => (b.item.item.stats?.agility).Value.CompareTo(a.item.item.stats?.agility));
+                _data.Sort((a, b) => Nullable.Compare(b.item.item.stats?.agility, a.item.item.stats?.agility));
                 break;
             case "Wisdom":
-                _data.Sort((a, b) => (b.item.item.stats?.wisdom).Value.CompareTo(a.item.item.stats?.wisdom));
+                _data.Sort((a, b) => Nullable.Compare(b.item.item.stats?.wisdom, a.item.item.stats?.wisdom));
                 break;
             case "Charm":
-                _data.Sort((a, b) => (b.item.item.stats?.charm).Value.CompareTo(a.item.item.stats?.charm));
+                _data.Sort((a, b) => Nullable.Compare(b.item.item.stats?.charm, a.item.item.stats?.charm));
                 break;
             case "Luck":
-                _data.Sort((a, b) => (b.item.item.stats?.luck).Value.CompareTo(a.item.item.stats?.luck));
+                _data.Sort((a, b) => Nullable.Compare(b.item.item.stats?.luck, a.item.item.stats?.luck));
                 break;
         }
     }
@@ -230,6 +229,7 @@ public class ScrollerController : MonoBehaviour, IEnhancedScrollerDelegate, IToo
         {
             _selected.Remove(_selected[slotIndex]);
 
+            ItemsUpdateClicked?.Invoke(_selected, isMe);
             SetSlotCues();
             // Rows need redrawing so their selected state clears.
             myScroller.RefreshActiveCellViews();
