@@ -112,9 +112,11 @@ public class SocketingUI : MonoBehaviour
                 item.ItemRarityText.text = _itemSelected.rarity;
                 // The icon downloads asynchronously. The sprite uses the full texture, a centred
                 // pivot and 100 pixels per unit.
-                _itemSelected.DownloadItemIcon(() =>
+                Item iconItem = _itemSelected;
+                iconItem.DownloadItemIcon(() =>
                 {
-                    Texture2D tempItemTex = _itemSelected.iconTexture;
+                    if (item == null) { return; }
+                    Texture2D tempItemTex = iconItem.iconTexture;
                     Sprite iconSprite = Sprite.Create(
                         tempItemTex,
                         new Rect(0f, 0f, tempItemTex.width, tempItemTex.height),
@@ -527,6 +529,10 @@ public class SocketingUI : MonoBehaviour
             thisGem.gemCount.text = pair.Value.ToString();
         }
         
+        foreach (Transform child in _gemsDestroyedContentParent)
+        {
+            Destroy(child.gameObject);
+        }
         foreach (KeyValuePair<string,int> pair in destroyedItems)
         {
             string[] itemData = pair.Key.Split("!");
