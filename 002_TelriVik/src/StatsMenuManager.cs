@@ -306,13 +306,15 @@ public class StatsMenuManager : MonoBehaviour
         else if (GameManager
                 .StashCurrency.Stash.BoundProducts != null)
         {
-            // Indexing directly, unlike the TryGetValue above, throws if the token has no bound
-            // entry.
-            GameManager
-                .StashCurrency.Stash.BoundProducts[_mainMenuManager
-                    .currentRaider.raiderData.tokenId.ToString()]
-                .TryGetValue("GAME_SCROLL_OF_KNOWLEDGE_0002",
+            // Like the TryGetValue above, an absent bound entry for the token is skipped.
+            if (GameManager
+                .StashCurrency.Stash.BoundProducts.TryGetValue(_mainMenuManager
+                    .currentRaider.raiderData.tokenId.ToString(),
+                    out Dictionary<string, int> boundEntry) && boundEntry != null)
+            {
+                boundEntry.TryGetValue("GAME_SCROLL_OF_KNOWLEDGE_0002",
                     out int scrollsOfKnowledge);
+            }
             GameScrollKnowledgeText.text = "Scroll of Knowledge: x" + boundScrolls;
         }
         else
