@@ -124,11 +124,13 @@ public class TalentManager : MonoBehaviour, IPointerEnterHandler, IPointerExitHa
                 {
                     return false;
                 }
-            }
 
-            // The loop never gets past its first element, so only the first prerequisite is
-            // checked for rival subtalents.
-            return IsNoRivalSubtalent(mainTalent);
+                // Every prerequisite is also checked for rival subtalents.
+                if (!IsNoRivalSubtalent(mainTalent))
+                {
+                    return false;
+                }
+            }
         }
 
         return true;
@@ -280,14 +282,13 @@ public class TalentManager : MonoBehaviour, IPointerEnterHandler, IPointerExitHa
         iconImage.color = UnityEngine.Color.gray;
         iconBorder.color = UnityEngine.Color.gray;
         var i = 0;
-        // The loop bound counts only non-null prerequisites but indexes the list by position, so
-        // each arrow i lines up with prerequisite i.
-        while (i < talentData.prerequisites.Count(prerequisite => prerequisite != null))
+        // The loop indexes the list by position, so each arrow i lines up with prerequisite i.
+        while (i < talentData.prerequisites.Count())
         {
             var precursor = talentData.prerequisites[i];
             // An arrow lights only when the talent is released, its precursor is unlocked and no
             // rival subtalent already holds points.
-            precursorArrows[i].color = talentData.released && precursor.talentData.unlocked &&
+            precursorArrows[i].color = talentData.released && precursor != null && precursor.talentData.unlocked &&
                                        IsNoRivalSubtalent(precursor)
                 ? UnityEngine.Color.white
                 : UnityEngine.Color.gray;
