@@ -208,7 +208,8 @@ public class TalentTreeManager : MonoBehaviour
     /// </returns>
     public List<RaiderSubclass.SubclassType> GetMostInvestedSubclasses()
     {
-        if (_currentRaiderData == null || raiderCurrentClass == RaiderClassData.ClassType.None || _currentRaiderData.classes.Count <= 0)
+        if (_currentRaiderData == null || raiderCurrentClass == RaiderClassData.ClassType.None || _currentRaiderData.classes.Count <= 0
+            || _currentRaiderData.classes[0].trees.Count <= 0)
         {
             return new List<RaiderSubclass.SubclassType>(){ RaiderSubclass.SubclassType.None };
         }
