@@ -42,7 +42,7 @@ namespace TelriVik.Data
 
         /// <summary>
         /// The downloads are chained body, then face, then hair. If any part is null the chain
-        /// stops there and the callback never fires, so callers waiting on it can hang.
+        /// stops there and the callback is invoked at that point.
         /// </summary>
         public void DownloadTextures([CanBeNull] Action callback = null, bool reDownload = true)
         {
@@ -74,9 +74,21 @@ namespace TelriVik.Data
                                                 callback?.Invoke();
                                             }, reDownload);
                                     }
+                                    else
+                                    {
+                                        callback?.Invoke();
+                                    }
                                 }, reDownload);
                         }
+                        else
+                        {
+                            callback?.Invoke();
+                        }
                     }, reDownload);
+            }
+            else
+            {
+                callback?.Invoke();
             }
         }
 
