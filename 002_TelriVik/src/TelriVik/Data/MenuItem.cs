@@ -148,9 +148,9 @@ namespace TelriVik.Data
             {
                 bool metRequirements = false;
                 // Only the first class of ActiveRaider is compared, taken from GameManager rather
-                // than raiderActive; with no class the value "None" matches only a requirement of
+                // than raiderActive; with no class the value "none" matches a requirement of
                 // "none".
-                string value = GameManager.PlayerRaiders.ActiveRaider.raiderData.classes?.FirstOrDefault()?.type.ToLower() ?? "None";
+                string value = GameManager.PlayerRaiders.ActiveRaider.raiderData.classes?.FirstOrDefault()?.type.ToLower() ?? "none";
                 for (int i = 0; i < itemInventory.item.requirements.Count; i++)
                 {
                     if (value == ItemInventory.item.requirements[i].ToLower())
