@@ -28,6 +28,7 @@ namespace TelriVik.Data
         private List<GameObject> _partyDungeonObjects = new List<GameObject>();
         private List<DungeonUI> _filteredPartyDungeons = new List<DungeonUI>();
         private LoggerService _logger;
+        private Coroutine _matchmakerCountdown;
 
         [SerializeField] private TMP_InputField _searchField;
         [SerializeField] private GameObject _sortOrderGroupParent;
@@ -145,20 +146,23 @@ namespace TelriVik.Data
                 dungeon.UpdateAutorunState();
             }
             
-            // These listeners are added each time the menu is enabled and never removed, so
-            // CloseSockets runs once per past enable.
+            // These listeners are removed before they are added again, so CloseSockets runs once
+            // per close however often the menu was enabled.
+            BasicMenuManager.CloseInPanelButton.onClick.RemoveListener(CloseSockets);
             BasicMenuManager.CloseInPanelButton.onClick.AddListener(CloseSockets);
+            BasicMenuManager.BlackCloseBackground.onClick.RemoveListener(CloseSockets);
             BasicMenuManager.BlackCloseBackground.onClick.AddListener(CloseSockets);
         }
 
         private void OnDisable()
         {
-            // Leaving resets filters and reactivates all solo cards so none stay hidden by a
-            // search.
+            // Leaving resets filters and reactivates all cards of the list on display so none stay
+            // hidden by a search; the party list stays on display for the party screen.
             ResetAllFilters();
-            for (int i = 0; i < _singleDungeonObjects.Count; i++)
+            List<GameObject> dungeons = isDisplayingPartyDungeons ? _partyDungeonObjects : _singleDungeonObjects;
+            for (int i = 0; i < dungeons.Count; i++)
             {
-                _singleDungeonObjects[i].SetActive(true);
+                dungeons[i].SetActive(true);
             }
         }
 
@@ -559,11 +563,9 @@ namespace TelriVik.Data
 
         public void StartMatchmakerCountdown(TMP_Text text)
         {
-            // StopCoroutine by name only stops coroutines started with that same string name, and
-            // this one is started from an IEnumerator, so a second call can leave an earlier
-            // countdown running alongside the new one.
-            StopCoroutine("StartMatchmakerCountdown");
-            StartCoroutine(MatchmakerCountdown(System.TimeSpan.FromMinutes(3), text));
+            // Any earlier countdown is stopped so only one runs at a time.
+            if (_matchmakerCountdown != null) StopCoroutine(_matchmakerCountdown);
+            _matchmakerCountdown = StartCoroutine(MatchmakerCountdown(System.TimeSpan.FromMinutes(3), text));
         }
 
         private bool CanStartDungeon(DynamicDungeonData dungeonData)
@@ -687,7 +689,7 @@ namespace TelriVik.Data
             }
             else
             {
-                StartCoroutine(MatchmakerCountdown(newTime, text));
+                _matchmakerCountdown = StartCoroutine(MatchmakerCountdown(newTime, text));
             }
         }
 
@@ -750,26 +752,29 @@ namespace TelriVik.Data
         }
 
         /// <summary>
-        /// Sorting only touches solo cards; turning a toggle off sorts by None.
+        /// Sorting only touches the cards of the list on display; turning a toggle off sorts by None.
         /// </summary>
         public void SetSortByFilter(bool isSet, int filter)
         {
+            List<GameObject> dungeons = isDisplayingPartyDungeons ? _partyDungeonObjects : _singleDungeonObjects;
             List<DungeonUI> dungeonUI = new List<DungeonUI>();
-            for (int i = 0; i < _singleDungeonObjects.Count; i++)
+            for (int i = 0; i < dungeons.Count; i++)
             {
-                dungeonUI.Add(_singleDungeonObjects[i].GetComponent<DungeonUI>());
-                _singleDungeonObjects[i].SetActive(false);
+                dungeonUI.Add(dungeons[i].GetComponent<DungeonUI>());
+                dungeons[i].SetActive(false);
             }
 
             filter = isSet ? filter : (int)EDungeonSelectFilter.None;
 
-            _filteredSingleDungeons = _filterHandler.OrderByValue(dungeonUI, filter, true);
+            List<DungeonUI> sorted = _filterHandler.OrderByValue(dungeonUI, filter, true);
+            if (isDisplayingPartyDungeons) _filteredPartyDungeons = sorted;
+            else _filteredSingleDungeons = sorted;
 
-            for (int i = 0; i < _filteredSingleDungeons.Count; i++)
+            for (int i = 0; i < sorted.Count; i++)
             {
                 // Moving each card last in order makes the sibling order match the sorted list.
-                _filteredSingleDungeons[i].transform.SetAsLastSibling();
-                _filteredSingleDungeons[i].gameObject.SetActive(true);
+                sorted[i].transform.SetAsLastSibling();
+                sorted[i].gameObject.SetActive(true);
             }
         }
 
