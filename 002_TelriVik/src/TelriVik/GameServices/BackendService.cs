@@ -704,6 +704,7 @@ namespace TelriVik.GameServices
                 if (request.result == UnityWebRequest.Result.ConnectionError || request.result == UnityWebRequest.Result.ProtocolError)
                 {
                     _logger.LogError(request.error, this);
+                    callback(null);
                 }
                 else
                 {

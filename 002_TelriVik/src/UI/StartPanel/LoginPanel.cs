@@ -53,8 +53,13 @@ namespace UI.StartPanel
             var sharedData = ServiceLocator.Get<ServerSharedData>();
             _downloadsDone = 0;
 
-            // DownloadPlayerData keeps the session token every other download uses, so it goes first.
-            backend.DownloadPlayerData(token, Done<string>(playerData.SetPlayerData));
+            // DownloadPlayerData keeps the session token every other download uses, so it goes first. When it fails,
+            // the error has been shown and the login can be tried again.
+            backend.DownloadPlayerData(token, data =>
+            {
+                if (data != null) Done<string>(playerData.SetPlayerData)(data);
+                else OnPlayerDataFailed();
+            });
             backend.DownloadUserFavoritesData(token, Done<string>(playerData.SetUserFavoritesData));
             backend.DownloadPlayerGuildData(token, Done<string>(playerData.OnPlayerGuildDataReceived));
             backend.DownloadDungeonsData(Done<string>(sharedData.SetDynamicDungeonsData));
@@ -62,6 +67,13 @@ namespace UI.StartPanel
             backend.DownloadDungeonsLootData(Done<string>(sharedData.SetDungeonLootData));
             backend.DownloadMultiRaiderDungeonsLootData(Done<string>(sharedData.SetMultiRaiderDungeonLootData));
             StartCoroutine(GoToMainMenu(playerData));
+        }
+
+        private void OnPlayerDataFailed()
+        {
+            StopAllCoroutines();
+            ServiceLocator.Get<Managers.LoadingScreen>().HideLoadingScreen();
+            _loginButton.interactable = true;
         }
 
         private System.Action<T> Done<T>(System.Action<T> callback)
