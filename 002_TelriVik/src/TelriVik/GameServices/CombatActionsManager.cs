@@ -47,7 +47,7 @@ namespace TelriVik.GameServices
             // animation.
             if(_combatActionsData.ContainsKey(actionKey))
             {
-                return _combatActionsData[actionKey].AnimationSprites;
+                return _combatActionsData[actionKey]?.AnimationSprites;
             }
 
             else
@@ -60,7 +60,7 @@ namespace TelriVik.GameServices
         public Sprite GetCombatIcon(string actionKey)
         {
             // Returns null both for an unknown key and for an entry whose icon has not arrived.
-            if(_combatActionsData.ContainsKey(actionKey) && _combatActionsData[actionKey].Icon != null)
+            if(_combatActionsData.ContainsKey(actionKey) && _combatActionsData[actionKey]?.Icon != null)
             {
                 return _combatActionsData[actionKey].Icon;
             }
@@ -73,7 +73,7 @@ namespace TelriVik.GameServices
             // An unknown key logs an error and yields zero cost rather than throwing.
             if(_combatActionsData.ContainsKey(actionKey))
             {
-                return _combatActionsData[actionKey].ResourceCost;
+                return _combatActionsData[actionKey]?.ResourceCost ?? 0;
             }
             
             else
@@ -95,10 +95,10 @@ namespace TelriVik.GameServices
                 return Enums.ETargetType.enemy;
             }
             
-            // A run_away entry is stored with null data, so reading TargetType through it throws.
+            // A run_away entry is stored with null data, so it falls back to enemy.
             if(_combatActionsData.ContainsKey(key))
             {
-                return _combatActionsData[key].TargetType;
+                return _combatActionsData[key]?.TargetType ?? Enums.ETargetType.enemy;
             }
 
             Debug.LogError($"{key} has not been set up");
@@ -112,7 +112,7 @@ namespace TelriVik.GameServices
             
             if(_combatActionsData.ContainsKey(key))
             {
-                return _combatActionsData[key].TargetScope;
+                return _combatActionsData[key]?.TargetScope ?? Enums.ETargetScope.single;
             }
                         
             Debug.LogError($"{key} has not been set up");
@@ -128,8 +128,8 @@ namespace TelriVik.GameServices
             
             if(_combatActionsData.ContainsKey(key))
             {
-                // A run_away entry is stored as null, so this read throws for it.
-                return (_combatActionsData[key].SecondaryTargetType, _combatActionsData[key].SecondaryTargetScope);
+                // A run_away entry is stored as null, so both parts are null for it.
+                return (_combatActionsData[key]?.SecondaryTargetType, _combatActionsData[key]?.SecondaryTargetScope);
             }
 
             Debug.LogError($"{key} has not been set up");
