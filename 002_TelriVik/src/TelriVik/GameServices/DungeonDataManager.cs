@@ -182,10 +182,10 @@ namespace TelriVik.GameServices
         public void EvaluateGetStateResponse(InstanceEventGetStateResponse response)
         {
             _logger.LogDetailedPacket($"socket response - {response.eventType} .", true, response?.ToString(), this);
-            _currentResponse = response;
             // party1 is kept here because a stat_choice response has it put back onto the new
             // data.
-            var party1 = _currentResponse.eventData.party1;
+            var party1 = _currentResponse?.eventData?.party1 ?? response.eventData.party1;
+            _currentResponse = response;
             
             if (string.Equals(_currentResponse.eventType, Enums.EEventType.explore.ToString()))
             {
