@@ -149,13 +149,20 @@ namespace TelriVik.GameServices
             // faulted or was cancelled.
             yield return new WaitUntil(() => requestTask.IsCompleted || requestTask.IsFaulted || requestTask.IsCanceled && request != null);
 
-            // With no response the download restarts with redownload set, so the cache is
-            // bypassed; a failing URL will keep retrying.
+            // With no response the download restarts once with redownload set, so the cache is
+            // bypassed; if that attempt also gets no response the callback receives null.
             if (request.Response == null)
             {
                 if (string.IsNullOrEmpty(assetPath))
                 {
                     _logger.LogWarning($"assetPath is null: breaking download request");
+                    yield break;
+                }
+
+                if (redownload)
+                {
+                    _logger.LogWarning($"No response for texture download {assetPath}.", this);
+                    callback(null);
                     yield break;
                 }
 
