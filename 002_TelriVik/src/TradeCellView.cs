@@ -55,9 +55,10 @@ public class TradeCellView : EnhancedScrollerCellView
     {
         _dataIndex = data.DataIndex;
         // The icon arrives in a callback; if this cell is recycled before it fires, the sprite
-        // lands on whichever row the cell now shows.
+        // is dropped so it does not land on whichever row the cell now shows.
         data.item.item.DownloadItemIcon(() =>
         {
+            if (_dataIndex != data.DataIndex) return;
             var newSprite = Sprite.Create(data.item.item.iconTexture,
                 new Rect(0, 0, data.item.item.iconTexture.width, data.item.item.iconTexture.height),
                 new Vector2(0.5f, 0.5f), 100.0f);
