@@ -71,6 +71,8 @@ public class TradeUI : MonoBehaviour
         // Any edit to the id invalidates the loaded recipient, so their panel is emptied until a
         // new search runs.
         searchButton.interactable = string.IsNullOrWhiteSpace(text) ? false : true;
+        _desiredItems.Clear();
+        tradeButton.interactable = false;
         theirPanel.SetItemData(new List<InventoryItem>());
         theirPanel.myScroller.ReloadData();
     }

@@ -183,7 +183,12 @@ namespace TelriVik.Tests
         [Fact]
         public void An_unknown_token_id_finds_no_recipient_and_leaves_the_trade_button_off()
         {
-            var game = NewTrade(Aldric, "99999", found: false);
+            var game = NewTrade(Aldric, "4077");
+            game.Do("click " + CellPath(game, "MyItems", "Iron Dagger"), "click " + CellPath(game, "TheirItems", "Moonlit Katana"));
+            // Editing the id drops the items chosen from the raider found before.
+            game.Do("type Canvas/TradeUI/RecipientToken 99999");
+            Assert.Contains("Canvas/TradeUI/TradeButton \"Submit Trade\" (disabled)", game.List());
+            game.Do("click Canvas/TradeUI/SearchButton");
             game.TickUntil(() => game.List().Contains("Canvas/TradeUI/SearchButton \"Search\"\n"), 10);
 
             string screen = game.List();
@@ -205,7 +210,7 @@ namespace TelriVik.Tests
         }
 
         // The game at trade creation with my raider chosen and the recipient searched.
-        private static Game NewTrade(string myRaider, string recipient, bool found = true)
+        private static Game NewTrade(string myRaider, string recipient)
         {
             var game = OpenTrades();
             game.Do("click Canvas/TradeHome/NewTradeButton");
@@ -213,7 +218,7 @@ namespace TelriVik.Tests
             game.Do("set Canvas/TradeUI/MyRaiders " + myRaider);
             game.TickUntil(() => game.List().Contains("\"Iron Dagger\""), 10);
             game.Do("type Canvas/TradeUI/RecipientToken " + recipient, "click Canvas/TradeUI/SearchButton");
-            if (found) game.TickUntil(() => game.List().Contains("Canvas/TradeUI/TheirItems/Scroller/Container/Cell 0"), 10);
+            game.TickUntil(() => game.List().Contains("Canvas/TradeUI/TheirItems/Scroller/Container/Cell 0"), 10);
             return game;
         }
 
