@@ -215,6 +215,7 @@ namespace UI
             // animation.
             Invoke(nameof(TurnIconSwitchHelper), 0.4f);
             StopAllCoroutines();
+            StartCoroutine(TurnCounter(TimeSpan.FromSeconds(timer), callback));
         }
 
         private void TurnIconSwitchHelper()
@@ -227,6 +228,7 @@ namespace UI
             }
             else
             {
+                _currTurnImage.gameObject.SetActive(true);
                 _currTurnImage.sprite = artworkAndHair[0];
             }
             
@@ -236,6 +238,7 @@ namespace UI
             }
             else
             {
+                _currTurnHair.gameObject.SetActive(true);
                 _currTurnHair.sprite = artworkAndHair[1];
             }
             
@@ -259,14 +262,15 @@ namespace UI
 
             if (n.Seconds < 5)
             {
-                // The callback fires every second below five, and once more at zero.
-                callback();
+                // The callback fires every second below five, and once more at zero; the dungeon
+                // fight passes none.
+                callback?.Invoke();
             }
 
             if (n == TimeSpan.Zero)
             {
                 _turnAnimator.SetBool("almostUp", false);
-                callback();
+                callback?.Invoke();
             }
             else
             {
