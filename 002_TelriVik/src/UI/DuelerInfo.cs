@@ -29,9 +29,11 @@ namespace UI
             {
                 case ESlot.Finger:
                     ring.sprite = itemImage;
+                    ring.enabled = true;
                     break;
                 case ESlot.Neck:
                     necklace.sprite = itemImage;
+                    necklace.enabled = true;
                     break;
                 // Only Finger and Neck have an image here; other slots throw, and SetData catches
                 // and logs that.
