@@ -42,11 +42,13 @@ namespace UI
 
             _multiRaiderScrollerController.Initialize();
 
+            dungeonAutoRunButton.onClick.RemoveAllListeners();
             dungeonAutoRunButton.onClick.AddListener(() => 
             {
                 OpenDungeonAutorunPopup(); 
             });
 
+            backButton.onClick.RemoveAllListeners();
             backButton.onClick.AddListener(() =>
             {
                 MissionsManager.Instance.OnMultiRaidBackPress();
