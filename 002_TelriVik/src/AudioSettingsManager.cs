@@ -11,11 +11,13 @@ public class AudioSettingsManager : MonoBehaviour
 
     /// <summary>
     /// Sliders are seeded before listeners are added so setting them does not trigger a save.
-    /// Listeners are added on every enable and never removed, so repeated enables stack duplicate
-    /// handlers.
+    /// The listeners of an earlier enable are removed first, so repeated enables add no duplicates.
     /// </summary>
     void OnEnable()
     {
+        _generalSlider.onValueChanged.RemoveAllListeners();
+        _musicSlider.onValueChanged.RemoveAllListeners();
+        _sfxSlider.onValueChanged.RemoveAllListeners();
         _generalSlider.value = GameManager.MusicAudioManager.GetActualAudioValueForSlider(GameManager.MusicAudioManager.MIXER_MASTER);
         _musicSlider.value = GameManager.MusicAudioManager.GetActualAudioValueForSlider(GameManager.MusicAudioManager.MIXER_MUSIC);
         _sfxSlider.value = GameManager.MusicAudioManager.GetActualAudioValueForSlider(GameManager.MusicAudioManager.MIXER_SFX);
