@@ -182,10 +182,10 @@ public class RaiderScrollerController : MonoBehaviour, IEnhancedScrollerDelegate
 
         if (items.Exists(i => i.tokenId == GameManager.PlayerRaiders.ActiveRaider?.raiderData.tokenId))
         {
-            int oracIndex =
+            int activeRaiderIndex =
                 items.FindIndex(i =>
                     i.tokenId == GameManager.PlayerRaiders.ActiveRaider.raiderData.tokenId);
-            float scrollPositionForDataIndex = myScroller.GetScrollPositionForDataIndex(oracIndex, EnhancedScroller.CellViewPositionEnum.After);
+            float scrollPositionForDataIndex = myScroller.GetScrollPositionForDataIndex(activeRaiderIndex, EnhancedScroller.CellViewPositionEnum.After);
 
             myScroller.SetScrollPositionImmediately(scrollPositionForDataIndex);
             

@@ -85,19 +85,19 @@ namespace TelriVik.Data
 		/// </summary>
 		public void DownloadAllEquippedTextures(Action callback = null)
 		{
-			List<InventoryItem> zeitemsToDownload = new List<InventoryItem>();
+			List<InventoryItem> equippedItems = new List<InventoryItem>();
 			for (int i = 0; i < inventory.Count; i++)
 			{
 				inventory[i].item.FillEnums();
 				if(inventory[i].equipped)
 				{
-					zeitemsToDownload.Add(inventory[i]);
+					equippedItems.Add(inventory[i]);
 				}
 			}
 
-			if (zeitemsToDownload.Count > 0)
+			if (equippedItems.Count > 0)
 			{
-				DownloadNextItemRecursive(zeitemsToDownload, 0, callback);
+				DownloadNextItemRecursive(equippedItems, 0, callback);
 			}
 			else
 			{
@@ -137,16 +137,16 @@ namespace TelriVik.Data
 
 		public List<Abilities> GetAbilitiesEquipped()
 		{
-			List<Abilities> zetqabilities = new List<Abilities>();
+			List<Abilities> equippedAbilities = new List<Abilities>();
 			foreach (var ability in abilities)
 			{
 				if (ability.equipped)
 				{
-					zetqabilities.Add(ability);
+					equippedAbilities.Add(ability);
 				}
 			}
 
-			return zetqabilities;
+			return equippedAbilities;
 		}
 
 		public string ToStringInventoryList()
