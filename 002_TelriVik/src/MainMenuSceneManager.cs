@@ -72,13 +72,13 @@ public class MainMenuSceneManager : MonoBehaviour
     /// <summary>
     /// For example, (1, "key") gives "key" and (0, "key") gives "keys".
     /// </summary>
-    private static string Pluralize(int val, string sng)
+    private static string Pluralize(int val, string singular)
     {
-        return Pluralize(val, sng, sng + "s");
+        return Pluralize(val, singular, singular + "s");
     }
     
-    private static string Pluralize(int val, string sng, string plu) {
-        return 1 == val ? sng : plu;
+    private static string Pluralize(int val, string singular, string plural) {
+        return 1 == val ? singular : plural;
     }
 
     private void StashUpdater(string text)

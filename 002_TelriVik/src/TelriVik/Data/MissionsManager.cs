@@ -266,15 +266,15 @@ namespace TelriVik.Data
         }
 
 
-        private static string Pluralize(int val, string sng, string plu)
+        private static string Pluralize(int val, string singular, string plural)
         {
             // Only exactly 1 uses the singular, so 0 reads "0 Keys".
-            return val == 1 ? sng : plu;
+            return val == 1 ? singular : plural;
         }
 
-        private static string Pluralize(int val, string sng)
+        private static string Pluralize(int val, string singular)
         {
-            return Pluralize(val, sng, sng + "s");
+            return Pluralize(val, singular, singular + "s");
         }
 
         private void SetHeroicPref()
@@ -287,13 +287,13 @@ namespace TelriVik.Data
             // A missing key entry leaves keys at 0.
             GameManager.StashCurrency.Stash.ProductsStash.TryGetValue("GAME_DUNGEON_KEY_0001", out int keys);
             currentKeys = keys;
-            string s1 = Pluralize(GameManager.PlayerRaiders.ActiveRaider.raiderData.raidsRemaining, "Mission");
-            string s2 = Pluralize(GameManager.PlayerRaiders.ActiveRaider.raiderData.endlessRaidsRemaining, "Run");
-            string s3 = Pluralize(currentKeys, "Key");
+            string missionWord = Pluralize(GameManager.PlayerRaiders.ActiveRaider.raiderData.raidsRemaining, "Mission");
+            string runWord = Pluralize(GameManager.PlayerRaiders.ActiveRaider.raiderData.endlessRaidsRemaining, "Run");
+            string keyWord = Pluralize(currentKeys, "Key");
             dungeonKeysText.text =
-                $"You have <color=#FFC41F><b>{GameManager.PlayerRaiders.ActiveRaider.raiderData.raidsRemaining}</b></color> {s1} Left and <color=#FFC41F><b> {currentKeys} </b></color>Dungeon {s3}";
+                $"You have <color=#FFC41F><b>{GameManager.PlayerRaiders.ActiveRaider.raiderData.raidsRemaining}</b></color> {missionWord} Left and <color=#FFC41F><b> {currentKeys} </b></color>Dungeon {keyWord}";
             endlessKeysText.text =
-                $"You have <color=#FFC41F><b>{GameManager.PlayerRaiders.ActiveRaider.raiderData.endlessRaidsRemaining}</b></color> Endless {s2} Left and <color=#FFC41F><b> {currentKeys} </b></color>Dungeon {s3}";
+                $"You have <color=#FFC41F><b>{GameManager.PlayerRaiders.ActiveRaider.raiderData.endlessRaidsRemaining}</b></color> Endless {runWord} Left and <color=#FFC41F><b> {currentKeys} </b></color>Dungeon {keyWord}";
         }
 
         public void OpenPopup(LoadedRaider raider)
@@ -717,17 +717,17 @@ namespace TelriVik.Data
         public void OnSearchFilter(string s)
         {
             List<GameObject> dungeons = new List<GameObject>();
-            List<DungeonUI> _defaultPlacement = new List<DungeonUI>();
+            List<DungeonUI> matchingDungeons = new List<DungeonUI>();
             
             if (isDisplayingPartyDungeons)
             {
                 dungeons = _partyDungeonObjects;
-                _defaultPlacement = _filteredPartyDungeons;
+                matchingDungeons = _filteredPartyDungeons;
             }
             else
             {
                 dungeons = _singleDungeonObjects;
-                _defaultPlacement = _filteredSingleDungeons;
+                matchingDungeons = _filteredSingleDungeons;
             }
             
             List<DungeonUI> dungeonUI = new List<DungeonUI>();
@@ -738,11 +738,11 @@ namespace TelriVik.Data
             }
 
             // The local list is replaced; the stored filtered lists are not updated by a search.
-            _defaultPlacement = _filterHandler.FilterByString(dungeonUI, s, true);
+            matchingDungeons = _filterHandler.FilterByString(dungeonUI, s, true);
 
-            for (int i = 0; i < _defaultPlacement.Count; i++)
+            for (int i = 0; i < matchingDungeons.Count; i++)
             {
-                _defaultPlacement[i].gameObject.SetActive(true);
+                matchingDungeons[i].gameObject.SetActive(true);
             }
         }
 
