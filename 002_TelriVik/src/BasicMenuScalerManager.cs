@@ -81,11 +81,11 @@ public class BasicMenuScalerManager : MonoBehaviour
     public void AddTabsToNavBar(List<string> tabStrings, List<Canvas> canvasInMenu, Vector2 sizes, GameObject menuParent)
     {
         //Delete All the tabConfigurations inside the menu
-        foreach (Transform chil in NavBar)
+        foreach (Transform child in NavBar)
         {
             // Destroy is deferred until the end of the frame, so the old tabs stay under NavBar
             // while the new ones are added this frame.
-            Destroy(chil.gameObject);
+            Destroy(child.gameObject);
         }
 
         var itemHandlerList = new List<InventoryItemHandler>();

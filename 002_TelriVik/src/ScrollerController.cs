@@ -210,8 +210,8 @@ public class ScrollerController : MonoBehaviour, IEnhancedScrollerDelegate, IToo
             {
                 // Looks up by DataIndex in the unfiltered list so a selected item stays shown even
                 // when filtered out.
-                var thingtoSet = canonicalListOfItems.Find((thisItem) => thisItem.DataIndex == _selected[index]);
-                slots[index].SetData(thingtoSet.item.item);
+                var selectedItem = canonicalListOfItems.Find((thisItem) => thisItem.DataIndex == _selected[index]);
+                slots[index].SetData(selectedItem.item.item);
             }
             else
             {

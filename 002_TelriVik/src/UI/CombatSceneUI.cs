@@ -303,11 +303,11 @@ namespace UI
         public string GetAbilityDescriptionByIdentifier(string identifier)
         {
             // Keys are lower-cased action types, so the identifier must be lower case to match.
-            foreach (KeyValuePair<string, string> abIden in _allAbilitiesDescriptions)
+            foreach (KeyValuePair<string, string> entry in _allAbilitiesDescriptions)
             {
-                if (abIden.Key == identifier)
+                if (entry.Key == identifier)
                 {
-                    return abIden.Value;
+                    return entry.Value;
                 }
             }
             return null;

@@ -254,11 +254,11 @@ namespace Gameplay.Combat
 
 				for (int i = 0; i < currentResponse.eventData.changes.Count; i++)
 				{
-					EffectView eVC = currentResponse.eventData.changes[i].effect;
+					EffectView effect = currentResponse.eventData.changes[i].effect;
 					// A "remove" of status_resolute is moved to the front so it plays before every
 					// other change. Moving an entry to index 0 shifts only earlier items, so the
 					// loop index stays valid.
-					if (eVC != null && eVC.name == "status_resolute" &&
+					if (effect != null && effect.name == "status_resolute" &&
 						currentResponse.eventData.changes[i].change == "remove")
 					{
 						ChangeView temporalChange = currentResponse.eventData.changes[i];

@@ -116,9 +116,9 @@ namespace Gameplay.Dungeons
             // the shared doorway.
             foreach (var previousRoomDoor in otherDungeonRoom._doors)
             {
-                foreach (var doo in _doors)
+                foreach (var door in _doors)
                 {
-                    if (Vector2Int.Distance(DungeonAbsolutePosition(doo), otherDungeonRoom.DungeonAbsolutePosition(previousRoomDoor)) <= 1f)
+                    if (Vector2Int.Distance(DungeonAbsolutePosition(door), otherDungeonRoom.DungeonAbsolutePosition(previousRoomDoor)) <= 1f)
                     {
                         return true;
                     }
@@ -132,14 +132,14 @@ namespace Gameplay.Dungeons
         {
             foreach (var previousRoomDoor in previousRoom._doors)
             {
-                foreach (var doo in _doors)
+                foreach (var door in _doors)
                 {
-                    if (Vector2Int.Distance(previousRoom.DungeonAbsolutePosition(previousRoomDoor), DungeonAbsolutePosition(doo)) <= 1f)
+                    if (Vector2Int.Distance(previousRoom.DungeonAbsolutePosition(previousRoomDoor), DungeonAbsolutePosition(door)) <= 1f)
                     {
                         // Steps one cell past this room's door in the direction of travel.
                         // Previous door (10, 5) and this door (11, 5) give (12, 5), inside this
                         // room.
-                        var currentDungeonPosition = DungeonAbsolutePosition(doo);
+                        var currentDungeonPosition = DungeonAbsolutePosition(door);
                         var vectorDifference = currentDungeonPosition - previousRoom.DungeonAbsolutePosition(previousRoomDoor);
                         return currentDungeonPosition + vectorDifference;
                     }
@@ -155,14 +155,14 @@ namespace Gameplay.Dungeons
         {
             foreach (var nextRoomDoor in nextRoom._doors)
             {
-                foreach (var doo in _doors)
+                foreach (var door in _doors)
                 {
-                    if (Vector2Int.Distance(nextRoom.DungeonAbsolutePosition(nextRoomDoor), DungeonAbsolutePosition(doo)) <= 1f)
+                    if (Vector2Int.Distance(nextRoom.DungeonAbsolutePosition(nextRoomDoor), DungeonAbsolutePosition(door)) <= 1f)
                     {
                         var nextRoomDungeonPosition = nextRoom.DungeonAbsolutePosition(nextRoomDoor);
                         // Mirror of EnteredFromOtherRoom: this door (10, 5) and next door (11, 5)
                         // give (12, 5), inside the next room.
-                        var vectorDifference = nextRoomDungeonPosition - DungeonAbsolutePosition(doo);
+                        var vectorDifference = nextRoomDungeonPosition - DungeonAbsolutePosition(door);
                         return nextRoomDungeonPosition + vectorDifference;
                     }
                 }

@@ -210,7 +210,7 @@ namespace TelriVik.GameServices
         {
             _logger.LogInfo($"Single Forge: {_sessionToken.idToken}.", this);
 
-            ForgeSingleItem fsi = new ForgeSingleItem()
+            ForgeSingleItem singleForge = new ForgeSingleItem()
             {
                 id = raider.raiderData.tokenId,
                 item1 = item1Index,
@@ -221,7 +221,7 @@ namespace TelriVik.GameServices
                 item_slot = slot,
             };
             
-            StartCoroutine(LoadSingleForge(JsonUtility.ToJson(fsi), callback));
+            StartCoroutine(LoadSingleForge(JsonUtility.ToJson(singleForge), callback));
         }
 
         public void GetReputation(LoadedRaider raider, Action<string> callBack)
