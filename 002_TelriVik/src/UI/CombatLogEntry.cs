@@ -152,8 +152,8 @@ namespace UI
                 additionalEffect = CombatLogHelper.GetAdditionalAttackEffectText(change, targetName, subtalentDescription);
             }
             
-            TextInfo myTI = new CultureInfo("en-US", false).TextInfo;
-            string colorEffectName = myTI.ToTitleCase(change.actionType.HumanizeString()).AddColor(_effectName);
+            TextInfo textInfo = new CultureInfo("en-US", false).TextInfo;
+            string colorEffectName = textInfo.ToTitleCase(change.actionType.HumanizeString()).AddColor(_effectName);
             string effectName = (string) colorEffectName.Clone();
             // Talent abilities take their display name from the action type.
             if (change.actionType.Contains("talent"))
@@ -317,10 +317,10 @@ namespace UI
                     case Enums.EEffectType.rune_thorns:
                         // Unlike the other cases, health and shield are summed before the absolute
                         // value, so opposite signs cancel out.
-                        int value2 = Mathf.Abs(change.effect.currHP + change.effect.shieldHP);
-                        if (value2 > 0)
+                        int thornsDamage = Mathf.Abs(change.effect.currHP + change.effect.shieldHP);
+                        if (thornsDamage > 0)
                         {
-                            logMessage += targetName + " was hurt by thorns for " + value2.ToString().AddColor(_damageColor) + " damage.";
+                            logMessage += targetName + " was hurt by thorns for " + thornsDamage.ToString().AddColor(_damageColor) + " damage.";
                         }
                         break;
                     case Enums.EEffectType.ability_talent_druid_nature_natures_salve:
