@@ -17,13 +17,13 @@ public class CharacterClassTree
 
     public List<string> GetAllTalentsUnlocked()
     {
-        List<string> likedTalents = new List<string>();
+        List<string> unlockedTalentIds = new List<string>();
 
-        foreach (var tal in talents)
+        foreach (var talent in talents)
         {
-            likedTalents.Add(tal.id);
+            unlockedTalentIds.Add(talent.id);
         }
 
-        return likedTalents;
+        return unlockedTalentIds;
     }
 }

@@ -137,9 +137,9 @@ public class CharacterClassUIManager : MonoBehaviour
 
     public void CloseMenu()
     {
-        foreach (var CT in ClassTree)
+        foreach (var tree in ClassTree)
         {
-            CT.SetActive(true);
+            tree.SetActive(true);
         }
         TalentTreeCanvas.enabled = false;
         BasicAbilitiesCanvas.enabled = true;
@@ -244,9 +244,9 @@ public class CharacterClassUIManager : MonoBehaviour
     /// </summary>
     private void CreateJsonFromClass()
     {
-        RaiderClasses raiderC = new RaiderClasses();
-        raiderC.classes = GameManager.PlayerRaiders.ActiveRaider.raiderData.classes;
-        _jsonToSend = JsonConvert.SerializeObject(raiderC);
+        RaiderClasses raiderClasses = new RaiderClasses();
+        raiderClasses.classes = GameManager.PlayerRaiders.ActiveRaider.raiderData.classes;
+        _jsonToSend = JsonConvert.SerializeObject(raiderClasses);
         Debug.Log(_jsonToSend);
 
         ServiceLocator.Get<BackendService>().UpdateRaiderClass(GameManager.PlayerRaiders.ActiveRaider.raiderData.tokenId.ToString(), _jsonToSend, () => { });
