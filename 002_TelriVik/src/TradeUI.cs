@@ -247,7 +247,7 @@ public class TradeUI : MonoBehaviour
         SetButtonText("Creating...");
         tradeButton.interactable = false;
 
-        var tradeStuff = new Trade()
+        var newTrade = new Trade()
         {
             offered_items = _offeredItems,
             desired_items = _desiredItems,
@@ -267,7 +267,7 @@ public class TradeUI : MonoBehaviour
             }
         }
         
-        StartCoroutine(ServiceLocator.Get<BackendService>().CreateTrade(tradeStuff, HandedPersistedTrade, ProcessFailedTradeCreation));
+        StartCoroutine(ServiceLocator.Get<BackendService>().CreateTrade(newTrade, HandedPersistedTrade, ProcessFailedTradeCreation));
     }
 
     private IEnumerator ResetButton()

@@ -34,8 +34,8 @@ namespace UI.Guild
             // item do not break a match.
             foreach (var statName in tradeStats.Keys.ToList())
             {
-                var thisInt = tradeStats[statName];
-                if (unityInventoryItem.stats == null || !unityStats.ContainsKey(statName) || unityStats[statName] != thisInt)
+                var tradeStatValue = tradeStats[statName];
+                if (unityInventoryItem.stats == null || !unityStats.ContainsKey(statName) || unityStats[statName] != tradeStatValue)
                 {
                     statsMatch = false;
                     break;
@@ -53,11 +53,11 @@ namespace UI.Guild
             for (int i = 0; i < 5; i++)
             {
                 // Copy of the index so each icon callback fills its own slot.
-                int someInt = i;
+                int slotIndex = i;
                 if ((items.Count - 1) >= i)
                 {
-                    images[someInt].gameObject.SetActive(true);
-                    var item = items[someInt];
+                    images[slotIndex].gameObject.SetActive(true);
+                    var item = items[slotIndex];
                     var isEquipped= false;
                     if (someInventory != null && trade.status == (int)Trade.TradeStatus.Pending)
                     {
@@ -74,14 +74,14 @@ namespace UI.Guild
 
                     item.DownloadItemIcon(() =>
                     {
-                        images[someInt].Prep(item, isEquipped);
+                        images[slotIndex].Prep(item, isEquipped);
                     });
-                    images[someInt].enabled = true;
+                    images[slotIndex].enabled = true;
                 }
                 else
                 {
-                    images[someInt].heldItem = null;
-                    images[someInt].gameObject.SetActive(false);
+                    images[slotIndex].heldItem = null;
+                    images[slotIndex].gameObject.SetActive(false);
                 }
 
             }
