@@ -74,7 +74,7 @@ public class CombatSceneEffectBar : MonoBehaviour
             }
         }
 
-        var sthFound = false;
+        var subTalentTooltipSet = false;
         // Only the first action with the effect's type is checked. Its first sub-talent id, when
         // present, selects the tooltip.
         foreach (var action in actor.actions)
@@ -84,14 +84,14 @@ public class CombatSceneEffectBar : MonoBehaviour
                 if (action.classTalent != null && action.classTalent.subTalents.Length != 0)
                 {
                     SetTooltip(newEffect, action.classTalent.subTalents[0].id);
-                    sthFound = true;
+                    subTalentTooltipSet = true;
                 }
 
                 break;
             }
         }
         //finding if the action is from talent or is custom(actor is pet for example)
-        if (!sthFound)
+        if (!subTalentTooltipSet)
         {
             SetTooltip(newEffect, change.effect.type);
         }

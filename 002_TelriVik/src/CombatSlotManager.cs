@@ -518,10 +518,10 @@ public class CombatSlotManager : MonoBehaviour
         }
     }
 
-    private void AutoCastTargetAsNextInSortedList(List<string> sortedSlotsKeys, int safetyIt = 0)
+    private void AutoCastTargetAsNextInSortedList(List<string> sortedSlotsKeys, int attempts = 0)
     {
         // With zero or one key there is nothing to cycle to, so the current target is kept.
-        if (sortedSlotsKeys.Count <= 1 || safetyIt >= 10)
+        if (sortedSlotsKeys.Count <= 1 || attempts >= 10)
         {
             return;
         }
@@ -553,7 +553,7 @@ public class CombatSlotManager : MonoBehaviour
         // Skip dead participants, with a limit on the number of attempts
         if (!_managedSlots[_autoCastTarget].IsAlive)
         {
-            AutoCastTargetAsNextInSortedList(sortedSlotsKeys, safetyIt + 1);
+            AutoCastTargetAsNextInSortedList(sortedSlotsKeys, attempts + 1);
         }
     }
 

@@ -547,9 +547,9 @@ public class InventoryMenuManager : MonoBehaviour ,ITooltipFacilitator
         PlayerData player = ServiceLocator.Get<PlayerData>();
         // The guild data of the current active raider is reused. Only the downloaded raider data
         // is replaced.
-        LoadedRaider beast = new LoadedRaider(Newtonsoft.Json.JsonConvert.DeserializeObject<RaiderData>(raiderData),GameManager.PlayerRaiders.ActiveRaider.guildRaider, LoadedRaider.GetNameForInit());
-        GameManager.PlayerRaiders.UpdateRaiderMetaData(beast);
-        GameManager.PlayerRaiders.UpdateRaiderInventory(beast);
+        LoadedRaider updatedRaider = new LoadedRaider(Newtonsoft.Json.JsonConvert.DeserializeObject<RaiderData>(raiderData),GameManager.PlayerRaiders.ActiveRaider.guildRaider, LoadedRaider.GetNameForInit());
+        GameManager.PlayerRaiders.UpdateRaiderMetaData(updatedRaider);
+        GameManager.PlayerRaiders.UpdateRaiderInventory(updatedRaider);
     }
     
     /// <summary>

@@ -569,8 +569,8 @@ public class SocketingUI : MonoBehaviour
         });
         
         // Restores the label that matches the current mode after the temporary result text.
-        string text2 = _isSocket ? "Socket Gem" : "Unsocket Gem";
-        SetButtonText(text2);
+        string buttonText = _isSocket ? "Socket Gem" : "Unsocket Gem";
+        SetButtonText(buttonText);
         DetermineButtonEnabled();
         
         ServiceLocator.Get<BackendService>().DownloadRaiderData(_myTokenId.ToString(), UpdateRaiderInfo);

@@ -60,17 +60,17 @@ namespace TelriVik.Data
                         if (face != null)
                         {
                             ServiceLocator.Get<PlayerData>().VoidSendDownloadRequest(AssetsConstants.Face + face + ".png",
-                                bTex =>
+                                faceTex =>
                                 {
-                                    _faceTexture = bTex;
+                                    _faceTexture = faceTex;
 
                                     // Set hair tex
                                     if (hair != null)
                                     {
                                         ServiceLocator.Get<PlayerData>().VoidSendDownloadRequest(AssetsConstants.Hair + hair + ".png",
-                                            aTex =>
+                                            hairTex =>
                                             {
-                                                _hairTexture = aTex;
+                                                _hairTexture = hairTex;
                                                 callback?.Invoke();
                                             }, reDownload);
                                     }
