@@ -62,23 +62,23 @@ public class StatsHexagonManger : MonoBehaviour
     public void UpdateGraphStats(Stats raiderTotalStats)
     {
         float radarSize = 125;
-        int v1 = 0 + 1;
-        int v2 = 1 + 1;
-        int v3 = 2 + 1;
-        int v4 = 3 + 1;
-        int v5 = 4 + 1;
-        int v6 = 5 + 1;
+        int intelligenceVertex = 1;
+        int agilityVertex = 2;
+        int wisdomVertex = 3;
+        int luckVertex = 4;
+        int charmVertex = 5;
+        int strengthVertex = 6;
 
         // Axis k points -60·k degrees from up, so tips go clockwise: intelligence at the top, then
         // agility, wisdom, luck, charm, and strength at 60° left of up. Full scale is 125 units.
-        UnityEngine.Vector3 stength = Quaternion.Euler(0, 0, -angleIncrement * (v6 - 1)) * Vector3.up * (radarSize * GetNormalizedStat(raiderTotalStats.strength));
-        UnityEngine.Vector3 intelligence = Quaternion.Euler(0, 0, -angleIncrement * (v1 - 1)) * Vector3.up * (radarSize * GetNormalizedStat(raiderTotalStats.intelligence));
-        UnityEngine.Vector3 agility = Quaternion.Euler(0, 0, -angleIncrement * (v2 - 1)) * Vector3.up * (radarSize * GetNormalizedStat(raiderTotalStats.agility));
-        UnityEngine.Vector3 wisdom = Quaternion.Euler(0, 0, -angleIncrement * (v3 - 1)) * Vector3.up * (radarSize * GetNormalizedStat(raiderTotalStats.wisdom));
-        UnityEngine.Vector3 luck = Quaternion.Euler(0, 0, -angleIncrement * (v4 - 1)) * Vector3.up * (radarSize * GetNormalizedStat(raiderTotalStats.luck));
-        UnityEngine.Vector3 charm = Quaternion.Euler(0, 0, -angleIncrement * (v5 - 1)) * Vector3.up * (radarSize * GetNormalizedStat(raiderTotalStats.charm));
+        UnityEngine.Vector3 strength = Quaternion.Euler(0, 0, -angleIncrement * (strengthVertex - 1)) * Vector3.up * (radarSize * GetNormalizedStat(raiderTotalStats.strength));
+        UnityEngine.Vector3 intelligence = Quaternion.Euler(0, 0, -angleIncrement * (intelligenceVertex - 1)) * Vector3.up * (radarSize * GetNormalizedStat(raiderTotalStats.intelligence));
+        UnityEngine.Vector3 agility = Quaternion.Euler(0, 0, -angleIncrement * (agilityVertex - 1)) * Vector3.up * (radarSize * GetNormalizedStat(raiderTotalStats.agility));
+        UnityEngine.Vector3 wisdom = Quaternion.Euler(0, 0, -angleIncrement * (wisdomVertex - 1)) * Vector3.up * (radarSize * GetNormalizedStat(raiderTotalStats.wisdom));
+        UnityEngine.Vector3 luck = Quaternion.Euler(0, 0, -angleIncrement * (luckVertex - 1)) * Vector3.up * (radarSize * GetNormalizedStat(raiderTotalStats.luck));
+        UnityEngine.Vector3 charm = Quaternion.Euler(0, 0, -angleIncrement * (charmVertex - 1)) * Vector3.up * (radarSize * GetNormalizedStat(raiderTotalStats.charm));
 
-        vertices[6] = stength;
+        vertices[6] = strength;
         vertices[1] = intelligence;
         vertices[2] = agility;
         vertices[3] = wisdom;
@@ -88,23 +88,23 @@ public class StatsHexagonManger : MonoBehaviour
         // A fan of six triangles around centre vertex 0. The last one wraps from vertex 6 back to
         // 1 to close the hexagon.
         triangles[0] = 0;
-        triangles[1] = v1;
-        triangles[2] = v2;
+        triangles[1] = intelligenceVertex;
+        triangles[2] = agilityVertex;
         triangles[3] = 0;
-        triangles[4] = v2;
-        triangles[5] = v3;
+        triangles[4] = agilityVertex;
+        triangles[5] = wisdomVertex;
         triangles[6] = 0;
-        triangles[7] = v3;
-        triangles[8] = v4;
+        triangles[7] = wisdomVertex;
+        triangles[8] = luckVertex;
         triangles[9] = 0;
-        triangles[10] = v4;
-        triangles[11] = v5;
+        triangles[10] = luckVertex;
+        triangles[11] = charmVertex;
         triangles[12] = 0;
-        triangles[13] = v5;
-        triangles[14] = v6;
+        triangles[13] = charmVertex;
+        triangles[14] = strengthVertex;
         triangles[15] = 0;
-        triangles[16] = v6;
-        triangles[17] = v1;
+        triangles[16] = strengthVertex;
+        triangles[17] = intelligenceVertex;
 
         statRadarMesh.vertices = vertices;
         statRadarMesh.uv = uv;
