@@ -34,11 +34,11 @@ public class FuseScrollerController : MonoBehaviour, IEnhancedScrollerDelegate
         // Sorts by descending rank in GemRanks, Epic first and Common last; a rarity not in the
         // list gets index -1 and sorts after Common.
         _data.Sort((a, b) => {
-            ERarity rar1 = a.Item1.ToEnum<ERarity>();
-            ERarity rar2 = b.Item1.ToEnum<ERarity>();
-            int origIndex = GemRanks.IndexOf(rar1);
-            int newIndex = GemRanks.IndexOf(rar2);
-            return newIndex.CompareTo(origIndex);
+            ERarity rarityA = a.Item1.ToEnum<ERarity>();
+            ERarity rarityB = b.Item1.ToEnum<ERarity>();
+            int rankA = GemRanks.IndexOf(rarityA);
+            int rankB = GemRanks.IndexOf(rarityB);
+            return rankB.CompareTo(rankA);
         });
         // Copied so that a filtered _data never replaces the full list.
         _canonical = new List<(string, string, int)>(_data);

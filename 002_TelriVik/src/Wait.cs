@@ -10,29 +10,29 @@ public static class Wait
     static Dictionary<int, WaitForSeconds> caches = new Dictionary<int, WaitForSeconds>();
     public static WaitForEndOfFrame WaitForEndOfFrame { get; } = new WaitForEndOfFrame();
 
-    public static WaitForSeconds WaitForSeconds(float k)
+    public static WaitForSeconds WaitForSeconds(float seconds)
     {
-        var key = GetKey(k);
+        var key = GetKey(seconds);
 
         // Only 0.01 s to 10 s is cached. Anything else gets a new object each call.
         if (key < 1 || key > 1000)
         {
             Debug.Log("<color=yellow><b> Seconds is out of range, returning an uncached WaitForSeconds</b></color>");
-            return new WaitForSeconds(k);
+            return new WaitForSeconds(seconds);
         }
         else
         {
             if (!caches.ContainsKey(key))
             {
-                caches.Add(key, new WaitForSeconds(k));
+                caches.Add(key, new WaitForSeconds(seconds));
             }
 
             return caches[key];
         }
     }
 
-    static int GetKey(float k)
+    static int GetKey(float seconds)
     {
-        return (int)(k * 100);
+        return (int)(seconds * 100);
     }
 }
