@@ -74,7 +74,7 @@ namespace TelriVik.Data
                 var currentDungeon = Instantiate(dungeonCardPrefab, dungeonParent).GetComponent<DungeonUI>();
                 _singleDungeonObjects.Add(currentDungeon.gameObject);
                 // The buttons lock before the run starts, so a run that cannot start unlocks them.
-                currentDungeon.OnRaidButtonPress += DisableOtherRaidButtons;
+                currentDungeon.OnRaidButtonPress += DisableAllRaidButtons;
                 currentDungeon.OnRaidButtonPress += StartDungeon;
                 currentDungeon.transform.SetAsLastSibling();
                 raidsButtons.Add(currentDungeon.raidButton);
@@ -243,9 +243,9 @@ namespace TelriVik.Data
         }
 
         /// <summary>
-        /// The dungeon argument is ignored; every raid button is locked, including the one pressed.
+        /// The dungeon argument is ignored; every raid button is locked.
         /// </summary>
-        private void DisableOtherRaidButtons(DynamicDungeonData x)
+        private void DisableAllRaidButtons(DynamicDungeonData dungeon)
         {
             foreach (var raidButton in raidsButtons)
             {
