@@ -172,10 +172,10 @@ public class ParticipantView
     }
 
     /// <summary>
-    /// Despite the name, returns true when the action is ready (cooldownRemaining at or below
+    /// Returns true when the action is ready (cooldownRemaining at or below
     /// zero), and false when it is cooling down or not found.
     /// </summary>
-    public bool GetCooldownRemaining(string key)
+    public bool IsActionReady(string key)
     {
         for (int i = 0; i < actions.Count; i++)
         {
