@@ -7,15 +7,12 @@ public class MassUnsocket
     public string unity_inventory_hash;
     public string unity_unsocketItems_hash;
     public string clientSeed;
-    /// <summary>
-    /// The fourth argument fills unity_unsocketItems_hash despite its name.
-    /// </summary>
-    public MassUnsocket(int raiderId, string itemIndexes, string inventoryHash, string forgeItemsHash)
+    public MassUnsocket(int raiderId, string itemIndexes, string inventoryHash, string unsocketItemsHash)
     {
         this.raider_id = raiderId;
         this.itemIds = itemIndexes;
         this.unity_inventory_hash = inventoryHash;
-        this.unity_unsocketItems_hash = forgeItemsHash;
+        this.unity_unsocketItems_hash = unsocketItemsHash;
         clientSeed = BackendService.MakeNewSeed();
     }
 }
