@@ -45,7 +45,7 @@ public class LazUI : MonoBehaviour, ITooltipFacilitator
     private Queue<MenuItem> _downloadQueue = new Queue<MenuItem>();
     public List<InventoryItem> _inventory;
     public List<InventoryItem> _equipment;
-    private int _minimumLevel = 0; // actually ilvl min
+    private int _minimumItemLevel = 0;
 
     [SerializeField] public TMP_Text _noItemsForSaleMessage;
 
@@ -509,7 +509,7 @@ public class LazUI : MonoBehaviour, ITooltipFacilitator
     {
         LazInfo lazInfo = UnityEngine.JsonUtility.FromJson<LazInfo>(text);
         
-        _minimumLevel = lazInfo.min_ilvl;
+        _minimumItemLevel = lazInfo.min_ilvl;
         // The displayed range spans seven levels from the minimum. For example, a minimum of 40
         // shows "40 - 46".
         _ilvlRange.text = lazInfo.min_ilvl + " - " + (lazInfo.min_ilvl + 6);
@@ -753,7 +753,7 @@ public class LazUI : MonoBehaviour, ITooltipFacilitator
             // Compares against the lowercased enum name as a substring of gearType.
             if (item.item.gearType.Contains(Enums.EGearType.Rune.ToString().ToLower())) continue;
             if (item.equipped) continue;
-            if (item.item.level < _minimumLevel) continue;
+            if (item.item.level < _minimumItemLevel) continue;
             
             tempIndex.Add(i);
             newList.Add(item);
