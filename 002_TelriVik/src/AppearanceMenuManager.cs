@@ -166,7 +166,7 @@ public class AppearanceMenuManager : MonoBehaviour
             // Load the Texture and when is done, convert to sprite to set into the button.
             ServiceLocator.Get<AssetsLoader>().GetAssetTexture(assetConstant + bodyPart[i] + ".png", (tex) =>
             {
-                newButton.transform.GetChild(0).GetComponent<Image>().sprite = SetTextToSprite(tex);
+                newButton.transform.GetChild(0).GetComponent<Image>().sprite = TextureToSprite(tex);
                 newButton.GetComponent<ChangeAppearanceTexture>().texture = tex;
             });
 
@@ -215,7 +215,7 @@ public class AppearanceMenuManager : MonoBehaviour
     /// Convert the texture loaded into a sprite to paint in the UI.
     /// </summary>
     /// <param name="tex">Texture loaded in the Change Appearance Method</param>
-    public Sprite SetTextToSprite(Texture2D tex)
+    public Sprite TextureToSprite(Texture2D tex)
     {
         // Get the number of columns depending on the widht of the texture.
         int cols = tex.width / width;

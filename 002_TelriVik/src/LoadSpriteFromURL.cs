@@ -62,17 +62,17 @@ public class LoadSpriteFromURL : MonoBehaviour
             {
                 if(tex)
                 {
-                    // SetSprite is called once per target, so each renderer gets its own Sprite
+                    // CreateSprite is called once per target, so each renderer gets its own Sprite
                     // built from the same texture.
-                    downloadedTexture = SetSprite(tex);
+                    downloadedTexture = CreateSprite(tex);
                     if (_spriteRenderer)
                     {
-                        _spriteRenderer.sprite = SetSprite(tex);
+                        _spriteRenderer.sprite = CreateSprite(tex);
                     }
 
                     if (_imageRenderer)
                     {
-                        _imageRenderer.sprite = SetSprite(tex);
+                        _imageRenderer.sprite = CreateSprite(tex);
                     }
                     isLoaded = true;
                     callback?.Invoke();
@@ -94,7 +94,7 @@ public class LoadSpriteFromURL : MonoBehaviour
         }
     }
 
-    private Sprite SetSprite(Texture2D tex)
+    private Sprite CreateSprite(Texture2D tex)
     {   
         if(_multiple)
         {
