@@ -667,7 +667,7 @@ public class ForgingUI : MonoBehaviour, ITooltipFacilitator
         {
             // If the response has no key for a category, items[category] is null and this line
             // throws.
-            var jsonString = ((object)items[category]).ToString();
+            var jsonString = items[category].ToString();
             var forgeList = JsonConvert.DeserializeObject<List<Item>>(jsonString);
 
             foreach (var forgedItem in forgeList)
@@ -873,7 +873,7 @@ public class ForgingUI : MonoBehaviour, ITooltipFacilitator
         try
         {
             // Parses inventory
-            var jsonString = ((object)result["inventory"]).ToString();
+            var jsonString = result["inventory"].ToString();
             var updatedInventory = JsonConvert.DeserializeObject<List<InventoryItem>>(jsonString);
             foreach (var inventoryItem in updatedInventory)
             {
@@ -883,7 +883,7 @@ public class ForgingUI : MonoBehaviour, ITooltipFacilitator
             // items are looked up in the new _inventory.
             UpdateInventory(updatedInventory);
 
-            var forgedItemsJsonString = ((object)result["itemsForged"]).ToString();
+            var forgedItemsJsonString = result["itemsForged"].ToString();
             var updatedForgedItems = JsonConvert.DeserializeObject<List<InventoryItem>>(forgedItemsJsonString);
             foreach (var forgedItem in updatedForgedItems)
             {
@@ -913,11 +913,11 @@ public class ForgingUI : MonoBehaviour, ITooltipFacilitator
         try
         {
             // Parse forgeResult
-            var forgeResultjsonString = ((object)items["forgeResult"]).ToString();
+            var forgeResultjsonString = items["forgeResult"].ToString();
             var singleForgeResult = JsonConvert.DeserializeObject<SingleForgeResult>(forgeResultjsonString);
             
             // Parses inventory
-            var jsonString = ((object)items["inventory"]).ToString();
+            var jsonString = items["inventory"].ToString();
             var updatedInventory = JsonConvert.DeserializeObject<List<InventoryItem>>(jsonString);
             var newList = new List<InventoryItem>();
             foreach (var inventoryItem in updatedInventory)
