@@ -14,7 +14,7 @@ namespace Gameplay.Combat
 	{
 		private LoggerService _logger = null;
 		private InstanceEventGetStateResponse currentResponse =>
-			(InstanceEventGetStateResponse) GameManager.Dungeon.CurrentResponse;
+			GameManager.Dungeon.CurrentResponse;
 		
 		[field:SerializeField]
 		public string NextRaiderTurnID { get; protected set; }
