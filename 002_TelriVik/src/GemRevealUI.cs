@@ -93,13 +93,11 @@ public class GemRevealUI : MonoBehaviour
     }
 
     private static double GetGemsRemaining() {
-        string bal;
         var instance = GameManager.StashCurrency;
-        if (instance.Balance.BalanceCurrency.TryGetValue("UNREVEALED_GEM", out bal)) {
+        if (instance.Balance.BalanceCurrency.TryGetValue("UNREVEALED_GEM", out var bal)) {
             // The balance is a decimal string that may not fit in a long; converting it to double
             // can lose precision for very large values.
-            double res = (double)BigInteger.Parse(bal);
-            return (double)res;
+            return (double)BigInteger.Parse(bal);
         }
         return 0;
     }
