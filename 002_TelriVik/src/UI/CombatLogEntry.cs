@@ -154,7 +154,7 @@ namespace UI
             
             TextInfo textInfo = new CultureInfo("en-US", false).TextInfo;
             string colorEffectName = textInfo.ToTitleCase(change.actionType.HumanizeString()).AddColor(_effectName);
-            string effectName = (string) colorEffectName.Clone();
+            string effectName = colorEffectName;
             // Talent abilities take their display name from the action type.
             if (change.actionType.Contains("talent"))
             {
