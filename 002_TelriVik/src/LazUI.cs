@@ -743,7 +743,6 @@ public class LazUI : MonoBehaviour, ITooltipFacilitator
     private List<InventoryItem> FilterInventory(IReadOnlyList<InventoryItem> someInv)
     {
         List<InventoryItem> newList = new();
-        List<int> tempIndex = new();
         for (var i = 0; i < someInv.Count; i++)
         {
             InventoryItem item = someInv[i];
@@ -755,7 +754,6 @@ public class LazUI : MonoBehaviour, ITooltipFacilitator
             if (item.equipped) continue;
             if (item.item.level < _minimumItemLevel) continue;
             
-            tempIndex.Add(i);
             newList.Add(item);
         }
 
