@@ -1221,9 +1221,7 @@ namespace TelriVik.GameServices
         {
             var assetUrl = AssetsConstants.StashPurchaseEndpoint ?? "";
             _logger.LogDetailedAsyncInfo($"POST: Start purchasing item in {assetUrl}..", stashItem, this);
-            byte[] dataBytes = System.Text.Encoding.UTF8.GetBytes(stashItem);
 
-            // The string overload of Put is used, so dataBytes is computed but not used.
             using (UnityWebRequest request = UnityWebRequest.Put(assetUrl, stashItem))
             {
                 request.method = "POST";
