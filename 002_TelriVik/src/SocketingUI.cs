@@ -162,7 +162,6 @@ public class SocketingUI : MonoBehaviour
     
     public void GetRecipient()
     {
-        int tokenId = -1;
         // Old unsocket slots are destroyed because their indices refer to the previously shown
         // raider.
         foreach (Transform child in _unsocketScrollViewContentParent.transform)
@@ -177,10 +176,9 @@ public class SocketingUI : MonoBehaviour
         selectedGemDisplay.gameObject.SetActive(false);
         // The dropdown index lines up with RaidersInAccount because the options are built from
         // that list in the same order.
-        tokenId = GameManager.PlayerRaiders.AccountRaiders.RaidersInAccount[raiderWithGearDropdown.value].raiderData.tokenId;
+        _myTokenId = GameManager.PlayerRaiders.AccountRaiders.RaidersInAccount[raiderWithGearDropdown.value].raiderData.tokenId;
         _myCurrentRaider = GameManager.PlayerRaiders.AccountRaiders.RaidersInAccount[raiderWithGearDropdown.value].raiderData;
 
-        _myTokenId = tokenId;
         // This copies the raider's list, so filtering and sorting work on a separate list and
         // never reorder the raider's inventory.
         _gearInventory = new List<InventoryItem>(_myCurrentRaider.inventory);
