@@ -174,7 +174,7 @@ public class ForgingUI : MonoBehaviour, ITooltipFacilitator
         {
             // Sort values below 7 become entries in the sort-by group. Values from 7 up are
             // treated as stat sort orders and go to their own toggle group.
-            if ((int)filter < 7)
+            if (filter < Enums.ESortByFilter.AscValue)
             {
                 if (filter != Enums.ESortByFilter.None)
                 {

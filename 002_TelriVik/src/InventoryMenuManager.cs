@@ -735,7 +735,7 @@ public class InventoryMenuManager : MonoBehaviour ,ITooltipFacilitator
         for (var i = 0; i < items.Length; i++)
         {
             // Value 0 of the stat enum gets no toggle.
-            if ((int) items[i] == 0) continue;
+            if (items[i] == Enums.EItemStats.None) continue;
             var name = items[i].ToString();
             CreateIndividualToggle(name, (int) items[i], statFilterToggleGroupParent.transform, SetStatFilter);
         }
@@ -745,9 +745,9 @@ public class InventoryMenuManager : MonoBehaviour ,ITooltipFacilitator
         {
             // Sort values below 7 become named sort toggles. Values of 7 and above are per-stat
             // descending sorts in their own group.
-            if ((int)otherSorting[i] < 7)
+            if (otherSorting[i] < Enums.ESortByFilter.AscValue)
             {
-                if ((int) otherSorting[i] == 0) continue;
+                if (otherSorting[i] == Enums.ESortByFilter.None) continue;
                 string name = "";
                 switch (otherSorting[i])
                 {

@@ -2,7 +2,7 @@ namespace Enums
 {
     /// <summary>
     /// Values 1 to 6 are the general sorts; from 7 up each value sorts by one stat (the callers
-    /// compare with 7, Asc or AscValue). Files spell some members several ways, so none, None and
+    /// compare with Asc or AscValue). Files spell some members several ways, so none, None and
     /// NoSort share 0, and Asc and AscValue share 7 with Agility.
     /// </summary>
     public enum ESortByFilter
