@@ -50,7 +50,7 @@ namespace UI.Guild
             designator.text = designatorText;
             // The five slots must exist in images; slots past the item count are hidden and
             // cleared so the tooltip skips them.
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < TradeUI.TradeSideMax; i++)
             {
                 // Copy of the index so each icon callback fills its own slot.
                 int slotIndex = i;
