@@ -1,4 +1,3 @@
-using System.Linq;
 using TelriVik.Data;
 using TelriVik.GameServices;
 using TMPro;
@@ -41,7 +40,7 @@ public class RaiderOpponent : MonoBehaviour
     {
         raiderInfoText.text = loadedRaider.raiderData.name + "\n\n +" +
             string.Format("{0}\n\n", loadedRaider.raiderData.level) +
-            (loadedRaider.raiderData.classes != null && loadedRaider.raiderData.classes.Any()
+            (loadedRaider.raiderData.classes != null && loadedRaider.raiderData.classes.Count > 0
                 ? loadedRaider.raiderData.classes[0].type : "") + "\n\n" + "<sprite=0>" + "  " + "1,234";
     }
 
