@@ -424,21 +424,22 @@ public class ForgingUI : MonoBehaviour, ITooltipFacilitator
     {
         _logger.LogInfo($"Refreshing Inventory...");
 
-        // Counts are in whole rows, by integer division. Example: 23 items gives 4 rows.
-        // ApplyDataTo then adds newCount minus oldCount rows, which is zero or less when the
-        // inventory did not grow by a full row.
-        int oldCount = Mathf.Abs(_equipment.Count / _numOfCardsPerRow);
+        // Counts are rows as InitInfinite makes them. Example: 23 items gives 4 + 1 = 5 rows.
+        // ApplyDataTo then makes the list newCount rows long, newCount minus oldCount of them new.
+        int oldCount = _equipment.Count < _numOfCardsPerRow ? 1 : _equipment.Count / _numOfCardsPerRow + 1;
 
         ServiceLocator.Get<BackendService>().DownloadRaiderData(
         GameManager.PlayerRaiders.ActiveRaider.raiderData.tokenId.ToString(), (string r) =>
         {
-            // UpdateRaiderInfo also switches to the main menu scene, so the scroll update that
-            // follows runs while the scene is changing.
-            UpdateRaiderInfo(r);
+            // The raider's inventory list, which _inventory holds, is refilled in place; the Forge
+            // stays open and its grid list is filtered again.
+            GameManager.PlayerRaiders.UpdateRaiderInventory(new LoadedRaider(JsonUtility.FromJson<RaiderData>(r),
+                GameManager.PlayerRaiders.ActiveRaider.guildRaider, LoadedRaider.GetNameForInit()));
+            _equipment = InvFilter(_inventory);
 
-            int newCount = Mathf.Abs(_equipment.Count / _numOfCardsPerRow);
+            int newCount = _equipment.Count < _numOfCardsPerRow ? 1 : _equipment.Count / _numOfCardsPerRow + 1;
             _logger.LogSuccess($"Refreshing Inventory - Old Count: {oldCount} ; New Count {newCount}");
-            infiniteScroll.ApplyDataTo(oldCount, newCount - oldCount, direction);
+            infiniteScroll.ApplyDataTo(newCount, newCount - oldCount, direction);
         });
     }
 
@@ -853,8 +854,14 @@ public class ForgingUI : MonoBehaviour, ITooltipFacilitator
         SetButtonText("Sorry, error");
         forgeInProgress = false;
         inventoryButton.interactable = true;
-        // This replaces the error text straight away, so "Sorry, error" is never actually seen.
-        SetButtonText("Forge");
+        StartCoroutine(ResetButton());
+    }
+
+    private IEnumerator ResetButton()
+    {
+        // The error text stays visible for two seconds, unless a new forge has started by then.
+        yield return new WaitForSeconds(2f);
+        if (!forgeInProgress) SetButtonText("Forge");
     }
 
     void SetButtonText(string text)
@@ -996,11 +1003,11 @@ public class ForgingUI : MonoBehaviour, ITooltipFacilitator
             Debug.Log("item.item.name = " + item.item.name);
             Debug.Log("stat item serialise = " + JsonConvert.SerializeObject(_inventory[_inventory.Count - 1].item));
             // The match uses the item's Equals and also requires equal stats. A forged item with
-            // no match adds -1 to the selection.
+            // no match, such as one recycled into the forge, is left out of the selection.
             var itemInventoryIndex = _inventory.FindIndex(y =>
             y.item.Equals(item.item) && y.item.stats != null && y.item.stats.Equals(item.item.stats));
 
-            _selectedItemsToForge.Add(itemInventoryIndex);
+            if (itemInventoryIndex >= 0) _selectedItemsToForge.Add(itemInventoryIndex);
         }
 
         LoadSelectedItems();

@@ -406,8 +406,8 @@ public class LazUI : MonoBehaviour, ITooltipFacilitator
     {
         _logger.LogInfo("Refreshing Inventory...");
 
-        // Integer division gives whole rows. For example, 20 items at 7 per row gives 2.
-        int oldCount = Mathf.Abs(_equipment.Count / _numOfCardsPerRow);
+        // Rows as InitInfinite counts them. For example, 20 items at 7 per row gives 2 + 1 = 3.
+        int oldCount = _equipment.Count < _numOfCardsPerRow ? 1 : _equipment.Count / _numOfCardsPerRow + 1;
 
         ServiceLocator.Get<BackendService>().DownloadRaiderData(
             GameManager.PlayerRaiders.ActiveRaider.raiderData.tokenId.ToString(),(r) =>
@@ -417,13 +417,12 @@ public class LazUI : MonoBehaviour, ITooltipFacilitator
                 _inventory = newRaider.raiderData.inventory;
                 _equipment = FilterInventory(_inventory);
 
-                int newCount = Mathf.Abs(_equipment.Count / _numOfCardsPerRow);
+                int newCount = _equipment.Count < _numOfCardsPerRow ? 1 : _equipment.Count / _numOfCardsPerRow + 1;
 
                 _logger.LogSuccess($"Refreshing Inventory - Old Count: {oldCount} ; New Count {newCount}");
 
-                // Only the rows added since the refresh are applied, starting after the old row
-                // count.
-                infiniteScroll.ApplyDataTo(oldCount, newCount - oldCount, direction);
+                // The list becomes newCount rows long, the rows past the old count being new.
+                infiniteScroll.ApplyDataTo(newCount, newCount - oldCount, direction);
 
             });
     }

@@ -198,8 +198,19 @@ namespace TelriVik.Tests
             game.Do("click Canvas/RightPanel/ForgeButton");
             game.TickUntil(() => !Forging(), 10);
             Assert.Equal(before, Names(ServerInventory(103)));
+            Assert.Contains("button   Canvas/RightPanel/ForgeButton \"Sorry, error\"", game.List()); // seen before it reads Forge again
+            game.TickFor(2.5f);
             Assert.Contains("button   Canvas/RightPanel/ForgeButton \"Forge\"", game.List());
             Assert.Contains("button   Canvas/InventoryPanel/InventoryButton \"Inventory\"", Lines(game)); // not left disabled
+
+            // A full pull downloads the raider again and stays in the Forge: the grid shows the item forged elsewhere.
+            game.Do("click Canvas/InventoryPanel/InventoryButton");
+            game.Do($"drag {CardPaths(game).First()} 0 -200");
+            game.TickFor(2f);
+            Assert.Equal("Forge", SceneManager.GetActiveScene().name);
+            Assert.Equal(Names(ServerInventory(103)), GameManager.PlayerRaiders.ActiveRaider.raiderData.inventory.Select(i => i.item.name));
+            Assert.DoesNotContain("Glass Bead", Cards(game));
+            Assert.Contains((string)ServerInventory(103).Last()["item"]["name"], Cards(game));
             Assert.Empty(PlayerLoop.Exceptions);
         }
 

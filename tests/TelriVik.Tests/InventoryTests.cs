@@ -230,6 +230,7 @@ namespace TelriVik.Tests
             game.Do($"drag {LazCardPath(game, "Frayed Cloak")} 0 -200");
             game.TickFor(2f);
             Assert.Equal("Laz", SceneManager.GetActiveScene().name);
+            Assert.Contains("Frayed Cloak", LazCards(game)); // the grid keeps its cards
 
             game.Do("click Canvas/ExitButton");
             game.TickUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 15);
@@ -279,7 +280,8 @@ namespace TelriVik.Tests
         private static Game OpenStash()
         {
             var game = Game.Start().LogIn();
-            game.TickUntil(() => game.List().Contains("Canvas/StashButton") && GameManager.StashCurrency.Balance != null, 15);
+            game.TickUntil(() => game.List().Contains("Canvas/StashButton") && GameManager.StashCurrency.Balance != null
+                && GameManager.StashCurrency.Stash?.ProductsStash != null, 15);
             game.Do("click Canvas/StashButton");
             game.TickUntil(() => game.List().Contains($"{Scroll}/Amount \"Your Balance:"), 10);
             return game;
