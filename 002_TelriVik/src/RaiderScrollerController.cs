@@ -136,24 +136,23 @@ public class RaiderScrollerController : MonoBehaviour, IEnhancedScrollerDelegate
                 _data.Sort((a, b) => b.Raider.raidsRemaining.CompareTo(a.Raider.raidsRemaining));
                 break;
             case "Strength":
-                // If either raider has no stats, the comparer returns 0, so those entries keep no
-                // defined order.
-                _data.Sort((a, b) => b.Raider.stats?.strength.CompareTo(a.Raider.stats?.strength) ?? 0);
+                // A raider with no stats sorts after every raider with them.
+                _data.Sort((a, b) => Comparer<int?>.Default.Compare(b.Raider.stats?.strength, a.Raider.stats?.strength));
                 break;
             case "Intelligence":
-                _data.Sort((a, b) => b.Raider.stats?.intelligence.CompareTo(a.Raider.stats?.intelligence) ?? 0);
+                _data.Sort((a, b) => Comparer<int?>.Default.Compare(b.Raider.stats?.intelligence, a.Raider.stats?.intelligence));
                 break;
             case "Agility":
-                _data.Sort((a, b) => b.Raider.stats?.agility.CompareTo(a.Raider.stats?.agility) ?? 0);
+                _data.Sort((a, b) => Comparer<int?>.Default.Compare(b.Raider.stats?.agility, a.Raider.stats?.agility));
                 break;
             case "Wisdom":
-                _data.Sort((a, b) => b.Raider.stats?.wisdom.CompareTo(a.Raider.stats?.wisdom) ?? 0);
+                _data.Sort((a, b) => Comparer<int?>.Default.Compare(b.Raider.stats?.wisdom, a.Raider.stats?.wisdom));
                 break;
             case "Charm":
-                _data.Sort((a, b) => b.Raider.stats?.charm.CompareTo(a.Raider.stats?.charm) ?? 0);
+                _data.Sort((a, b) => Comparer<int?>.Default.Compare(b.Raider.stats?.charm, a.Raider.stats?.charm));
                 break;
             case "Luck":
-                _data.Sort((a, b) => b.Raider.stats?.luck.CompareTo(a.Raider.stats?.luck) ?? 0);
+                _data.Sort((a, b) => Comparer<int?>.Default.Compare(b.Raider.stats?.luck, a.Raider.stats?.luck));
                 break;
         }
     }
@@ -164,9 +163,8 @@ public class RaiderScrollerController : MonoBehaviour, IEnhancedScrollerDelegate
 
     public virtual void SetItemData(List<RaiderData> items)
     {
-        // _backupData is added to and never cleared here, so calling this again duplicates entries
-        // in it.
         _data = new List<RaiderScrollerData>();
+        _backupData = new List<RaiderScrollerData>();
         
         for (int i = 0; i < items.Count; i++)
         {

@@ -33,6 +33,14 @@ namespace TelriVik.Tests
 
             try
             {
+                // A raider without stats sorts after every raider with them.
+                var rowan = GameManager.PlayerRaiders.AccountRaiders.RaidersInAccount.Single(r => r.raiderData.tokenId == 104).raiderData;
+                var stats = rowan.stats;
+                rowan.stats = null;
+                game.Do("set Canvas/Roster/sorter Strength");
+                Assert.Equal(new[] { "Sir Aldric", "Sela Marrow", "Nyx Thornveil", "Wren", "Rowan Ashby" }, Names(game));
+                rowan.stats = stats;
+
                 game.Do("set Canvas/Roster/sorter Name");
                 Assert.Equal(new[] { "Nyx Thornveil", "Rowan Ashby", "Sela Marrow", "Sir Aldric", "Wren" }, Names(game));
                 game.Do("type Canvas/Roster/itemSearch WR");
