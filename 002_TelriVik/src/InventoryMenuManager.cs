@@ -695,9 +695,13 @@ public class InventoryMenuManager : MonoBehaviour ,ITooltipFacilitator
         _logger.LogInfo("Unequipping "+slot.ToString());
         if (_equippedItemButtons.ContainsKey(slot) && _equippedItemButtons[slot] != null)
         {
-            _equippedItemButtons[slot].itemInventory.equipped = false;
+            // A pooled card may have been loaded with another item since it was recorded, so the
+            // flag is cleared on the slot's own item, and the card is reset only if it still holds
+            // that item.
+            InventoryItem equippedItem = EquippedItems.GetValueOrDefault(slot) ?? _equippedItemButtons[slot].itemInventory;
+            equippedItem.equipped = false;
 
-            _equippedItemButtons[slot].UnsetItemButton();
+            if (_equippedItemButtons[slot].itemInventory == equippedItem) _equippedItemButtons[slot].UnsetItemButton();
 
             _equippedItemButtons[slot].UpdateButton();
 
