@@ -23,21 +23,20 @@ public class SpriteManager : Manager
     private readonly Dictionary<string, AsyncAssetLoader<Sprite>> _addressableSpriteLookupTable = new Dictionary<string, AsyncAssetLoader<Sprite>>();
 
     /// <summary>
-    /// Init is async void and returns at its first await. This manager is marked initialized before
-    /// the addressable names are registered, and until then GetSpriteAsync misses them.
+    /// Init is async void and returns at its first await. This manager is marked initialized once
+    /// Init has registered the addressable names.
     /// </summary>
     public override void InitializeManager()
     {
         ServiceLocator.Register(this);
         base.InitializeManager();
         Init();
-        _managerInitialized = true;
     }
 
     private async void Init()
     {
         // Add throws on a duplicate sprite name, which ends Init before the addressables are
-        // registered.
+        // registered and the manager is marked initialized.
         foreach (Sprite sprite in sprites)
         {
             _spriteLookupTable.Add(sprite.name, sprite);
@@ -59,6 +58,8 @@ public class SpriteManager : Manager
                 Debug.LogWarning(string.Format("Empty list of paths in Addressable Sprite Reference: ''{0}", spriteRef));
             }
         }
+
+        _managerInitialized = true;
     }
 
     /// <summary>
