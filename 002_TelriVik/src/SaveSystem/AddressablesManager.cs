@@ -15,10 +15,13 @@ namespace SaveSystem
     /// </summary>
     public class AddressablesManager : PersistentLazySingleton<AddressablesManager>
     {
-        public async Task IstantiateAsset<T>(AssetReference reference, T completedObjs, Vector3 spawnPos, Quaternion rot, Transform parent) where T : UnityEngine.Object
+        /// <summary>
+        /// The created object is the task's result; null if it is not a T.
+        /// </summary>
+        public async Task<T> IstantiateAsset<T>(AssetReference reference, Vector3 spawnPos, Quaternion rot, Transform parent) where T : UnityEngine.Object
         {
             GameObject obj = await Addressables.InstantiateAsync(reference,spawnPos, rot, parent).Task;
-            completedObjs = obj as T;
+            return obj as T;
         }
 
         /// <summary>
