@@ -424,9 +424,9 @@ public class ForgingUI : MonoBehaviour, ITooltipFacilitator
     {
         _logger.LogInfo($"Refreshing Inventory...");
 
-        // Counts are rows as InitInfinite makes them. Example: 23 items gives 4 + 1 = 5 rows.
-        // ApplyDataTo then makes the list newCount rows long, newCount minus oldCount of them new.
-        int oldCount = _equipment.Count < _numOfCardsPerRow ? 1 : _equipment.Count / _numOfCardsPerRow + 1;
+        // Counts are rows as InitInfinite makes them. ApplyDataTo then makes the list newCount rows
+        // long, newCount minus oldCount of them new.
+        int oldCount = RowCount();
 
         ServiceLocator.Get<BackendService>().DownloadRaiderData(
         GameManager.PlayerRaiders.ActiveRaider.raiderData.tokenId.ToString(), (string r) =>
@@ -437,7 +437,7 @@ public class ForgingUI : MonoBehaviour, ITooltipFacilitator
                 GameManager.PlayerRaiders.ActiveRaider.guildRaider, LoadedRaider.GetNameForInit()));
             _equipment = InvFilter(_inventory);
 
-            int newCount = _equipment.Count < _numOfCardsPerRow ? 1 : _equipment.Count / _numOfCardsPerRow + 1;
+            int newCount = RowCount();
             _logger.LogSuccess($"Refreshing Inventory - Old Count: {oldCount} ; New Count {newCount}");
             infiniteScroll.ApplyDataTo(newCount, newCount - oldCount, direction);
         });
@@ -637,12 +637,14 @@ public class ForgingUI : MonoBehaviour, ITooltipFacilitator
 
     public void InitInfinite()
     {
-        List<InventoryItem> items = _equipment; // Already set in SetUI()
-        // Row count is 1 when there are fewer than five items; otherwise integer division then one
-        // extra row. Example: 12 items gives 12/5 = 2, plus 1 = 3 rows (15 slots), and cards past
-        // the end are hidden by LoadCard. 10 items gives 3 rows, so one whole row stays empty.
-        infiniteScroll.InitData(items.Count < _numOfCardsPerRow ? 1 : Mathf.CeilToInt(items.Count / _numOfCardsPerRow) + 1); // Will call the OnFill event
+        infiniteScroll.InitData(RowCount()); // Will call the OnFill event
     }
+
+    // Rows for _equipment, already set in SetUI(). Row count is 1 when there are fewer than five
+    // items; otherwise integer division then one extra row. Example: 12 items gives 12/5 = 2, plus
+    // 1 = 3 rows (15 slots), and cards past the end are hidden by LoadCard. 10 items gives 3
+    // rows, so one whole row stays empty.
+    private int RowCount() => _equipment.Count < _numOfCardsPerRow ? 1 : Mathf.CeilToInt(_equipment.Count / _numOfCardsPerRow) + 1;
 
     void LoadSelectedItems()
     {

@@ -407,7 +407,7 @@ public class LazUI : MonoBehaviour, ITooltipFacilitator
         _logger.LogInfo("Refreshing Inventory...");
 
         // Rows as InitInfinite counts them. For example, 20 items at 7 per row gives 2 + 1 = 3.
-        int oldCount = _equipment.Count < _numOfCardsPerRow ? 1 : _equipment.Count / _numOfCardsPerRow + 1;
+        int oldCount = RowCount();
 
         ServiceLocator.Get<BackendService>().DownloadRaiderData(
             GameManager.PlayerRaiders.ActiveRaider.raiderData.tokenId.ToString(),(r) =>
@@ -417,7 +417,7 @@ public class LazUI : MonoBehaviour, ITooltipFacilitator
                 _inventory = newRaider.raiderData.inventory;
                 _equipment = FilterInventory(_inventory);
 
-                int newCount = _equipment.Count < _numOfCardsPerRow ? 1 : _equipment.Count / _numOfCardsPerRow + 1;
+                int newCount = RowCount();
 
                 _logger.LogSuccess($"Refreshing Inventory - Old Count: {oldCount} ; New Count {newCount}");
 
@@ -536,11 +536,11 @@ public class LazUI : MonoBehaviour, ITooltipFacilitator
 
     public void InitInfinite()
     {
-        List<InventoryItem> itemList = _equipment;
-        
-        //      ( number of items / / itemsPerRow)
-        infiniteScroll.InitData(itemList.Count < _numOfCardsPerRow ? 1 : Mathf.CeilToInt((float)(itemList.Count / _numOfCardsPerRow)) + 1);
+        infiniteScroll.InitData(RowCount());
     }
+
+    //      ( number of items / / itemsPerRow)
+    private int RowCount() => _equipment.Count < _numOfCardsPerRow ? 1 : Mathf.CeilToInt((float)(_equipment.Count / _numOfCardsPerRow)) + 1;
 
     private void LoadSelectedItems()
     {
